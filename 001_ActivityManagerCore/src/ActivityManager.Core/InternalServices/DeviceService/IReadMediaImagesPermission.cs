@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+
+namespace ActivityManager.Core.InternalServices.DeviceService
+{
+    public interface IReadMediaImagesPermission
+    {
+        Task<PermissionStatus> CheckStatusAsync();
+        Task<PermissionStatus> RequestAsync();
+    }
+}

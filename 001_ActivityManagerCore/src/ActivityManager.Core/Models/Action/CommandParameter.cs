@@ -1,0 +1,7 @@
+namespace ActivityManager.Core.Models.Action
+{
+    internal class intCommandParameter
+    {
+
+    }
+}

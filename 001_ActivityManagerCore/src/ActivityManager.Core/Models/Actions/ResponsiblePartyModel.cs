@@ -1,0 +1,9 @@
+namespace ActivityManager.Core.Models.Actions
+{
+    public class ResponsiblePartyModel
+    {
+        public string Name { get; set; }
+
+        public int FormType { get; set; }
+    }
+}

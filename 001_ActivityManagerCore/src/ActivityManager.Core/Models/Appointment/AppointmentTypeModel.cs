@@ -1,0 +1,8 @@
+namespace ActivityManager.Core.Models.Appointment
+{
+    public class AppointmentTypeModel
+    {
+        public int AppointmentTypeId { get; set; }
+        public string AppointmentTypeName { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using ActivityManager.Core.Models.DynamicFields;
+using AnyForms.Data.Models.V3;
+
+namespace ActivityManager.Core.Models.CheckList
+{ 
+    public class QuestionResponseModel : BaseModel
+    {
+        public int QuestionId { get; set; }
+
+        public string Number { get; set; }
+        public string Name { get; set; }
+
+        public List<DynamicFieldModel> Data { get; set; }
+
+    }
+
+}

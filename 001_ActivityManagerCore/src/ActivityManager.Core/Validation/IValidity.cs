@@ -1,0 +1,7 @@
+namespace ActivityManager.Core.Validation
+{
+    public interface IValidity
+    {
+        bool IsValid { get; set; }
+    }
+}

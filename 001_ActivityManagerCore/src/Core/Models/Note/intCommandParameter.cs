@@ -1,0 +1,9 @@
+namespace ActivityManager.Core.Models.Note
+{
+    internal class intCommandParameter
+    {
+        public intCommandParameter()
+        {
+        }
+    }
+}

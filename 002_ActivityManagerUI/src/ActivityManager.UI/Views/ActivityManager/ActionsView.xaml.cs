@@ -1,0 +1,16 @@
+using MvvmCross.Forms.Presenters.Attributes;
+using MvvmCross.Forms.Views;
+using Xamarin.Forms.Xaml;
+
+namespace ActivityManager.UI.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, NoHistory = false, Animated = true)]
+    public partial class ActionsView : MvxContentPage
+    {
+        public ActionsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+using MvvmCross.Forms.Presenters.Attributes;
+using MvvmCross.Forms.Views;
+using Xamarin.Forms;
+
+namespace ActivityManager.UI.Views
+{
+    [MvxMasterDetailPagePresentation(Position = MasterDetailPosition.Detail, NoHistory = false, Animated = true)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SummaryView : MvxContentPage
+    {
+    }
+}

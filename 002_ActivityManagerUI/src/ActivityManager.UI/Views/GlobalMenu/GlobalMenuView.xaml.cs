@@ -1,0 +1,38 @@
+using MvvmCross.Forms.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using MvvmCross.Forms.Presenters.Attributes;
+using Plugin.FirebasePushNotification;
+using ActivityManager.Core.ViewModels.LocalMenu;
+using ActivityManager.Core.Extensions;
+using ActivityManager.Core.ViewModels.GlobalMenu;
+using ActivityManager.Core.ViewModels.Main;
+
+namespace ActivityManager.UI.Views.GlobalMenu
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [MvxMasterDetailPagePresentation(MasterDetailPosition.MasterView, Position = MasterDetailPosition.MasterView)]
+    public partial class GlobalMenuView : MvvmCross.Forms.Views.MvxContentPage
+    {
+        public GlobalMenuView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            var vm = BindingContext as GlobalMenuViewModel;
+
+            if (vm.IsUserStarAdmin())
+            {
+                StarSiteNavButton.Command = vm.NavigateToStarSiteCommand;
+            }
+            else
+            {
+                StarSiteNavButton.Command = vm.NavigateToNormalSiteCommand;
+            }
+
+            base.OnAppearing();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ActivityManager.UI.Templates
+{
+    public partial class ListTemplates : ResourceDictionary
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using MvvmCross.Binding.BindingContext;
+using MvvmCross.Forms.Presenters.Attributes;
+using MvvmCross.Forms.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ActivityManager.UI.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, NoHistory = false, Animated = true)]
+    public partial class SummaryView : MvxContentPage
+    {
+        public SummaryView()
+        {
+            InitializeComponent();
+        }
+    }
+}
