@@ -2,6 +2,8 @@ using System;
 using FenmeDor.Authentication;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ActivityManager.Tests
 {
     public class ApiKeyTests

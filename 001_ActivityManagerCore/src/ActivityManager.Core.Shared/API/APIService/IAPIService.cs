@@ -18,6 +18,8 @@ using ActivityManager.Core.Models.PurchaseReport;
 using ActivityManager.Core.Models.Register;
 using ActivityManager.Core.Models.VersionControl;
 using AnyForms.Data.Models.V3;
+using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
+using JobModel = ActivityManager.Core.Models.Job.JobModel;
 
 namespace ActivityManager.Core.API.APIService
 {

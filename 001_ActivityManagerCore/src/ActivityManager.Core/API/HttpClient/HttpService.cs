@@ -7,7 +7,6 @@ using System.Net.Http.Headers;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using ActivityManager.Core.InternalServices.Cache;
 using System.IO;
 using ActivityManager.Core.InternalServices.Extensions;
 using AnyForms.Data.Models.V3;

@@ -7,6 +7,8 @@ using ActivityManager.Core.Models.ClientService;
 using ActivityManager.Core.Models.Job;
 using ActivityManager.Core.Models.Login;
 using AnyForms.Data.Models.V3;
+using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
+using JobModel = ActivityManager.Core.Models.Job.JobModel;
 
 namespace ActivityManager.Core.InternalServices.Shared
 {

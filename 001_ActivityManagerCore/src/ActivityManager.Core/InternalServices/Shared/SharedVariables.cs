@@ -12,6 +12,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
+using JobModel = ActivityManager.Core.Models.Job.JobModel;
 
 namespace ActivityManager.Core.InternalServices.Shared
 {

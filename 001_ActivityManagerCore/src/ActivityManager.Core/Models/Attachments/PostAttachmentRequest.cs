@@ -10,5 +10,6 @@ namespace ActivityManager.Core.Models.Attachments
         public string Type { get { return "POST"; } }
         public string Url { get; set; }
         public AttachmentModel Attachment { get; set; }
+        public string FilePath => Attachment?.Path;
     }
 }

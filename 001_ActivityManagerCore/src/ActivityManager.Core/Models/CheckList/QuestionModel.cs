@@ -3,6 +3,8 @@ using AnyForms.Data.Models.V3;
 using ActivityManager.Core.Validation;
 using ActivityManager.Core.Models.DynamicFields;
 using ActivityManager.Core.Models.Dropdown;
+using DropdownModel = ActivityManager.Core.Models.Dropdown.DropdownModel;
+using DynamicFieldModel = ActivityManager.Core.Models.DynamicFields.DynamicFieldModel;
 namespace ActivityManager.Core.Models.CheckList
 {
     public class QuestionModel : BaseModel

@@ -4,12 +4,13 @@ using AnyForms.Data.Models.V3;
 using MvvmCross.Commands;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using ActivityManager.Core.Helper;
 using ActivityManager.Core.Validation;
 using ActivityManager.Core.Models.DynamicFields;
 using ActivityManager.Core.Models.Dropdown;
 using ActivityManager.Core.Constants;
 using Xamarin.Forms;
+using DropdownConfigurationModel = ActivityManager.Core.Models.Dropdown.DropdownConfigurationModel;
+using DynamicFieldModel = ActivityManager.Core.Models.DynamicFields.DynamicFieldModel;
 
 namespace ActivityManager.Core.Models.CheckList
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ActivityManager.Core.Models.DynamicFields;
 using AnyForms.Data.Models.V3;
+using DynamicFieldModel = ActivityManager.Core.Models.DynamicFields.DynamicFieldModel;
 
 namespace ActivityManager.Core.Models.CheckList
 { 

@@ -9,10 +9,14 @@ namespace ActivityManager.Core.InternalServices.Helpers
 
         private const string SelectedLanguageIndexKey = "SelectedLanguageIndex";
 
+        private const string ClientsUrlKey = "ClientsUrl";
+
 
         private static readonly bool OnlineToggleDefault = true;
 
         private static readonly int SelectedLanguageIndexDefault = 0;
+
+        private static readonly string ClientsUrlDefault = "http://127.0.0.1:5080/api/v3/client/getall";
 
 
 
@@ -45,6 +49,18 @@ namespace ActivityManager.Core.InternalServices.Helpers
             set
             {
                 AppSettings.AddOrUpdateValue(SelectedLanguageIndexKey, value);
+            }
+        }
+
+        public static string ClientsUrl
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(ClientsUrlKey, ClientsUrlDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(ClientsUrlKey, value);
             }
         }
 

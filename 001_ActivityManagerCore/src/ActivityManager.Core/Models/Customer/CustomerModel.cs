@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace ActivityManager.Core.Models.Customer
+{
+    public class CustomerModel
+    {
+        public int CustomerId { get; set; }
+        public int DealershipId { get; set; }
+        public List<int> DealershipIds { get; set; } = new List<int>();
+        public string CompanyName { get; set; }
+        public CustomerDetailsModel Details { get; set; }
+    }
+
+    public class CustomerDetailsModel
+    {
+        public CustomerTypes Type { get; set; }
+        public string AddressLine1 { get; set; }
+        public string AddressLine4 { get; set; }
+        public string Postcode { get; set; }
+        public string DMSAccountCode { get; set; }
+        public string FirstName { get; set; }
+        public string Surname { get; set; }
+        public string Email { get; set; }
+        public string Telephone { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ActivityManager.Core.Models.Translation
+{
+    public class LanguageModel
+    {
+        public string Name { get; set; }
+        public string Code { get; set; }
+    }
+}

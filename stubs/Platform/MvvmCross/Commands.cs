@@ -1,0 +1,112 @@
+// Stand-in for MvvmCross.Commands: synchronous and asynchronous commands with CanExecute.
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace MvvmCross.Commands
+{
+    public interface IMvxCommand : ICommand
+    {
+        void RaiseCanExecuteChanged();
+        void Execute();
+        bool CanExecute();
+    }
+
+    public interface IMvxCommand<T> : IMvxCommand
+    {
+        void Execute(T parameter);
+        bool CanExecute(T parameter);
+    }
+
+    public interface IMvxAsyncCommand : IMvxCommand
+    {
+        Task ExecuteAsync(object parameter = null);
+    }
+
+    public interface IMvxAsyncCommand<T> : IMvxCommand<T>
+    {
+        Task ExecuteAsync(T parameter);
+    }
+
+    public abstract class MvxCommandBase
+    {
+        public event EventHandler CanExecuteChanged;
+        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+
+        protected static T Cast<T>(object parameter) => parameter is T t ? t : default;
+    }
+
+    public class MvxCommand : MvxCommandBase, IMvxCommand
+    {
+        readonly Action _execute;
+        readonly Func<bool> _canExecute;
+
+        public MvxCommand(Action execute, Func<bool> canExecute = null)
+        {
+            _execute = execute;
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter) => CanExecute();
+        public bool CanExecute() => _canExecute == null || _canExecute();
+        public void Execute(object parameter) => Execute();
+        public void Execute() { if (CanExecute()) _execute(); }
+    }
+
+    public class MvxCommand<T> : MvxCommandBase, IMvxCommand<T>
+    {
+        readonly Action<T> _execute;
+        readonly Func<T, bool> _canExecute;
+
+        public MvxCommand(Action<T> execute, Func<T, bool> canExecute = null)
+        {
+            _execute = execute;
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter) => CanExecute(Cast<T>(parameter));
+        public bool CanExecute() => CanExecute(default(T));
+        public bool CanExecute(T parameter) => _canExecute == null || _canExecute(parameter);
+        public void Execute(object parameter) => Execute(Cast<T>(parameter));
+        public void Execute() => Execute(default(T));
+        public void Execute(T parameter) { if (CanExecute(parameter)) _execute(parameter); }
+    }
+
+    public class MvxAsyncCommand : MvxCommandBase, IMvxAsyncCommand
+    {
+        readonly Func<Task> _execute;
+        readonly Func<bool> _canExecute;
+
+        public MvxAsyncCommand(Func<Task> execute, Func<bool> canExecute = null, bool allowConcurrentExecutions = false)
+        {
+            _execute = execute;
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter) => CanExecute();
+        public bool CanExecute() => _canExecute == null || _canExecute();
+        public void Execute(object parameter) => ExecuteAsync(parameter).GetAwaiter().GetResult();
+        public void Execute() => Execute(null);
+        public Task ExecuteAsync(object parameter = null) => CanExecute() ? _execute() : Task.CompletedTask;
+    }
+
+    public class MvxAsyncCommand<T> : MvxCommandBase, IMvxAsyncCommand<T>
+    {
+        readonly Func<T, Task> _execute;
+        readonly Func<T, bool> _canExecute;
+
+        public MvxAsyncCommand(Func<T, Task> execute, Func<T, bool> canExecute = null, bool allowConcurrentExecutions = false)
+        {
+            _execute = execute;
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter) => CanExecute(Cast<T>(parameter));
+        public bool CanExecute() => CanExecute(default(T));
+        public bool CanExecute(T parameter) => _canExecute == null || _canExecute(parameter);
+        public void Execute(object parameter) => ExecuteAsync(Cast<T>(parameter)).GetAwaiter().GetResult();
+        public void Execute() => Execute(null);
+        public void Execute(T parameter) => ExecuteAsync(parameter).GetAwaiter().GetResult();
+        public Task ExecuteAsync(T parameter) => CanExecute(parameter) ? _execute(parameter) : Task.CompletedTask;
+    }
+}
