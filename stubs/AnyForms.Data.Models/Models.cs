@@ -129,6 +129,180 @@ namespace AnyForms.Data.Models.V3
         public bool IsSynced { get; set; }
         public bool PartialSave { get; set; }
         public DateTime? Pushed { get; set; }
+        public TimeRangeModel AppointmentTime { get; set; }
         public List<DynamicFieldModel> ProfileData { get; set; } = new List<DynamicFieldModel>();
+        public List<SectionModel> Sections { get; set; }
+        public List<ClaimModel> Claims { get; set; }
+        public List<AgendaModel> Agenda { get; set; }
+        public NextAppointmentModel NextAppointment { get; set; }
+        public KeyPoints LastMeetingKeyPointsModel { get; set; }
+        public List<PriceEnquiryModel> PriceEnquiries { get; set; }
+        public CustomerModel Customer { get; set; }
+        public DealerModel Dealer { get; set; }
+    }
+
+    public class TimeRangeModel
+    {
+        public int StartHour { get; set; }
+        public int StartMinute { get; set; }
+        public int EndHour { get; set; }
+        public int EndMinute { get; set; }
+    }
+
+    public class ClaimModel
+    {
+        public Guid Id { get; set; }
+        public string ClaimNumber { get; set; }
+        public List<SectionModel> Sections { get; set; }
+    }
+
+    public class SectionModel
+    {
+        public string Number { get; set; }
+        public string Name { get; set; }
+        public List<QuestionModel> Questions { get; set; }
+        public double PercentageForPass { get; set; }
+        public List<ValidationRule> Rules { get; set; }
+        public string LocalizationKey { get; set; }
+        public bool HasPassSectionOption { get; set; }
+        public bool HasFailSectionOption { get; set; }
+    }
+
+    /// <summary>A checklist question as the server keeps it: plain answers, without validation.</summary>
+    public class QuestionModel
+    {
+        public int QuestionId { get; set; }
+        public string Number { get; set; }
+        public string Name { get; set; }
+        public bool Answered { get; set; }
+        public string Passed { get; set; }
+        public string Comments { get; set; }
+        public string ReasonForFailure { get; set; }
+        public string ActionPlan { get; set; }
+        public int AttachmentsCount { get; set; }
+        public string Information { get; set; }
+        public List<DynamicFieldModel> Data { get; set; }
+        public bool IsCompleted { get; set; }
+        public bool ShowLetButton { get; set; }
+        public bool ShowLetComment { get; set; }
+        public bool ShowInformationTextBox { get; set; }
+        public bool InformationTextBoxRequired { get; set; }
+        public DropdownModel Dropdown { get; set; }
+    }
+
+    public class ValidationRule
+    {
+        public string TargetElement { get; set; }
+        public string TargetValue { get; set; }
+        public bool ValueIfConditionMet { get; set; }
+        public bool IncludeParentNumber { get; set; }
+        public string FailedText { get; set; }
+        public string FailLocalisationKey { get; set; }
+        public List<ValidationRule> ChildRules { get; set; }
+    }
+
+    public enum VisibleOn { None = 0, Pass = 1, Fail = 2, Let = 3, PassFail = 4, PassLet = 5, FailLet = 6, All = 7 }
+
+    public class DropdownModel
+    {
+        public string Title { get; set; }
+        public string LocalisationKey { get; set; }
+        public bool Visible { get; set; }
+        public VisibleOn VisibleOn { get; set; }
+        public List<DropdownConfigurationModel> Options { get; set; }
+        public DropdownConfigurationModel Value { get; set; }
+        public int SelectedIndex { get; set; } = -1;
+    }
+
+    public class AgendaModel
+    {
+        public Guid AgendaItemId { get; set; }
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public string LocalisationKey { get; set; }
+        public bool IsUserAdded { get; set; }
+        public List<ActionModel> Actions { get; set; }
+    }
+
+    public class ActionModel
+    {
+        public Guid ActionId { get; set; }
+        public string Title { get; set; }
+        public string ResponsibleName { get; set; }
+        public DateTime DueDate { get; set; }
+        public bool StatusOpen { get; set; }
+        public ResponsiblePartyModel ResponsibleParty { get; set; }
+    }
+
+    public class ResponsiblePartyModel
+    {
+        public string Name { get; set; }
+        public int FormType { get; set; }
+    }
+
+    public class NextAppointmentModel
+    {
+        public TimeSpan StartTime { get; set; }
+        public TimeSpan EndTime { get; set; }
+        public DateTime Date { get; set; }
+        public List<string> Agenda { get; set; }
+    }
+
+    public class KeyPoints
+    {
+        public List<string> Points { get; set; }
+        public List<ActionModel> Actions { get; set; }
+    }
+
+    public class BrandModel
+    {
+        public int BrandId { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+    }
+
+    public class PriceEnquiryModel
+    {
+        public Guid PriceEnquiryId { get; set; }
+        public int JobId { get; set; }
+        public BrandModel Brand { get; set; }
+        public string ProductDescription { get; set; }
+        public string PartNumber { get; set; }
+        public string CompetitorOffer { get; set; }
+        public int Quantity { get; set; }
+        public string Message { get; set; }
+    }
+
+    public class DealerModel
+    {
+        public int DealerId { get; set; }
+        public string DealerName { get; set; }
+        public string DealerCode { get; set; }
+        public int MarketId { get; set; }
+        public List<Guid> ActivityIds { get; set; }
+        public string AddressLine1 { get; set; }
+        public string Postcode { get; set; }
+    }
+
+    public class CustomerModel
+    {
+        public int CustomerId { get; set; }
+        public int DealershipId { get; set; }
+        public List<int> DealershipIds { get; set; }
+        public string CompanyName { get; set; }
+        public CustomerDetailsModel Details { get; set; }
+    }
+
+    public class CustomerDetailsModel
+    {
+        public int Type { get; set; }
+        public string AddressLine1 { get; set; }
+        public string AddressLine4 { get; set; }
+        public string Postcode { get; set; }
+        public string DMSAccountCode { get; set; }
+        public string FirstName { get; set; }
+        public string Surname { get; set; }
+        public string Email { get; set; }
+        public string Telephone { get; set; }
     }
 }

@@ -20,6 +20,9 @@ using ActivityManager.Core.Models.VersionControl;
 using AnyForms.Data.Models.V3;
 using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
 using JobModel = ActivityManager.Core.Models.Job.JobModel;
+using BrandModel = ActivityManager.Core.Models.Brand.BrandModel;
+using CustomerModel = ActivityManager.Core.Models.Customer.CustomerModel;
+using DealerModel = ActivityManager.Core.Models.Dealer.DealerModel;
 
 namespace ActivityManager.Core.API.APIService
 {

@@ -50,6 +50,10 @@ using JobModel = ActivityManager.Core.Models.Job.JobModel;
 using UserJobModel = ActivityManager.Core.Models.Job.UserJobModel;
 using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
 using AttachmentModel = AnyForms.Data.Models.V3.AttachmentModel;
+using BrandModel = ActivityManager.Core.Models.Brand.BrandModel;
+using CustomerModel = ActivityManager.Core.Models.Customer.CustomerModel;
+using DealerModel = ActivityManager.Core.Models.Dealer.DealerModel;
+using CustomerDetailsModel = ActivityManager.Core.Models.Customer.CustomerDetailsModel;
 
 namespace ActivityManager.Core.API.APIService
 {

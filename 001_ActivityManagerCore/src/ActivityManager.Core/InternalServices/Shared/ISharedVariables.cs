@@ -9,6 +9,7 @@ using ActivityManager.Core.Models.Login;
 using AnyForms.Data.Models.V3;
 using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
 using JobModel = ActivityManager.Core.Models.Job.JobModel;
+using ClaimModel = ActivityManager.Core.Models.CheckList.ClaimModel;
 
 namespace ActivityManager.Core.InternalServices.Shared
 {

@@ -14,6 +14,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
 using JobModel = ActivityManager.Core.Models.Job.JobModel;
+using ClaimModel = ActivityManager.Core.Models.CheckList.ClaimModel;
+using QuestionModel = ActivityManager.Core.Models.CheckList.QuestionModel;
 
 namespace ActivityManager.Core.InternalServices.Shared
 {

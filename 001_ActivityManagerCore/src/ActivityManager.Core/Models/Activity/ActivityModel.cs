@@ -3,6 +3,8 @@ using ActivityManager.Core.Models.Agenda;
 using ActivityManager.Core.Models.Actions;
 using AnyForms.Data.Models.V3;
 using System;
+using AgendaModel = ActivityManager.Core.Models.Agenda.AgendaModel;
+using ResponsiblePartyModel = ActivityManager.Core.Models.Actions.ResponsiblePartyModel;
 
 namespace ActivityManager.Core.Models.Activity
 {

@@ -11,6 +11,7 @@ using ActivityManager.Core.Constants;
 using Xamarin.Forms;
 using DropdownConfigurationModel = ActivityManager.Core.Models.Dropdown.DropdownConfigurationModel;
 using DynamicFieldModel = ActivityManager.Core.Models.DynamicFields.DynamicFieldModel;
+using VisibleOn = ActivityManager.Core.Models.Dropdown.VisibleOn;
 
 namespace ActivityManager.Core.Models.CheckList
 {

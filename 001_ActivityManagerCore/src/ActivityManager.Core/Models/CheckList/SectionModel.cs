@@ -3,6 +3,7 @@ using ActivityManager.Core.Validation;
 using AnyForms.Data.Models.V3;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ValidationRule = ActivityManager.Core.Validation.ValidationRule;
 
 namespace ActivityManager.Core.Models.CheckList
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ActivityManager.Core.Models.DynamicFields;
 using ActivityManager.Core.Validation;
 using AnyForms.Data.Models.V3;
+using ValidationRule = ActivityManager.Core.Validation.ValidationRule;
 
 namespace ActivityManager.Core.Models.CheckList
 {
