@@ -124,12 +124,32 @@ namespace ActivityManager.Server
                     existing.Remove();
                 if ((int?)data["JobId"] is null or 0)
                     data["JobId"] = jobs.Count == 0 ? 1 : jobs.Max(j => (int)j["JobId"]) + 1;
+                data = (JObject)Plain(data);
                 data["UserId"] = user["UserId"];
                 data["IsSynced"] = !partialSave && (bool?)data["IsComplete"] == true;
                 jobs.Add(data);
                 if (int.TryParse(id, out _) == false && _files.Remove(id, out var files))
                     _files[data["JobId"].ToString()] = files;
             }
+        }
+
+        /// <summary>The app sends answers as validatable values ({ Value, Validations, ... }); the server keeps their plain values.</summary>
+        static JToken Plain(JToken token)
+        {
+            if (token is JObject obj)
+            {
+                if (obj.ContainsKey("Value") && obj.ContainsKey("Validations"))
+                    return Plain(obj["Value"]);
+                if (obj.ContainsKey("$values"))
+                    return Plain(obj["$values"]);
+                var result = new JObject();
+                foreach (var property in obj.Properties().Where(p => p.Name != "$type"))
+                    result[property.Name] = Plain(property.Value);
+                return result;
+            }
+            if (token is JArray array)
+                return new JArray(array.Select(Plain));
+            return token.DeepClone();
         }
 
         public string AddFile(string jobId, byte[] data)

@@ -18,6 +18,11 @@ namespace AnyForms.Data.Models.V3
             AttachmentId = attachmentId;
         }
 
+        public AttachmentModel(string path, byte[] data, Guid attachmentId, bool isUserAdded) : this(path, data, attachmentId)
+        {
+            IsUserAdded = isUserAdded;
+        }
+
         public Guid AttachmentId { get; set; }
         public string Path { get; set; }
         public string FileName { get; set; }
@@ -31,6 +36,7 @@ namespace AnyForms.Data.Models.V3
         public bool IsUserAdded { get; set; }
         public bool HasPushedToServer { get; set; }
         public string PushedFilename { get; set; }
+        public bool IsDeletedOnDevice { get; set; }
     }
 
     public class ClientConfiguration
@@ -46,7 +52,7 @@ namespace AnyForms.Data.Models.V3
         public bool AutoLogoutEnabled { get; set; }
         public TimeSpan LoginTimeSpan { get; set; }
         public bool AttachmentBackgroundThread { get; set; }
-        public List<string> AttachmentFileTypes { get; set; }
+        public List<AttachmentFileTypeModel> AttachmentFileTypes { get; set; }
         public int HttpTimeout { get; set; } = 120;
         public int TaskDisplayPreviousMonths { get; set; }
         public int TaskDisplayFutureMonths { get; set; }
@@ -80,6 +86,7 @@ namespace AnyForms.Data.Models.V3
         public string LocalisationKey { get; set; }
         public string Binding { get; set; }
         public bool IsVisible { get; set; } = true;
+        public bool Required { get; set; }
         public dynamic Value { get; set; }
     }
 
@@ -104,6 +111,7 @@ namespace AnyForms.Data.Models.V3
 
     public class DropdownConfigurationModel
     {
+        public string Key { get; set; }
         public string Text { get; set; }
         public string LocalisationKey { get; set; }
     }
@@ -129,6 +137,7 @@ namespace AnyForms.Data.Models.V3
         public bool IsSynced { get; set; }
         public bool PartialSave { get; set; }
         public DateTime? Pushed { get; set; }
+        public DateTime LastSent { get; set; }
         public TimeRangeModel AppointmentTime { get; set; }
         public List<DynamicFieldModel> ProfileData { get; set; } = new List<DynamicFieldModel>();
         public List<SectionModel> Sections { get; set; }
@@ -304,5 +313,95 @@ namespace AnyForms.Data.Models.V3
         public string Surname { get; set; }
         public string Email { get; set; }
         public string Telephone { get; set; }
+    }
+}
+
+namespace AnyForms.Data.Models.V3
+{
+    public class AttachmentFileTypeModel
+    {
+        public int ActivityType { get; set; }
+        public List<string> FileTypes { get; set; }
+    }
+
+    public class CompanyModel
+    {
+        public string CompanyName { get; set; }
+        public string ContactName { get; set; }
+        public string Address1 { get; set; }
+        public string PostCode { get; set; }
+        public string Phone { get; set; }
+        public double? Latitude { get; set; }
+        public double? Longitude { get; set; }
+    }
+
+    public class VisitModel
+    {
+    }
+}
+
+namespace AnyForms.Data.Models.V3
+{
+    public class BaseModel
+    {
+    }
+
+    public class ActivityModel
+    {
+        public Guid ActivityId { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public DateTime DefaultLength { get; set; }
+        public string LocalisationKey { get; set; }
+        public List<ResponsiblePartyModel> ResponsibleTypes { get; set; }
+        public List<AgendaModel> CompulsoryAgendas { get; set; }
+        public int ActivityType { get; set; }
+        public JobModel JobModelMetadata { get; set; }
+    }
+
+    public class BrandDealershipModel
+    {
+        public int DealershipId { get; set; }
+        public List<int> BrandIds { get; set; }
+    }
+
+    public class SalesDataModel
+    {
+        public DateTime PeriodDate { get; set; }
+        public int MonthsAgo { get; set; }
+        public string ProductGroup { get; set; }
+        public string Product { get; set; }
+        public double SalesValue { get; set; }
+        public double Units { get; set; }
+        public DateTime LastInvoiceDate { get; set; }
+        public int SortOrder { get; set; }
+    }
+
+    public class OpportunityCalculatorItemModel
+    {
+        public string Description { get; set; }
+        public string Icon { get; set; }
+        public double ActualPartsPurchasesPerYearValue { get; set; }
+        public double AverageVehiclesPerMonthPercent { get; set; }
+        public double AveragePartsValuePerJob { get; set; }
+        public bool IsVisible { get; set; }
+        public string ProductGroup { get; set; }
+    }
+
+    public class OpportunityCalculatorModel
+    {
+        public int MarketId { get; set; }
+        public int DealershipId { get; set; }
+        public int CustomerId { get; set; }
+        public double AveragePartsValue { get; set; }
+        public double ActualMonthValue { get; set; }
+        public double ActualYearValue { get; set; }
+        public List<OpportunityCalculatorItemModel> Items { get; set; }
+        public double VehicleAnnualPartsConsumption { get; set; }
+        public double AverageAnnualWorkshopVisits { get; set; }
+    }
+
+    public class TextConfigurationModel
+    {
     }
 }

@@ -1,21 +1,36 @@
 using System.Linq;
 using System.Threading.Tasks;
 using ActivityManager.Core.API.APIService;
+using ActivityManager.Core.Configuration;
 using ActivityManager.Core.InternalServices.Archive;
 using ActivityManager.Core.InternalServices.Helpers;
 using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.InternalServices.Storage;
 using ActivityManager.Server;
+using AutoMapper;
 using Xunit;
 
 namespace ActivityManager.Tests
 {
     public class ServerApiTests
     {
+        class TestDevice : ActivityManager.Core.InternalServices.DeviceService.IDeviceService
+        {
+            public string Version => "1.0.0";
+            public Task OpenFile(string path, byte[] data) => Task.CompletedTask;
+            public Task CleanAndroidFiles() => Task.CompletedTask;
+            public Task SetAppColor(bool reset) => Task.CompletedTask;
+            public Task<byte[]> ResizeImage(byte[] imageData) => Task.FromResult(imageData);
+            public Task<bool> IsUsingLatestVersion() => Task.FromResult(true);
+            public Task<string> GetLatestVersionNumber() => Task.FromResult(Version);
+            public Task OpenAppInStore() => Task.CompletedTask;
+        }
+
         [Fact]
-        public async Task DownloadsClientsLogsInAndGetsNotesAndNotifications()
+        public async Task DownloadsClientsLogsInAndGetsJobsNotesAndNotifications()
         {
             TestData.UseFreshFolder();
+            Xamarin.Forms.DependencyService.Register<ActivityManager.Core.InternalServices.DeviceService.IDeviceService, TestDevice>();
             var server = BackendServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
             await server.StartAsync();
             try
@@ -23,7 +38,8 @@ namespace ActivityManager.Tests
                 ApplicationSettings.ClientsUrl = BackendServer.Address(server) + "/api/v3/client/getall";
                 var files = new FileSystemService();
                 var shared = new SharedVariables(files);
-                var api = new APIService(files, shared, new ArchiveService(files), null);
+                var mapper = new MapperConfiguration(cfg => cfg.AddProfile<AutoMapperProfile>()).CreateMapper();
+                var api = new APIService(files, shared, new ArchiveService(files), mapper);
 
                 await api.DownloadClients(true);
                 await shared.SetCurrentClientId("WELTETIX-Demo-Live");
@@ -43,6 +59,11 @@ namespace ActivityManager.Tests
                 Assert.Equal(2, notes.Count);
                 var notifications = await api.GetNotifications(true);
                 Assert.Contains(notifications, n => n.NotificationText == "Price list updated");
+
+                await shared.SetClientConfig(await api.GetClientConfiguration());
+                var jobs = await api.GetAllJobs(true);
+                Assert.Equal(new[] { 5001, 5002, 5003 }, jobs.Select(j => j.JobId).OrderBy(id => id));
+                Assert.Equal("Is the workshop clean?", jobs.Single(j => j.JobId == 5001).Sections[0].Questions[0].Name);
             }
             finally
             {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ActivityManager.Core.Constants;
 using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.Models;
-using ActivityManager.Core.Models.Attachment;
 using ActivityManager.Core.Models.CommandBinding;
 using ActivityManager.Core.Models.Job;
 using ActivityManager.Core.ViewModels.Base;
@@ -13,13 +12,12 @@ using AnyForms.Data.Models.V3;
 using AutoMapper;
 using Microcharts;
 using MvvmCross.Commands;
-using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using Newtonsoft.Json;
 using Serilog;
 using System.Collections.Generic;
 using Acr.UserDialogs;
-using Microsoft.AppCenter.Analytics;
+using JobModel = ActivityManager.Core.Models.Job.JobModel;
 
 namespace ActivityManager.Core.ViewModels
 {
@@ -280,7 +278,7 @@ namespace ActivityManager.Core.ViewModels
                 job.IsSynced = false;
                 job.RePush = rePush;
                 job.Pushed = DateTime.UtcNow;
-                await _sharedVariables.UpdateJob(job, saveToDb: false);
+                await _sharedVariables.UpdateJob(job, delete: false);
                 await _sharedVariables.AddToPendingQueue(job);
                 UserDialogs.Instance.Toast(toast);
                 await ProcessTasks();

@@ -1,10 +1,17 @@
-// Stand-in for Acr.UserDialogs: dialogs and toasts print what they show.
+// Stand-in for Acr.UserDialogs: dialogs, loading indicators and toasts print what they show. An
+// answer (confirm, action sheet) comes from a queue that the host or a test's own call fills; with
+// none queued a confirm answers OK and an action sheet answers its cancel button.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Acr.UserDialogs
 {
     public enum ToastPosition { Top, Bottom }
+
+    public enum MaskType { None, Clear, Black, Gradient }
 
     public class ToastConfig
     {
@@ -20,10 +27,47 @@ namespace Acr.UserDialogs
         public ToastConfig SetMessageTextColor(Color color) { MessageTextColor = color; return this; }
         public ToastConfig SetPosition(ToastPosition position) { Position = position; return this; }
         public ToastConfig SetDuration(TimeSpan duration) { Duration = duration; return this; }
+        public ToastConfig SetDuration(int millis) { Duration = TimeSpan.FromMilliseconds(millis); return this; }
+    }
+
+    public class AlertConfig
+    {
+        public string Title { get; set; }
+        public string Message { get; set; }
+        public string OkText { get; set; } = "Ok";
+        public Action OnAction { get; set; }
+    }
+
+    public class ConfirmConfig
+    {
+        public string Title { get; set; }
+        public string Message { get; set; }
+        public string OkText { get; set; } = "Ok";
+        public string CancelText { get; set; } = "Cancel";
+        public Action<bool> OnAction { get; set; }
+    }
+
+    public interface IProgressDialog : IDisposable
+    {
+        string Title { get; set; }
+        int PercentComplete { get; set; }
+        bool IsShowing { get; }
+        void Show();
+        void Hide();
     }
 
     public interface IUserDialogs
     {
+        IDisposable Alert(string message, string title = null, string okText = null);
+        IDisposable Alert(AlertConfig config);
+        Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
+        Task<bool> ConfirmAsync(ConfirmConfig config, CancellationToken? cancelToken = null);
+        Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
+        Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons);
+        void ShowLoading(string title = null, MaskType? maskType = null);
+        void HideLoading();
+        IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
+        IProgressDialog Progress(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
         IDisposable Toast(ToastConfig config);
         IDisposable Toast(string message, TimeSpan? dismissTimer = null);
     }
@@ -33,10 +77,25 @@ namespace Acr.UserDialogs
         public static IUserDialogs Instance { get; set; } = new ConsoleUserDialogs();
     }
 
-    public partial class ConsoleUserDialogs : IUserDialogs
+    public class ConsoleUserDialogs : IUserDialogs
     {
+        readonly Queue<string> _answers = new Queue<string>();
+
         /// <summary>What the dialogs showed, newest last.</summary>
-        public System.Collections.Generic.List<string> Shown { get; } = new System.Collections.Generic.List<string>();
+        public List<string> Shown { get; } = new List<string>();
+
+        /// <summary>The answer the next confirm or action sheet gives: a button's text, or "OK"/"Cancel".</summary>
+        public void QueueAnswer(string answer)
+        {
+            lock (_answers)
+                _answers.Enqueue(answer);
+        }
+
+        string NextAnswer()
+        {
+            lock (_answers)
+                return _answers.Count > 0 ? _answers.Dequeue() : null;
+        }
 
         protected void Show(string text)
         {
@@ -44,6 +103,59 @@ namespace Acr.UserDialogs
                 Shown.Add(text);
             Console.WriteLine(text);
         }
+
+        public IDisposable Alert(string message, string title = null, string okText = null)
+        {
+            Show($"[alert] {(string.IsNullOrEmpty(title) ? "" : title + ": ")}{message}");
+            return new Disposable();
+        }
+
+        public IDisposable Alert(AlertConfig config)
+        {
+            var shown = Alert(config.Message, config.Title, config.OkText);
+            config.OnAction?.Invoke();
+            return shown;
+        }
+
+        public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null)
+        {
+            Alert(message, title, okText);
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> ConfirmAsync(ConfirmConfig config, CancellationToken? cancelToken = null)
+        {
+            var answer = NextAnswer();
+            var ok = answer == null || answer == config.OkText || string.Equals(answer, "OK", StringComparison.OrdinalIgnoreCase);
+            Show($"[confirm] {config.Title}: {config.Message} -> {(ok ? config.OkText : config.CancelText)}");
+            config.OnAction?.Invoke(ok);
+            return Task.FromResult(ok);
+        }
+
+        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null) =>
+            ConfirmAsync(new ConfirmConfig { Message = message, Title = title, OkText = okText ?? "Ok", CancelText = cancelText ?? "Cancel" }, cancelToken);
+
+        public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
+        {
+            var answer = NextAnswer() ?? cancel;
+            Show($"[action sheet] {title}: {string.Join(" | ", buttons ?? new string[0])} -> {answer}");
+            return Task.FromResult(answer);
+        }
+
+        public void ShowLoading(string title = null, MaskType? maskType = null) => Show($"[loading] {title}");
+
+        public void HideLoading() { }
+
+        public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
+        {
+            var dialog = new ProgressDialog(this) { Title = title };
+            if (show)
+                dialog.Show();
+            return dialog;
+        }
+
+        public IProgressDialog Progress(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null) =>
+            Loading(title, onCancel, cancelText, show, maskType);
 
         public IDisposable Toast(ToastConfig config)
         {
@@ -54,5 +166,17 @@ namespace Acr.UserDialogs
         public IDisposable Toast(string message, TimeSpan? dismissTimer = null) => Toast(new ToastConfig(message));
 
         class Disposable : IDisposable { public void Dispose() { } }
+
+        class ProgressDialog : IProgressDialog
+        {
+            readonly ConsoleUserDialogs _owner;
+            public ProgressDialog(ConsoleUserDialogs owner) { _owner = owner; }
+            public string Title { get; set; }
+            public int PercentComplete { get; set; }
+            public bool IsShowing { get; private set; }
+            public void Show() { IsShowing = true; _owner.Show($"[loading] {Title}"); }
+            public void Hide() => IsShowing = false;
+            public void Dispose() => Hide();
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace MvvmCross.Commands
 
     public interface IMvxAsyncCommand<T> : IMvxCommand<T>
     {
-        Task ExecuteAsync(T parameter);
+        Task ExecuteAsync(T parameter = default);
     }
 
     public abstract class MvxCommandBase
@@ -107,6 +107,6 @@ namespace MvvmCross.Commands
         public void Execute(object parameter) => ExecuteAsync(Cast<T>(parameter)).GetAwaiter().GetResult();
         public void Execute() => Execute(null);
         public void Execute(T parameter) => ExecuteAsync(parameter).GetAwaiter().GetResult();
-        public Task ExecuteAsync(T parameter) => CanExecute(parameter) ? _execute(parameter) : Task.CompletedTask;
+        public Task ExecuteAsync(T parameter = default) => CanExecute(parameter) ? _execute(parameter) : Task.CompletedTask;
     }
 }

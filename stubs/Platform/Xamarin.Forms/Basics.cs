@@ -9,7 +9,13 @@ namespace Xamarin.Forms
     public class ImageSource
     {
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
+        public static ImageSource FromStream(Func<System.IO.Stream> stream) => new StreamImageSource { Stream = stream };
         public static implicit operator ImageSource(string file) => FromFile(file);
+    }
+
+    public class StreamImageSource : ImageSource
+    {
+        public Func<System.IO.Stream> Stream { get; set; }
     }
 
     public class FileImageSource : ImageSource

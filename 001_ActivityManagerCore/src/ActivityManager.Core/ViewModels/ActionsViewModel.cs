@@ -10,8 +10,6 @@ using ActivityManager.Core.Models.Actions;
 using ActivityManager.Core.Models.Agenda;
 using ActivityManager.Core.Models.CommandBinding;
 using ActivityManager.Core.ViewModels.Base;
-using Akavache;
-using AnyForms.Data.Models.V3.Forms;
 using AutoMapper;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;

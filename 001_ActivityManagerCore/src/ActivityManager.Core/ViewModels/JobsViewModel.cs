@@ -11,7 +11,6 @@ using ActivityManager.Core.Models.Customer;
 using ActivityManager.Core.Models.Dealer;
 using ActivityManager.Core.Models.Job;
 using ActivityManager.Core.Models.OpportunityCalculator;
-using ActivityManager.Core.Services;
 using ActivityManager.Core.ViewModels.Base;
 using Acr.UserDialogs;
 using Microcharts;
@@ -128,6 +127,7 @@ namespace ActivityManager.Core.ViewModels
         public IMvxAsyncCommand<object> AddJobCommand { get; private set; }
         public IMvxAsyncCommand<SwipeDirection> SwipeCommand { get; private set; }
 
+        private Color arrowLeftColor;
         public Color ArrowLeftColor
         {
             get => arrowLeftColor;
@@ -148,6 +148,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Color arrowRightColor;
         public Color ArrowRightColor
         {
             get => arrowRightColor;

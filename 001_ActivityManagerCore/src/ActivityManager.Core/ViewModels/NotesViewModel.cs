@@ -3,7 +3,6 @@ using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.CommandBinding;
 using ActivityManager.Core.Models.DynamicFields;
 using ActivityManager.Core.Models.Login;
-using ActivityManager.Core.Models.Menu;
 using ActivityManager.Core.Models.Note;
 using Acr.UserDialogs;
 using MvvmCross.Commands;
@@ -309,6 +308,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color showCompletedButtonColor;
         public Xamarin.Forms.Color ShowCompletedButtonColor
         {
             get { return showCompletedButtonColor; }

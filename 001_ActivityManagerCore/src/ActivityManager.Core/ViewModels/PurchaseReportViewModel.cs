@@ -160,6 +160,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color _purchasesPriorYTDLabelTextColor;
         public Xamarin.Forms.Color PurchasesPriorYTDLabelTextColor
         {
             get => _purchasesPriorYTDLabelTextColor;
@@ -188,6 +189,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color _purchasesYTDLabelTextColor;
         public Xamarin.Forms.Color PurchasesYTDLabelTextColor
         {
             get => _purchasesYTDLabelTextColor;
@@ -216,6 +218,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color _purchasesYTDDeltaLabelTextColor;
         public Xamarin.Forms.Color PurchasesYTDDeltaLabelTextColor
         {
             get => _purchasesYTDDeltaLabelTextColor;
@@ -244,6 +247,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color _purchasesPriorMonthLabelTextColor;
         public Xamarin.Forms.Color PurchasesPriorMonthLabelTextColor
         {
             get => _purchasesPriorMonthLabelTextColor;
@@ -272,6 +276,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color _purchasesCurrentMonthLabelTextColor;
         public Xamarin.Forms.Color PurchasesCurrentMonthLabelTextColor
         {
             get => _purchasesCurrentMonthLabelTextColor;
@@ -300,6 +305,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Xamarin.Forms.Color _purchasesMonthDeltaLabelTextColor;
         public Xamarin.Forms.Color PurchasesMonthDeltaLabelTextColor
         {
             get => _purchasesMonthDeltaLabelTextColor;

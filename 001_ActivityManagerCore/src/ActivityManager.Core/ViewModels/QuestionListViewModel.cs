@@ -116,6 +116,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Color completedColor;
         public Color CompletedColor
         {
             get { return completedColor; }
@@ -126,6 +127,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
+        private Color incompleteColor;
         public Color IncompleteColor
         {
             get { return incompleteColor; }

@@ -14,8 +14,6 @@ using MvvmCross.Navigation;
 using Serilog;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using MapPresentationModel = ActivityManager.Core.Models.CheckList.MapPresentationModel;
-using SubquestionPresentationModel = ActivityManager.Core.Models.CheckList.SubquestionPresentationModel;
 using ToastConfig = Acr.UserDialogs.ToastConfig;
 
 namespace ActivityManager.Core.ViewModels

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using System.Collections.ObjectModel;
@@ -12,7 +11,6 @@ using MvvmCross.Commands;
 
 using ActivityManager.Core.Models;
 using ActivityManager.Core.Helpers;
-using ActivityManager.Core.Services;
 using ActivityManager.Core.Constants;
 using ActivityManager.Core.Models.Dealer;
 using ActivityManager.Core.Models.CommandBinding;

@@ -1,7 +1,6 @@
 using ActivityManager.Core.API.HttpClient;
 using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.ClientService;
-using Microsoft.AppCenter.Crashes;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;

@@ -218,7 +218,7 @@ namespace ActivityManager.Core.ViewModels
             }
             using (UserDialogs.Instance.Loading("Loading...", null, null, true))
             {
-                await _translationService.Init(forceUpdate: true);
+                await _translationService.Init(refresh: true);
                 ClientConfig = await _apiService.GetClientConfiguration();
             }
             await _navigationService.Navigate<RegisterViewModel>().ConfigureAwait(false);

@@ -195,7 +195,7 @@ namespace ActivityManager.Core.ViewModels
                 translate = await _translationService.GetString("Loading", "Loading").ConfigureAwait(false);
                 using (UserDialogs.Instance.Loading(translate, null, null, true))
                 {
-                    await _translationService.GetContent(forceUpdate: false).ConfigureAwait(false);
+                    await _translationService.GetContent(refresh: false).ConfigureAwait(false);
                     await _navigationService.Navigate<MasterDetailViewModel>().ConfigureAwait(false);
                 }
             }

@@ -266,7 +266,7 @@ namespace ActivityManager.Core.ViewModels
             loadingText = await _translationService.GetString("Loading", "Loading").ConfigureAwait(false);
             using (UserDialogs.Instance.Loading(loadingText))
             {
-                await _translationService.GetContent(recache: false).ConfigureAwait(false);
+                await _translationService.GetContent(refresh: false).ConfigureAwait(false);
                 await _navigationService.Navigate<MasterDetailViewModel>().ConfigureAwait(false);
             }
         }

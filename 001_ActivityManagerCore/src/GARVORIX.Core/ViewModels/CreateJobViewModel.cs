@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.Activity;
 using ActivityManager.Core.Models.Appointment;
-using ActivityManager.Core.Models.Audit;
-using ActivityManager.Core.Models.Combined;
 using ActivityManager.Core.Models.CommandBinding;
-using ActivityManager.Core.Models.CompulsoryElements;
 using ActivityManager.Core.Models.Customer;
 using ActivityManager.Core.Models.Dealer;
 using ActivityManager.Core.Models.Job;
@@ -17,12 +14,16 @@ using MvvmCross.Navigation;
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
-using ActivityManager.Core.InternalServices.Api;
 using Serilog;
 using AnyForms.Data.Models.V3;
 using ActivityManager.Core.InternalServices.Storage;
 using Newtonsoft.Json.Linq;
 using ActivityManager.Core.Models.ClientService;
+using CustomerModel = ActivityManager.Core.Models.Customer.CustomerModel;
+using DealerModel = ActivityManager.Core.Models.Dealer.DealerModel;
+using ActivityModel = ActivityManager.Core.Models.Activity.ActivityModel;
+using ClientConfiguration = ActivityManager.Core.Models.ClientService.ClientConfiguration;
+using JobModel = ActivityManager.Core.Models.Job.JobModel;
 
 namespace ActivityManager.Core.ViewModels
 {

@@ -10,7 +10,6 @@ using ActivityManager.Core.InternalServices.DeviceService;
 using ActivityManager.Core.InternalServices.Localization;
 using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.CheckList;
-using ActivityManager.Core.Models.Summary;
 using ActivityManager.Core.Models.PurchaseReport;
 using ActivityManager.Core.Models.CommandBinding;
 using ActivityManager.Core.API.APIService;

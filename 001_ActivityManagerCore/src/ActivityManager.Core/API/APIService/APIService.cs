@@ -54,6 +54,9 @@ using BrandModel = ActivityManager.Core.Models.Brand.BrandModel;
 using CustomerModel = ActivityManager.Core.Models.Customer.CustomerModel;
 using DealerModel = ActivityManager.Core.Models.Dealer.DealerModel;
 using CustomerDetailsModel = ActivityManager.Core.Models.Customer.CustomerDetailsModel;
+using ActivityModel = ActivityManager.Core.Models.Activity.ActivityModel;
+using OpportunityCalculatorModel = ActivityManager.Core.Models.OpportunityCalculator.OpportunityCalculatorModel;
+using SalesDataModel = ActivityManager.Core.Models.PurchaseReport.SalesDataModel;
 
 namespace ActivityManager.Core.API.APIService
 {

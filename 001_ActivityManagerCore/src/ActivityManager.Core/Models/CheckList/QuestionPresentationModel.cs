@@ -20,6 +20,7 @@ namespace ActivityManager.Core.Models.CheckList
         public int QuestionId { get; set; }
         public string Number { get; set; }
         public string Name { get; set; }
+        public Color CompletionColor { get; set; }
 
         public TrulyObservableCollection<DynamicFieldModel> Data { get; set; }
 

@@ -18,6 +18,8 @@ namespace ActivityManager.Core.Models.CheckList
 
         public string QuestionsCompleted { get; set; }
 
+        public Xamarin.Forms.Color CompletionColor { get; set; }
+
         public double PercentageForPass { get; set; }
 
         public List<ValidationRule> Rules { get; set; }

@@ -8,17 +8,6 @@ using ActivityManager.Core.Models.Translation;
 
 namespace ActivityManager.Core.Models.ClientService
 {
-    public class ClientResponse : BaseResponse
-    {
-        public string ClientName { get; set; }
-        public List<LanguageModel> Languages { get; set; }
-        public bool ShowLanguages { get; set; }
-        public string RoleName { get; set; }
-        public string ClientConfigurationUrl { get; set; }
-        public string ClientId { get; set; }
-        public string ClientBaseUrl { get; set; }
-    }
-
     public class ClientConfigurationRequest : AnyForms.Data.Models.V3.IHTTPRequest
     {
         public AuthenticationHeaderValue AuthenticationHeaderValue { get; set; }
@@ -33,6 +22,7 @@ namespace ActivityManager.Core.Models.ClientService
     {
         public string ClientId { get; set; }
         public bool IsWebView { get; set; }
+        public bool AccordionDefaultOpen { get; set; }
         public string ExternalLoginUrl { get; set; }
         public string ExternalLogoutUrl { get; set; }
         public string LanguageSelected { get; set; }
@@ -40,7 +30,7 @@ namespace ActivityManager.Core.Models.ClientService
         public bool AutoLogoutEnabled { get; set; }
         public TimeSpan LoginTimeSpan { get; set; }
         public bool AttachmentBackgroundThread { get; set; }
-        public List<string> AttachmentFileTypes { get; set; }
+        public List<Attachments.AttachmentFileTypeModel> AttachmentFileTypes { get; set; }
         public int HttpTimeout { get; set; } = 120;
         public int TaskDisplayPreviousMonths { get; set; }
         public int TaskDisplayFutureMonths { get; set; }

@@ -9,6 +9,9 @@ namespace ActivityManager.Core.Models.Customer
         public List<int> DealershipIds { get; set; } = new List<int>();
         public string CompanyName { get; set; }
         public CustomerDetailsModel Details { get; set; }
+        public string PurchaseReportComment { get; set; }
+        public List<OpportunityCalculator.RollingSaleModel> RollingSales { get; set; }
+        public List<PurchaseReport.SalesDataModel> SalesDatas { get; set; }
     }
 
     public class CustomerDetailsModel

@@ -10,6 +10,7 @@ namespace ActivityManager.Core.Models.Dealer
         public string DealerCode { get; set; }
         public int MarketId { get; set; }
         public List<Guid> ActivityIds { get; set; } = new List<Guid>();
+        public List<int> BrandIds { get; set; } = new List<int>();
         public string AddressLine1 { get; set; }
         public string Postcode { get; set; }
     }

@@ -6,6 +6,7 @@ namespace ActivityManager.Core.Models.Dropdown
     /// <summary>An option of a question's dropdown.</summary>
     public class DropdownConfigurationModel
     {
+        public string Key { get; set; }
         public string Text { get; set; }
         public string LocalisationKey { get; set; }
     }

@@ -11,6 +11,7 @@ namespace ActivityManager.Core.Models.DynamicFields
         public string LocalisationKey { get; set; }
         public string Binding { get; set; }
         public bool IsVisible { get; set; } = true;
+        public bool Required { get; set; }
 
         public dynamic Value
         {

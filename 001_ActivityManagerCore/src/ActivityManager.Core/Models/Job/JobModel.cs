@@ -33,6 +33,7 @@ namespace ActivityManager.Core.Models.Job
         public bool PartialSave { get; set; }
         public bool RePush { get; set; }
         public DateTime? Pushed { get; set; }
+        public DateTime LastSent { get; set; }
         public string Device { get; set; }
         public string DeviceIdiom { get; set; }
         public string DeviceVersion { get; set; }
@@ -45,6 +46,10 @@ namespace ActivityManager.Core.Models.Job
         public List<PriceEnquiryModel> PriceEnquiries { get; set; }
         public CustomerModel Customer { get; set; }
         public DealerModel Dealer { get; set; }
+        public Company.CompanyModel Company { get; set; }
+        public OpportunityCalculator.OpportunityCalculatorModel OpportunityCalculator { get; set; }
+        public Visit.VisitModel Visit { get; set; }
+        public Visit.VisitModel NextVisit { get; set; }
     }
 
     /// <summary>A job id of the user on the server, with its state.</summary>

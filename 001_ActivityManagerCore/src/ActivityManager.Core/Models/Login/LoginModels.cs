@@ -43,6 +43,6 @@ namespace ActivityManager.Core.Models.Login
         public string ClaimsProvider { get; set; }
         public List<string> AllowKnownClients { get; set; } = new List<string>();
         public bool FullLogout { get; set; }
-        public DateTime? LogsSent { get; set; }
+        public DateTime LogsSent { get; set; }
     }
 }

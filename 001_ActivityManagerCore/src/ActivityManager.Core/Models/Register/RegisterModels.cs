@@ -7,6 +7,7 @@ namespace ActivityManager.Core.Models.Register
         public string EmailAddress { get; set; }
         public string Password { get; set; }
         public bool HasAgreedToTerms { get; set; }
+        public RegisterHierarchyModel SelectedHierarchy { get; set; }
     }
 
     public class RegisterHierarchyModel

@@ -1,6 +1,4 @@
 using ActivityManager.Core.Constants;
-using ActivityManager.Core.Interfaces;
-using ActivityManager.Core.Interfaces.Resources;
 using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.CommandBinding;
 using ActivityManager.Core.Models.DynamicFields;
@@ -15,7 +13,6 @@ using Acr.UserDialogs;
 using System.Linq;
 using Serilog;
 using ActivityManager.Core.Models.Job;
-using ActivityManager.Core.Models.Message;
 using ActivityManager.Core.InternalServices;
 
 namespace ActivityManager.Core.ViewModels

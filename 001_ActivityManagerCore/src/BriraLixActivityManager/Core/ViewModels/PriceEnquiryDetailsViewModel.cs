@@ -8,7 +8,6 @@ using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.Brand;
 using ActivityManager.Core.Models.CommandBinding;
 using ActivityManager.Core.Models.Dealer;
-using ActivityManager.Core.Models.job;
 using ActivityManager.Core.Models.PriceEnquiry;
 using ActivityManager.Core.ViewModels.Base;
 using MvvmCross.Commands;

@@ -1,10 +1,5 @@
 using ActivityManager.Core.Models;
 using ActivityManager.Core.Models.CommandBinding;
-using ActivityManager.Core.Models.job;
-using ActivityManager.Core.NavigationBase;
-using ActivityManager.Core.Services.Connectivity;
-using ActivityManager.Core.Services.Sharedvariables;
-using ActivityManager.Core.Services.Translation;
 using ActivityManager.Core.ViewModels.Base;
 using Acr.UserDialogs;
 using AutoMapper;
@@ -19,7 +14,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using ActivityManager.Core.NavigationBase.Navigation;
 using ActivityManager.Core.Models.Brand;
 using ActivityManager.Core.Models.Dealer;
 using ActivityManager.Core.Models.PriceEnquiry;

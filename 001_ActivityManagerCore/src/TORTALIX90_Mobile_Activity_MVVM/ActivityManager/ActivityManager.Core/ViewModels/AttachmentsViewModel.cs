@@ -28,6 +28,8 @@ using Plugin.Media.Abstractions;
 using ActivityManager.Core.API.HttpClient;
 using ActivityManager.Core.ViewModels.Base;
 using MvvmCross.ViewModels;
+using ClaimModel = ActivityManager.Core.Models.CheckList.ClaimModel;
+using BaseModel = ActivityManager.Core.Models.BaseModel;
 
 namespace ActivityManager.Core.ViewModels
 {
