@@ -14,28 +14,14 @@ namespace ActivityManager.Tests
 {
     public class ServerApiTests
     {
-        class TestDevice : ActivityManager.Core.InternalServices.DeviceService.IDeviceService
-        {
-            public string Version => "1.0.0";
-            public Task OpenFile(string path, byte[] data) => Task.CompletedTask;
-            public Task CleanAndroidFiles() => Task.CompletedTask;
-            public Task SetAppColor(bool reset) => Task.CompletedTask;
-            public Task<byte[]> ResizeImage(byte[] imageData) => Task.FromResult(imageData);
-            public Task<bool> IsUsingLatestVersion() => Task.FromResult(true);
-            public Task<string> GetLatestVersionNumber() => Task.FromResult(Version);
-            public Task OpenAppInStore() => Task.CompletedTask;
-        }
-
         [Fact]
         public async Task DownloadsClientsLogsInAndGetsJobsNotesAndNotifications()
         {
             TestData.UseFreshFolder();
-            Xamarin.Forms.DependencyService.Register<ActivityManager.Core.InternalServices.DeviceService.IDeviceService, TestDevice>();
-            var server = BackendServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
-            await server.StartAsync();
+            Xamarin.Forms.DependencyService.Register<ActivityManager.Core.InternalServices.DeviceService.IDeviceService, ActivityManager.Host.DeviceService>();
+            var server = await AppHarness.StartServer();
             try
             {
-                ApplicationSettings.ClientsUrl = BackendServer.Address(server) + "/api/v3/client/getall";
                 var files = new FileSystemService();
                 var shared = new SharedVariables(files);
                 var mapper = new MapperConfiguration(cfg => cfg.AddProfile<AutoMapperProfile>()).CreateMapper();

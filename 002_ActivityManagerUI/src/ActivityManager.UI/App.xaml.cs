@@ -1,9 +1,6 @@
-using ActivityManager.Core.InternalServices.ClientService;
 using ActivityManager.Core.InternalServices.DeviceService;
 using ActivityManager.Core.InternalServices.Shared;
-using ActivityManager.Core.Models.AuthenticationService;
 using ActivityManager.Core.ViewModels;
-using ActivityManager.Core.ViewModels.ActivityManager;
 using ActivityManager.UI.Views;
 using Akavache;
 using Akavache.Sqlite3;
@@ -37,7 +34,6 @@ namespace ActivityManager.UI
             Akavache.BlobCache.ForcedDateTimeKind = DateTimeKind.Utc;
             BlobCache.Secure.InsertObject("dummy", "dummy");
             VersionTracking.Track();
-            MainPage = new LandingView();
         }
 
         protected async override void OnStart()

@@ -113,3 +113,43 @@ namespace MvvmCross.ViewModels
         public static MvxNotifyTask Create(Func<Task> asyncAction) => new MvxNotifyTask(asyncAction());
     }
 }
+
+namespace MvvmCross.ViewModels
+{
+    using MvvmCross.Navigation;
+
+    public interface IMvxAppStart
+    {
+        Task StartAsync(object hint = null);
+        bool IsStarted { get; }
+    }
+
+    /// <summary>Starts the app by navigating to its first view model.</summary>
+    public class MvxAppStart<TViewModel> : IMvxAppStart where TViewModel : IMvxViewModel
+    {
+        public bool IsStarted { get; private set; }
+
+        public async Task StartAsync(object hint = null)
+        {
+            IsStarted = true;
+            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<TViewModel>();
+        }
+    }
+
+    public interface IMvxApplication
+    {
+        void Initialize();
+    }
+
+    /// <summary>The Core app: registers its services and its app start.</summary>
+    public abstract class MvxApplication : IMvxApplication
+    {
+        public virtual void Initialize() { }
+
+        protected void RegisterAppStart<TViewModel>() where TViewModel : IMvxViewModel =>
+            Mvx.IoCProvider.RegisterSingleton<IMvxAppStart>(new MvxAppStart<TViewModel>());
+
+        protected void RegisterCustomAppStart<TAppStart>() where TAppStart : class, IMvxAppStart =>
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IMvxAppStart, TAppStart>();
+    }
+}

@@ -32,6 +32,8 @@ namespace Xamarin.Essentials
 
     public static class VersionTracking
     {
+        public static void Track() { }
+
         public static string CurrentVersion => typeof(VersionTracking).Assembly.GetName().Version?.ToString(3) ?? "1.0.0";
     }
 

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace ActivityManager.UI.CustomControls
 {
-    public class CustomButton : Button
+    public partial class CustomButton : Button
     {
         public CustomButton()
         {

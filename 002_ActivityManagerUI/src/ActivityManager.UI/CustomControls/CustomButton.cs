@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 namespace ActivityManager.UI.CustomControls
 {
-	public class CustomButton : Button
+	public partial class CustomButton : Button
 	{
 		public static readonly BindableProperty YProperty = BindableProperty.Create(
 			nameof(Y),

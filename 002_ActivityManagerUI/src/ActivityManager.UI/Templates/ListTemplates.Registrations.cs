@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace ActivityManager.UI.Templates
+{
+    /// <summary>The list templates, under the keys the pages use.</summary>
+    public partial class ListTemplates
+    {
+        private void InitializeComponent()
+        {
+            Add("NotesListTemplate", new DataTemplate(CreateNoteCell));
+        }
+    }
+}
