@@ -57,7 +57,7 @@ namespace ActivityManager.Host
                         done = true;
                         break;
                     case "back":
-                        done = setup.Presenter.GoBack();
+                        done = Xamarin.Forms.UiThread.Invoke(setup.Presenter.GoBack);
                         break;
                     default:
                         Console.WriteLine("Actions: tap TEXT | type FIELD = TEXT | pick FIELD = ITEM | toggle NAME | answer TEXT | back | quit");

@@ -27,7 +27,7 @@ namespace ActivityManager.Host
             while (waited < maxMilliseconds)
             {
                 var now = Volatile.Read(ref _changes);
-                if (now == last)
+                if (now == last && !MvvmCross.Base.MvxBusy.IsBusy && !UiThread.IsBusy)
                     return;
                 last = now;
                 await Task.Delay(quietMilliseconds);
@@ -44,7 +44,9 @@ namespace ActivityManager.Host
             }
         }
 
-        public static string Render()
+        public static string Render() => UiThread.Invoke(RenderCore);
+
+        static string RenderCore()
         {
             var page = Application.Current?.MainPage;
             var text = new StringBuilder();
@@ -52,6 +54,7 @@ namespace ActivityManager.Host
                 return "(no page)";
             if (page is MasterDetailPage md)
             {
+                text.AppendLine($"== {md.GetType().Name} ==");
                 if (md.IsPresented && md.Master != null)
                     RenderPage(md.Master, text, "Menu");
                 if (md.Detail != null)
@@ -82,7 +85,7 @@ namespace ActivityManager.Host
                     yield return indent + label.Text;
                     yield break;
                 case Entry entry:
-                    yield return $"{indent}{entry.Placeholder ?? entry.StyleId}: [{(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}]";
+                    yield return $"{indent}{entry.Placeholder ?? entry.StyleId ?? "entry"}: [{(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}]";
                     yield break;
                 case Editor editor:
                     yield return $"{indent}{editor.Placeholder ?? editor.StyleId}: [{editor.Text}]";
@@ -132,7 +135,9 @@ namespace ActivityManager.Host
             string.Equals(element.StyleId, name, StringComparison.OrdinalIgnoreCase) || string.Equals(element.GetType().Name, name, StringComparison.OrdinalIgnoreCase);
 
         /// <summary>Taps a button, a list item or a tappable element by its text (or name).</summary>
-        public static bool Tap(string text)
+        public static bool Tap(string text) => UiThread.Invoke(() => TapCore(text));
+
+        static bool TapCore(string text)
         {
             var elements = All.ToList();
             var button = elements.OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase) || Named(b, text)
@@ -168,9 +173,18 @@ namespace ActivityManager.Host
         }
 
         /// <summary>Types into an entry or editor found by its placeholder (or name).</summary>
-        public static bool Type(string field, string text)
+        public static bool Type(string field, string text) => UiThread.Invoke(() => TypeCore(field, text));
+
+        static bool TypeCore(string field, string text)
         {
-            var input = All.OfType<InputView>().FirstOrDefault(i => string.Equals(i.Placeholder, field, StringComparison.OrdinalIgnoreCase) || Named(i, field));
+            var elements = All.ToList();
+            var input = elements.OfType<InputView>().FirstOrDefault(i => string.Equals(i.Placeholder, field, StringComparison.OrdinalIgnoreCase) || Named(i, field));
+            if (input == null)
+            {
+                // An entry whose caption is the label before it
+                var label = elements.OfType<Label>().FirstOrDefault(l => string.Equals(l.Text, field, StringComparison.OrdinalIgnoreCase));
+                input = label == null ? null : elements.Skip(elements.IndexOf(label) + 1).OfType<InputView>().FirstOrDefault();
+            }
             if (input == null)
                 return false;
             input.Text = text;
@@ -179,7 +193,9 @@ namespace ActivityManager.Host
         }
 
         /// <summary>Picks an item of a picker found by its title (or name).</summary>
-        public static bool Pick(string field, string item)
+        public static bool Pick(string field, string item) => UiThread.Invoke(() => PickCore(field, item));
+
+        static bool PickCore(string field, string item)
         {
             var picker = All.OfType<Picker>().FirstOrDefault(p => string.Equals(p.Title, field, StringComparison.OrdinalIgnoreCase) || Named(p, field));
             var index = picker?.DisplayedItems.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase)) ?? -1;
@@ -189,7 +205,9 @@ namespace ActivityManager.Host
             return true;
         }
 
-        public static bool Toggle(string field)
+        public static bool Toggle(string field) => UiThread.Invoke(() => ToggleCore(field));
+
+        static bool ToggleCore(string field)
         {
             var toggle = All.OfType<Switch>().FirstOrDefault(s => Named(s, field));
             if (toggle == null)

@@ -11,6 +11,15 @@ namespace ActivityManager.Tests
     /// <summary>The server stand-in on a free loopback port and the app started through the host's Setup, with its own data folder.</summary>
     sealed class AppHarness : IAsyncDisposable
     {
+        AppHarness() { }
+
+        public AppHarness(WebApplication server, Setup setup, string dataFolder)
+        {
+            Server = server;
+            Setup = setup;
+            DataFolder = dataFolder;
+        }
+
         public WebApplication Server { get; private set; }
         public Setup Setup { get; private set; }
         public string DataFolder { get; private set; }
@@ -37,5 +46,34 @@ namespace ActivityManager.Tests
         public string SystemFile(string name) => Path.Combine(DataFolder, "files", "System", name);
 
         public async ValueTask DisposeAsync() => await Server.StopAsync();
+    }
+}
+
+namespace ActivityManager.Tests
+{
+    using System.Linq;
+    using Acr.UserDialogs;
+    using Xamarin.Forms;
+    using Xunit;
+
+    /// <summary>The user's actions on the host's screen, each followed by the app settling.</summary>
+    static class User
+    {
+        static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        public static async Task Tap(string text) { Assert.True(Screen.Tap(text), $"nothing to tap: {text}"); await Screen.Settle(); }
+        public static async Task Type(string field, string text) { Assert.True(Screen.Type(field, text), $"no field {field}"); await Screen.Settle(); }
+        public static void Answer(string text) => Dialogs.QueueAnswer(text);
+
+        /// <summary>The dialogs shown while the action ran.</summary>
+        public static async Task<string[]> Shown(Func<Task> action)
+        {
+            var before = Dialogs.Shown.Count;
+            await action();
+            lock (Dialogs.Shown)
+                return Dialogs.Shown.Skip(before).ToArray();
+        }
+
+        public static Page Page => Application.Current.MainPage;
     }
 }

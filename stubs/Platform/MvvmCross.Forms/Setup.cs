@@ -31,7 +31,7 @@ namespace MvvmCross.Forms.Platforms
             IoC.RegisterSingleton<IMvxApplication>(app);
             app.Initialize();
             InitializeLastChance(IoC);
-            FormsApplication = new TFormsApplication();
+            FormsApplication = Xamarin.Forms.UiThread.Invoke(() => new TFormsApplication());
         }
 
         protected virtual void InitializeFirstChance(IMvxIoCProvider iocProvider) { }
@@ -39,10 +39,10 @@ namespace MvvmCross.Forms.Platforms
         protected virtual void InitializeLastChance(IMvxIoCProvider iocProvider) { }
 
         /// <summary>The Forms application starts, then the app start navigates to the first view model.</summary>
-        public virtual async Task StartAsync()
+        public virtual Task StartAsync() => Xamarin.Forms.UiThread.InvokeAsync(async () =>
         {
             FormsApplication.SendStart();
             await IoC.Resolve<IMvxAppStart>().StartAsync();
-        }
+        });
     }
 }

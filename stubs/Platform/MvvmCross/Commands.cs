@@ -1,7 +1,28 @@
 // Stand-in for MvvmCross.Commands: synchronous and asynchronous commands with CanExecute.
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+
+namespace MvvmCross.Base
+{
+    /// <summary>The app's work in flight (commands, view model start-up), so the host knows when the screen has settled.</summary>
+    public static class MvxBusy
+    {
+        static int _count;
+
+        public static bool IsBusy => Volatile.Read(ref _count) > 0;
+
+        public static Task Track(Task task)
+        {
+            if (task.IsCompleted)
+                return task;
+            Interlocked.Increment(ref _count);
+            task.ContinueWith(_ => Interlocked.Decrement(ref _count), TaskContinuationOptions.ExecuteSynchronously);
+            return task;
+        }
+    }
+}
 
 namespace MvvmCross.Commands
 {
@@ -34,6 +55,12 @@ namespace MvvmCross.Commands
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         protected static T Cast<T>(object parameter) => parameter is T t ? t : default;
+
+        protected static async void Observe(Task task)
+        {
+            try { await task; }
+            catch (Exception e) { Console.Error.WriteLine($"Command failed: {e}"); }
+        }
     }
 
     public class MvxCommand : MvxCommandBase, IMvxCommand
@@ -85,9 +112,10 @@ namespace MvvmCross.Commands
 
         public bool CanExecute(object parameter) => CanExecute();
         public bool CanExecute() => _canExecute == null || _canExecute();
-        public void Execute(object parameter) => ExecuteAsync(parameter).GetAwaiter().GetResult();
+        /// <summary>As ICommand: starts the work and returns, as MvvmCross does.</summary>
+        public void Execute(object parameter) => Observe(ExecuteAsync(parameter));
         public void Execute() => Execute(null);
-        public Task ExecuteAsync(object parameter = null) => CanExecute() ? _execute() : Task.CompletedTask;
+        public Task ExecuteAsync(object parameter = null) => CanExecute() ? MvvmCross.Base.MvxBusy.Track(_execute()) : Task.CompletedTask;
     }
 
     public class MvxAsyncCommand<T> : MvxCommandBase, IMvxAsyncCommand<T>
@@ -104,9 +132,9 @@ namespace MvvmCross.Commands
         public bool CanExecute(object parameter) => CanExecute(Cast<T>(parameter));
         public bool CanExecute() => CanExecute(default(T));
         public bool CanExecute(T parameter) => _canExecute == null || _canExecute(parameter);
-        public void Execute(object parameter) => ExecuteAsync(Cast<T>(parameter)).GetAwaiter().GetResult();
+        public void Execute(object parameter) => Observe(ExecuteAsync(Cast<T>(parameter)));
         public void Execute() => Execute(null);
-        public void Execute(T parameter) => ExecuteAsync(parameter).GetAwaiter().GetResult();
-        public Task ExecuteAsync(T parameter = default) => CanExecute(parameter) ? _execute(parameter) : Task.CompletedTask;
+        public void Execute(T parameter) => Observe(ExecuteAsync(parameter));
+        public Task ExecuteAsync(T parameter = default) => CanExecute(parameter) ? MvvmCross.Base.MvxBusy.Track(_execute(parameter)) : Task.CompletedTask;
     }
 }

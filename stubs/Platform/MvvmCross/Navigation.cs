@@ -37,47 +37,73 @@ namespace MvvmCross.Navigation
 
     public class MvxNavigationService : IMvxNavigationService
     {
+        readonly object _lock = new object();
+        Task _lastShown = Task.CompletedTask;
+
         IMvxViewPresenter Presenter => Mvx.TryResolve(out IMvxViewPresenter presenter) ? presenter : null;
 
-        /// <summary>Builds the view model and runs Init (by reflection), Prepare and Initialize.</summary>
-        public async Task<IMvxViewModel> Load(Type viewModelType, Action<IMvxViewModel> prepare)
+        /// <summary>Requests are shown in the order they were made (a view model that navigates while it starts is shown after it).</summary>
+        async Task<T> InOrder<T>(Func<Task<IMvxViewModel>> load, Func<IMvxViewModel, Task<T>> show)
+        {
+            var mine = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Task previous;
+            lock (_lock)
+            {
+                previous = _lastShown;
+                _lastShown = mine.Task;
+            }
+            IMvxViewModel viewModel;
+            T result;
+            try
+            {
+                viewModel = await load();
+                await previous;
+                result = await show(viewModel);
+            }
+            finally
+            {
+                mine.TrySetResult(true);
+            }
+            if (viewModel.InitializeTask != null)
+                await viewModel.InitializeTask.TaskCompleted;
+            return result;
+        }
+
+        /// <summary>Builds the view model, runs Init (by reflection) and Prepare, and starts Initialize, as MvvmCross's loader does.</summary>
+        public Task<IMvxViewModel> Load(Type viewModelType, Action<IMvxViewModel> prepare)
         {
             var viewModel = (IMvxViewModel)Mvx.IoCProvider.IoCConstruct(viewModelType);
             var init = viewModelType.GetMethod("Init", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
             if (init != null && init.Invoke(viewModel, null) is Task initTask)
-                viewModel.InitializeTask = MvxNotifyTask.Create(initTask);
+                MvxNotifyTask.Create(initTask);
             viewModel.Prepare();
             prepare?.Invoke(viewModel);
-            var initialize = viewModel.Initialize();
-            var notify = MvxNotifyTask.Create(initialize);
-            if (viewModel.InitializeTask == null)
-                viewModel.InitializeTask = notify;
-            await notify.TaskCompleted;
-            return viewModel;
+            viewModel.InitializeTask = MvxNotifyTask.Create(() => viewModel.Initialize());
+            return Task.FromResult(viewModel);
         }
 
+        /// <summary>The presenter shows the page on the UI thread, as MvvmCross marshals it on the device.</summary>
         async Task<bool> Show(IMvxViewModel viewModel)
         {
             var presenter = Presenter;
-            return presenter == null || await presenter.Show(viewModel);
+            return presenter == null || await Xamarin.Forms.UiThread.InvokeAsync(() => presenter.Show(viewModel));
         }
 
         public async Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel => await Navigate(typeof(TViewModel));
 
-        public async Task<bool> Navigate(Type viewModelType) => await Show(await Load(viewModelType, null));
+        public Task<bool> Navigate(Type viewModelType) => InOrder(() => Load(viewModelType, null), Show);
 
-        public async Task<bool> Navigate<TViewModel, TParameter>(TParameter param) where TViewModel : IMvxViewModel<TParameter> =>
-            await Show(await Load(typeof(TViewModel), vm => ((IMvxViewModel<TParameter>)vm).Prepare(param)));
+        public Task<bool> Navigate<TViewModel, TParameter>(TParameter param) where TViewModel : IMvxViewModel<TParameter> =>
+            InOrder(() => Load(typeof(TViewModel), vm => ((IMvxViewModel<TParameter>)vm).Prepare(param)), Show);
 
         public async Task<TResult> Navigate<TViewModel, TParameter, TResult>(TParameter param) where TViewModel : IMvxViewModel<TParameter>, IMvxViewModelResult<TResult>
         {
             var completion = new TaskCompletionSource<object>();
-            var viewModel = await Load(typeof(TViewModel), vm =>
+            await InOrder(() => Load(typeof(TViewModel), vm =>
             {
                 ((IMvxViewModelResult<TResult>)vm).CloseCompletionSource = completion;
                 ((IMvxViewModel<TParameter>)vm).Prepare(param);
-            });
-            await Show(viewModel);
+            }), Show);
             try
             {
                 return (TResult)await completion.Task;
@@ -102,7 +128,7 @@ namespace MvvmCross.Navigation
         public async Task<bool> Close(IMvxViewModel viewModel)
         {
             var presenter = Presenter;
-            return presenter == null || await presenter.Close(viewModel);
+            return presenter == null || await Xamarin.Forms.UiThread.InvokeAsync(() => presenter.Close(viewModel));
         }
 
         public async Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result)

@@ -96,6 +96,7 @@ namespace MvvmCross.ViewModels
         {
             Task = task;
             TaskCompleted = Watch(task);
+            MvvmCross.Base.MvxBusy.Track(TaskCompleted);
         }
 
         public Task Task { get; }

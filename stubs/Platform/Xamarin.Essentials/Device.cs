@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials' device services: the device is an Android 13 phone, permissions
-// are granted, the file picker returns a blank placeholder image, main-thread calls run at once.
+// are granted, the file picker returns a blank placeholder image, main-thread calls go to the UI thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,9 +39,9 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => funcTask();
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => Xamarin.Forms.UiThread.InvokeAsync(funcTask);
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => Xamarin.Forms.UiThread.InvokeAsync(funcTask);
+        public static void BeginInvokeOnMainThread(Action action) => Xamarin.Forms.UiThread.Enqueue(action);
     }
 
     public static class Permissions

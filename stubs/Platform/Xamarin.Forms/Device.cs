@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms' Device, DependencyService and Color: the host this app runs on here
-// reports itself as an Android phone; actions meant for the main thread run at once.
+// reports itself as an Android phone; actions meant for the main thread are queued to the UI thread.
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +16,7 @@ namespace Xamarin.Forms
         public static string RuntimePlatform { get; set; } = Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
 
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        public static void BeginInvokeOnMainThread(Action action) => UiThread.Enqueue(action);
     }
 
     public enum DependencyFetchTarget { GlobalInstance, NewInstance }

@@ -4,5 +4,7 @@ namespace ActivityManager.Core.Models.Translation
     {
         public string Name { get; set; }
         public string Code { get; set; }
+
+        public override string ToString() => Name;
     }
 }

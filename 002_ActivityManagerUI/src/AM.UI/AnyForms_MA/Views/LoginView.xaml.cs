@@ -9,8 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ActivityManager.UI.CustomControls;
 using ActivityManager.UI.Views;
-using ActivityManager.Core.Utilities;
-using ActivityManager.Core.InternalServices.GestureService;
 
 namespace ActivityManager.UI.Views
 {
