@@ -205,6 +205,14 @@ namespace ActivityManager.Host
             return true;
         }
 
+        /// <summary>The web page's script calls back into the app with the data (the user name on sign-in, the confirmation on sign-out).</summary>
+        public static bool Web(string data) => UiThread.Invoke(() =>
+        {
+            var web = All.OfType<CustomWebView>().FirstOrDefault();
+            web?.InvokeAction(data);
+            return web != null;
+        });
+
         public static bool Toggle(string field) => UiThread.Invoke(() => ToggleCore(field));
 
         static bool ToggleCore(string field)
