@@ -248,7 +248,7 @@ namespace Xamarin.Forms.Xaml
             if (clrProperty == null)
                 throw new InvalidOperationException($"{type.Name} has no property {name}");
             var clrValue = rawValue is string s ? ValueOf(s, clrProperty.PropertyType, element, instance, null) : rawValue;
-            if (clrValue is BindingBase || clrValue is DynamicResource)
+            if (clrValue is BindingBase && !typeof(BindingBase).IsAssignableFrom(clrProperty.PropertyType) || clrValue is DynamicResource)
                 clrValue = null;
             if (clrProperty.CanWrite)
                 clrProperty.SetValue(instance, ValueConversion.ConvertTo(clrValue, clrProperty.PropertyType));

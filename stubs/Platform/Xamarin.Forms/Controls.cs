@@ -310,7 +310,14 @@ namespace Xamarin.Forms
 
     public class WebView : View
     {
-        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(WebViewSource), typeof(WebView), null, propertyChanged: Label.Changed);
+        /// <summary>Setting the source "loads" the page: it is not fetched (no network here), its navigation events are raised.</summary>
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(WebViewSource), typeof(WebView), null,
+            propertyChanged: (b, o, n) =>
+            {
+                Application.RaisePageChanged();
+                if (n != null)
+                    UiThread.Enqueue(() => ((WebView)b).SendNavigated(n.ToString()));
+            });
         public WebViewSource Source { get => (WebViewSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public event EventHandler<WebNavigatingEventArgs> Navigating;
         public event EventHandler<WebNavigatedEventArgs> Navigated;

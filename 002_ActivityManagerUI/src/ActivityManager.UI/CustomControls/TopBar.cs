@@ -25,7 +25,16 @@ namespace ActivityManager.UI.CustomControls
             set => SetValue(CustomerLogoProperty, value);
         }
 
+        private bool _defaultValue;
+
+        /// <summary>Shows the app's own logo whatever the client's.</summary>
+        public bool DefaultValue
+        {
+            get => _defaultValue;
+            set { _defaultValue = value; ShowLogo(); }
+        }
+
         private void ShowLogo() =>
-            _logo.Source = (ImageSource)new ImageByteConverter().Convert(CustomerLogo, typeof(ImageSource), ImageConstants.QUAMEVIKLogo, null);
+            _logo.Source = (ImageSource)new ImageByteConverter().Convert(DefaultValue ? null : CustomerLogo, typeof(ImageSource), ImageConstants.QUAMEVIKLogo, null);
     }
 }
