@@ -8,7 +8,7 @@ namespace ActivityManager.Host
 {
     /// <summary>
     /// Plays the phone: starts the app as the Android head would and shows the current page as text.
-    /// One action a line: tap TEXT | type FIELD = TEXT | pick FIELD = ITEM | toggle NAME | web DATA | answer TEXT | back | quit.
+    /// One action a line: tap TEXT | type FIELD = TEXT | pick FIELD = ITEM | toggle NAME | web DATA | menu | answer TEXT | back | quit.
     /// </summary>
     public static class Program
     {
@@ -49,6 +49,9 @@ namespace ActivityManager.Host
                     case "pick":
                         done = pair.Length == 2 && Screen.Pick(pair[0], pair[1]);
                         break;
+                    case "menu":
+                        done = Screen.Menu();
+                        break;
                     case "web":
                         done = Screen.Web(rest);
                         break;
@@ -63,7 +66,7 @@ namespace ActivityManager.Host
                         done = Xamarin.Forms.UiThread.Invoke(setup.Presenter.GoBack);
                         break;
                     default:
-                        Console.WriteLine("Actions: tap TEXT | type FIELD = TEXT | pick FIELD = ITEM | toggle NAME | web DATA | answer TEXT | back | quit");
+                        Console.WriteLine("Actions: tap TEXT | type FIELD = TEXT | pick FIELD = ITEM | toggle NAME | web DATA | menu | answer TEXT | back | quit");
                         continue;
                 }
                 if (!done)

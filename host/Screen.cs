@@ -81,6 +81,9 @@ namespace ActivityManager.Host
                 case Button button:
                     yield return $"{indent}[{button.Text ?? (button as FontAwesomeButton)?.FontAIcon.ToString() ?? button.StyleId}]";
                     yield break;
+                case FontAwesomeLabel icon when icon.Icon != ActivityManager.Core.Models.FontAwesomeIcon.None && icon.Text == ((char)(int)icon.Icon).ToString():
+                    yield return $"{indent}({icon.Icon})";
+                    yield break;
                 case Label label when !string.IsNullOrEmpty(label.Text):
                     yield return indent + label.Text;
                     yield break;
@@ -155,7 +158,8 @@ namespace ActivityManager.Host
                         return true;
                     }
             var target = elements.OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
-                && (Named(v, text) || v is Label l && string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)));
+                && (Named(v, text) || v is Label l && string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)
+                    || v is FontAwesomeLabel fa && string.Equals(fa.Icon.ToString(), text, StringComparison.OrdinalIgnoreCase)));
             if (target == null)
                 target = elements.OfType<Label>().Where(l => string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase))
                     .Select(l => Ancestors(l).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())).FirstOrDefault(v => v != null);
@@ -211,6 +215,15 @@ namespace ActivityManager.Host
             var web = All.OfType<CustomWebView>().FirstOrDefault();
             web?.InvokeAction(data);
             return web != null;
+        });
+
+        /// <summary>The swipe from the screen's edge that opens or closes the menu of the shell.</summary>
+        public static bool Menu() => UiThread.Invoke(() =>
+        {
+            if (!(Application.Current.MainPage is MasterDetailPage shell))
+                return false;
+            shell.IsPresented = !shell.IsPresented;
+            return true;
         });
 
         public static bool Toggle(string field) => UiThread.Invoke(() => ToggleCore(field));

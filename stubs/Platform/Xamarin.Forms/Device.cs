@@ -17,6 +17,16 @@ namespace Xamarin.Forms
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
 
         public static void BeginInvokeOnMainThread(Action action) => UiThread.Enqueue(action);
+
+        public static double GetNamedSize(NamedSize size, Element targetElement) => Device_NamedSizes.Size(size);
+
+        public static double GetNamedSize(NamedSize size, Type targetElementType) => Device_NamedSizes.Size(size);
+
+        public static void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            var timer = new System.Threading.Timer(_ => { });
+            timer = new System.Threading.Timer(_ => UiThread.Enqueue(() => { if (!callback()) timer.Dispose(); }), null, interval, interval);
+        }
     }
 
     public enum DependencyFetchTarget { GlobalInstance, NewInstance }

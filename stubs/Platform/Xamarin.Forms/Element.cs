@@ -63,6 +63,12 @@ namespace Xamarin.Forms
 
     public class NameScope : INameScope
     {
+        public static void SetNameScope(BindableObject bindable, INameScope value)
+        {
+            if (bindable is Element element)
+                element.NameScope = value;
+        }
+
         readonly Dictionary<string, object> _names = new Dictionary<string, object>();
         public object FindByName(string name) => _names.TryGetValue(name, out var value) ? value : null;
         public void RegisterName(string name, object scopedElement) => _names[name] = scopedElement;
@@ -147,6 +153,8 @@ namespace Xamarin.Forms
 
         protected override void InsertItem(int index, T item)
         {
+            if (item != null && Contains(item))
+                return;
             base.InsertItem(index, item);
             if (item != null)
                 item.Parent = _owner;

@@ -49,7 +49,7 @@ namespace Xamarin.Forms
     public enum ListViewCachingStrategy { RetainElement, RecycleElement, RecycleElementAndDataTemplate }
     public enum TextTransform { None, Default, Lowercase, Uppercase }
 
-    public static class Device_NamedSizes
+    public static partial class Device_NamedSizes
     {
         public static double Size(NamedSize size) => size switch
         {
@@ -256,6 +256,13 @@ namespace Xamarin.Forms.Internals
 
 namespace Xamarin.Forms.Xaml
 {
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class XamlFilePathAttribute : Attribute
+    {
+        public XamlFilePathAttribute(string filePath = "") { FilePath = filePath; }
+        public string FilePath { get; }
+    }
+
     [Flags]
     public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
 

@@ -8,6 +8,8 @@ namespace ActivityManager.UI.Templates
         private void InitializeComponent()
         {
             Add("NotesListTemplate", new DataTemplate(CreateNoteCell));
+            Add("MenuTemplate", new DataTemplate(CreateIconRowCell));
+            Add("JobsListTemplate", new DataTemplate(CreateAppointmentCell));
         }
     }
 }

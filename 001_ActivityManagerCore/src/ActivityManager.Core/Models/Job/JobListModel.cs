@@ -25,6 +25,10 @@ namespace ActivityManager.Core.Models.Job
             : $"{AppointmentTime.StartHour:00}:{AppointmentTime.StartMinute:00} - {AppointmentTime.EndHour:00}:{AppointmentTime.EndMinute:00}";
         public string ActivityName { get; set; }
         public CompanyModel Company { get; set; }
+        public Customer.CustomerModel Customer { get; set; }
+        public Dealer.DealerModel Dealer { get; set; }
+        public string AppointmentPlace => Customer?.CompanyName ?? Dealer?.DealerName ?? Company?.CompanyName;
+        public bool ShowChart => ChartData != null && ChartData.Count > 0;
         public List<AgendaModel> Agenda { get; set; }
         public bool IsSynced { get; set; }
         public bool RePush { get; set; }
@@ -40,7 +44,7 @@ namespace ActivityManager.Core.Models.Job
         public List<ChartEntry> ChartData
         {
             get => chartData;
-            set { chartData = value; OnPropertyChanged(); }
+            set { chartData = value; OnPropertyChanged(); OnPropertyChanged(nameof(ShowChart)); }
         }
 
         public bool SubmitAttachmentsBtnVisible

@@ -113,7 +113,7 @@ namespace ActivityManager.UI.CustomControls
                 ActionButton = commandButton
             };
 
-            if (commandButton.Location == LocationEnum.Navigation)
+            if (commandButton.Location == LocationEnum.Left)
             {
                 StackNavigation.Children.Add(menuItem);
             }

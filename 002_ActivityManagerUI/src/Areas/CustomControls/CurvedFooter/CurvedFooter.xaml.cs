@@ -13,6 +13,8 @@ namespace ActivityManager.UI.CustomControls
         private static Grid MainContent;
         private static SKCanvasView canvasLine;
         private static SKCanvasView canvasCurve;
+        private static Color primaryColor;
+        private static Color labelColor;
 
         public static readonly BindableProperty FooterButtonsProperty =
             BindableProperty.Create(
@@ -90,7 +92,7 @@ namespace ActivityManager.UI.CustomControls
                     commandLabel.Margin = new Thickness(20, 3, 3, 3);
                     MainContent.Children.Add(commandLabel, 0, 1);
                     break;
-                case LocationEnum.CenterLeft:
+                case LocationEnum.MidLeft:
                     MainContent.Children.Add(commandLabel, 1, 1);
                     break;
                 case LocationEnum.Right:
@@ -98,7 +100,7 @@ namespace ActivityManager.UI.CustomControls
                     commandLabel.Margin = new Thickness(3, 3, 20, 3);
                     MainContent.Children.Add(commandLabel, 4, 1);
                     break;
-                  case LocationEnum.CenterRight:
+                  case LocationEnum.MidRight:
                       MainContent.Children.Add(commandLabel, 3, 1);
                   break;
             }

@@ -6,14 +6,8 @@ namespace ActivityManager.UI.Templates
     using global::ActivityManager.UI.CustomControls;
     
     [XamlFilePath("Templates\\ListTemplates.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
-        
-        public ListTemplates()
-        {
-            this.InitializeComponent();
-        }
 
         internal object CreateIconRowCell()
         {

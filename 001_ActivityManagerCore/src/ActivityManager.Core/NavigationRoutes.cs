@@ -1,0 +1,25 @@
+using ActivityManager.Core.ViewModels;
+using MvvmCross.Navigation;
+
+// The view models the app navigates to by name (MenuViewModel's entries, log out, the job pages).
+[assembly: MvxNavigation(typeof(JobsViewModel), "^JobsViewModel$")]
+[assembly: MvxNavigation(typeof(SubmittedViewModel), "^SubmittedViewModel$")]
+[assembly: MvxNavigation(typeof(NotesViewModel), "^NotesViewModel$")]
+[assembly: MvxNavigation(typeof(NotificationsViewModel), "^NotificationsViewModel$")]
+[assembly: MvxNavigation(typeof(AccountViewModel), "^AccountViewModel$")]
+[assembly: MvxNavigation(typeof(LoginViewModel), "^LoginViewModel$")]
+[assembly: MvxNavigation(typeof(LogoutWebViewModel), "^LogoutWebViewModel$")]
+[assembly: MvxNavigation(typeof(CreateJobViewModel), "^CreateJobViewModel$")]
+[assembly: MvxNavigation(typeof(ProfileViewModel), "^ProfileViewModel$")]
+[assembly: MvxNavigation(typeof(AuditDetailsViewModel), "^AuditDetailsViewModel$")]
+[assembly: MvxNavigation(typeof(ChecklistViewModel), "^ChecklistViewModel$")]
+[assembly: MvxNavigation(typeof(ClaimsViewModel), "^ClaimsViewModel$")]
+[assembly: MvxNavigation(typeof(SummaryViewModel), "^SummaryViewModel$")]
+[assembly: MvxNavigation(typeof(AttachmentsViewModel), "^AttachmentsViewModel$")]
+[assembly: MvxNavigation(typeof(AgendaViewModel), "^AgendaViewModel$")]
+[assembly: MvxNavigation(typeof(ActionsViewModel), "^ActionsViewModel$")]
+[assembly: MvxNavigation(typeof(PriceEnquiryViewModel), "^PriceEnquiryViewModel$")]
+[assembly: MvxNavigation(typeof(OpportunityCalculatorViewModel), "^OpportunityCalculatorViewModel$")]
+[assembly: MvxNavigation(typeof(SalesPenetrationCalculatorViewModel), "^SalesPenetrationCalculatorViewModel$")]
+[assembly: MvxNavigation(typeof(PurchaseReportViewModel), "^PurchaseReportViewModel$")]
+[assembly: MvxNavigation(typeof(NextAppointmentViewModel), "^NextAppointmentViewModel$")]
