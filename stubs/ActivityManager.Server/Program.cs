@@ -38,6 +38,7 @@ namespace ActivityManager.Server
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var state = new ServerState(JObject.Parse(File.ReadAllText(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"))));
+            builder.Services.AddSingleton(state);
             var app = builder.Build();
             app.Use((ctx, next) => CheckApiKey(ctx, next));
             Map(app, state);
