@@ -79,7 +79,7 @@ namespace ActivityManager.Host
             switch (element)
             {
                 case Button button:
-                    yield return $"{indent}[{button.Text ?? (button as FontAwesomeButton)?.FontAIcon.ToString() ?? button.StyleId}]";
+                    yield return $"{indent}[{(string.IsNullOrEmpty(button.Text) ? (button as FontAwesomeButton)?.FontAIcon.ToString() ?? button.StyleId ?? " " : button.Text)}]";
                     yield break;
                 case FontAwesomeLabel icon when icon.Icon != ActivityManager.Core.Models.FontAwesomeIcon.None && icon.Text == ((char)(int)icon.Icon).ToString():
                     yield return $"{indent}({icon.Icon})";
@@ -149,6 +149,14 @@ namespace ActivityManager.Host
             {
                 button.SendClicked();
                 return true;
+            }
+            // "[ ] TEXT": the blank button in the list row that shows TEXT
+            if (text.StartsWith("[ ] "))
+            {
+                var row = elements.OfType<ListView>().SelectMany(l => l.Cells).FirstOrDefault(c => Lines(c, "").Any(l => l.Contains(text.Substring(4), StringComparison.OrdinalIgnoreCase)));
+                var blank = row == null ? null : Visible(row).OfType<Button>().FirstOrDefault(b => string.IsNullOrEmpty(b.Text));
+                blank?.SendClicked();
+                return blank != null;
             }
             foreach (var list in elements.OfType<ListView>())
                 for (int i = 0; i < list.Cells.Count; i++)

@@ -49,6 +49,8 @@ namespace Xamarin.Forms.Xaml
                 return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
             if (underlying == typeof(DateTime))
                 return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            if (underlying == typeof(System.Collections.Generic.IList<string>))
+                return text.Split(',').Select(p => p.Trim()).ToList();
             if (underlying == typeof(Uri))
                 return new Uri(text, UriKind.RelativeOrAbsolute);
             var fromString = underlying.GetMethods(BindingFlags.Public | BindingFlags.Static)

@@ -211,6 +211,7 @@ namespace Xamarin.Forms
         public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
         public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
         public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
+        public ListViewSelectionMode SelectionMode { get; set; } = ListViewSelectionMode.Single;
         public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
         public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
         public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
@@ -258,8 +259,9 @@ namespace Xamarin.Forms
         public void SendItemTapped(int index)
         {
             var item = ItemsSource.Cast<object>().ElementAt(index);
+            var cell = _cells[index];
             SelectedItem = item;
-            _cells[index].SendTapped();
+            cell.SendTapped();
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
         }
 

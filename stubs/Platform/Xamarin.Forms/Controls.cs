@@ -308,6 +308,7 @@ namespace Xamarin.Forms
         public TimeSpan Time { get => (TimeSpan)GetValue(TimeProperty); set => SetValue(TimeProperty, value); }
         public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
+        public double FontSize { get; set; }
     }
 
     public class WebView : View

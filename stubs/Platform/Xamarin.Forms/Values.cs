@@ -46,6 +46,7 @@ namespace Xamarin.Forms
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
     public enum SeparatorVisibility { Default, None }
+    public enum ListViewSelectionMode { None, Single }
     public enum ListViewCachingStrategy { RetainElement, RecycleElement, RecycleElementAndDataTemplate }
     public enum TextTransform { None, Default, Lowercase, Uppercase }
 

@@ -10,6 +10,7 @@ namespace ActivityManager.UI.Templates
             Add("NotesListTemplate", new DataTemplate(CreateNoteCell));
             Add("MenuTemplate", new DataTemplate(CreateIconRowCell));
             Add("JobsListTemplate", new DataTemplate(CreateAppointmentCell));
+            Add("NotificationsListTemplate", new DataTemplate(CreateNotificationTextCell));
         }
     }
 }

@@ -17,6 +17,9 @@ namespace ActivityManager.Core.Models.Note
         public DateTime DueDate { get; set; }
         public bool IsDue { get; set; }
 
+        [Newtonsoft.Json.JsonIgnore]
+        public string DueDateString => DueDate.ToString("dd MMM yy HH:mm");
+
         public bool IsCompleted
         {
             get => isCompleted;
