@@ -18,6 +18,8 @@ namespace ActivityManager.Host
             if (server != null)
                 ApplicationSettings.ClientsUrl = server.TrimEnd('/') + "/api/v3/client/getall";
 
+            DeviceService.StoreVersion = args.SkipWhile(a => a != "--store-version").Skip(1).FirstOrDefault();
+
             var setup = new Setup();
             setup.Initialize();
             await setup.StartAsync();

@@ -42,9 +42,11 @@ namespace ActivityManager.Host
         }
     }
 
-    /// <summary>The device: the installed version is the latest; files open in the host's viewer (printed).</summary>
+    /// <summary>The device: the store's version is the installed one unless the host is told otherwise; files open in the host's viewer (printed).</summary>
     public class DeviceService : IDeviceService
     {
+        public static string StoreVersion { get; set; }
+
         public string Version => VersionTracking.CurrentVersion;
 
         public Task OpenFile(string path, byte[] data)
@@ -59,9 +61,9 @@ namespace ActivityManager.Host
 
         public Task<byte[]> ResizeImage(byte[] imageData) => Task.FromResult(imageData);
 
-        public Task<bool> IsUsingLatestVersion() => Task.FromResult(true);
+        public Task<bool> IsUsingLatestVersion() => Task.FromResult(new Version(Version) >= new Version(StoreVersion ?? Version));
 
-        public Task<string> GetLatestVersionNumber() => Task.FromResult(Version);
+        public Task<string> GetLatestVersionNumber() => Task.FromResult(StoreVersion ?? Version);
 
         public Task OpenAppInStore()
         {

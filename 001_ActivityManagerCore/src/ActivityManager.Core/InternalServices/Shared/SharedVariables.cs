@@ -122,7 +122,7 @@ namespace ActivityManager.Core.InternalServices.Shared
         }
 
         public Task ServerSaveTask { get; set; }
-        public CancellationTokenSource ServerSaveCancellationSource { get; set; }
+        public CancellationTokenSource ServerSaveCancellationSource { get; set; } = new CancellationTokenSource();
         #endregion
 
         #region Job/Claim/Section Functions

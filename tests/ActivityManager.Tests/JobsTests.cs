@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using ActivityManager.Core.InternalServices.Helpers;
+using ActivityManager.Core.InternalServices.Shared;
+using ActivityManager.Core.ViewModels;
+using ActivityManager.Host;
+using ActivityManager.Server;
+using Microsoft.Extensions.DependencyInjection;
+using MvvmCross;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ActivityManager.Tests
+{
+    public class JobsTests
+    {
+        static async Task<AppHarness> AtTheTasks()
+        {
+            var app = await AppHarness.Start();
+            await User.Tap("Login");
+            await User.Type("Access ID", "WELTETIX-Demo-Live");
+            await User.Tap("Submit");
+            await User.Type("Username", "alice");
+            await User.Type("Password", "Passw0rd!");
+            await User.Tap("Login");
+            await Loaded();
+            return app;
+        }
+
+        /// <summary>Waits for what the tasks page does in the background (it runs past the screen's quiet spells).</summary>
+        static async Task Until(Func<bool> done)
+        {
+            for (var waited = 0; !done() && waited < 20000; waited += 200)
+                await Task.Delay(200);
+            await Screen.Settle();
+        }
+
+        static Task Loaded() => Until(() => Tasks.LoadView);
+
+        static JobsViewModel Tasks => (JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext;
+
+        static int[] Listed => Tasks.DisplayedJobs.Select(j => j.JobId).ToArray();
+
+        [Fact]
+        public async Task TodaysJobsComeFromTheServerTheArrowsStepToDaysWithJobsAndOfflineTheStoredListShows()
+        {
+            await using var app = await AtTheTasks();
+            Assert.Equal(DateTime.UtcNow.Date, Tasks.SelectedDate.Date);
+            Assert.Equal(new[] { 5001, 5002 }, Listed);
+
+            await User.Tap("AngleRight");
+            Assert.Equal(DateTime.UtcNow.Date.AddDays(1), Tasks.SelectedDate.Date);
+            Assert.Equal(new[] { 5003 }, Listed);
+            await User.Tap("AngleLeft");
+            Assert.Equal(new[] { 5001, 5002 }, Listed);
+
+            ApplicationSettings.DebugOnlineToggle = false;
+            try
+            {
+                Assert.True(Screen.Menu());
+                Assert.Contains(await User.Shown(() => User.Tap("Tasks")), s => s.Contains("not online"));
+                Assert.Equal(new[] { 5001, 5002 }, Listed);
+            }
+            finally
+            {
+                ApplicationSettings.DebugOnlineToggle = true;
+            }
+        }
+
+        [Fact]
+        public async Task SyncPushesAPendingCompletedJobAndARefusedOneStaysPending()
+        {
+            await using var app = await AtTheTasks();
+            var shared = Mvx.IoCProvider.Resolve<ISharedVariables>();
+            var server = app.Server.Services.GetRequiredService<ServerState>();
+            var user = new JObject { ["UserId"] = 101 };
+
+            var job = (await shared.GetStoredJobs()).Single(j => j.JobId == 5001);
+            job.IsComplete = true;
+            await shared.AddToPendingQueue(job);
+            await User.Tap("Sync");
+            await Until(() => !Tasks.IsSyncing);
+            Assert.True((bool)server.JobsOf(user).Single(j => (int)j["JobId"] == 5001)["IsSynced"]);
+            Assert.DoesNotContain(await shared.GetStoredPendingJobs(), j => j.JobId == 5001);
+
+            var refused = (await shared.GetStoredJobs()).Single(j => j.JobId == 5002);
+            refused.IsComplete = true;
+            await shared.AddToPendingQueue(refused);
+            var login = await shared.GetStoredLogin();
+            login.AccessToken = "revoked";
+            await shared.SetLoggedUser(login);
+            await User.Tap("Sync");
+            await Until(() => !Tasks.IsSyncing);
+            Assert.False((bool)server.JobsOf(user).Single(j => (int)j["JobId"] == 5002)["IsComplete"]);
+            Assert.Contains(await shared.GetStoredPendingJobs(), j => j.JobId == 5002 && !j.IsSynced);
+        }
+    }
+}
