@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using Calendar = ActivityManager.UI.CustomControls.Calendar;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -98,6 +100,12 @@ namespace ActivityManager.Host
                     yield break;
                 case Switch toggle:
                     yield return $"{indent}{toggle.StyleId ?? "switch"}: {(toggle.IsToggled ? "on" : "off")}";
+                    yield break;
+                case Calendar calendar:
+                    yield return $"{indent}calendar: [{calendar.SelectedDate:yyyy-MM-dd}]";
+                    yield break;
+                case TimePicker time:
+                    yield return $"{indent}time: [{time.Time:hh\\:mm}]";
                     yield break;
                 case WebView web:
                     yield return $"{indent}(web page: {web.Source})";
@@ -209,12 +217,27 @@ namespace ActivityManager.Host
 
         static bool PickCore(string field, string item)
         {
-            var picker = All.OfType<Picker>().FirstOrDefault(p => string.Equals(p.Title, field, StringComparison.OrdinalIgnoreCase) || Named(p, field));
-            var index = picker?.DisplayedItems.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase)) ?? -1;
-            if (index < 0)
-                return false;
-            picker.SelectedIndex = index;
-            return true;
+            var elements = All.ToList();
+            var label = elements.OfType<Label>().FirstOrDefault(l => string.Equals(l.Text, field, StringComparison.OrdinalIgnoreCase));
+            var target = elements.FirstOrDefault(e => (e is Picker || e is Calendar || e is TimePicker) && Named(e, field))
+                ?? (label == null ? null : elements.Skip(elements.IndexOf(label) + 1).FirstOrDefault(e => e is Picker || e is Calendar || e is TimePicker))
+                ?? elements.OfType<Picker>().FirstOrDefault(p => string.Equals(p.Title, field, StringComparison.OrdinalIgnoreCase));
+            switch (target)
+            {
+                case Picker picker:
+                    var index = picker.DisplayedItems.ToList().FindIndex(i => string.Equals(i, item, StringComparison.OrdinalIgnoreCase));
+                    if (index < 0)
+                        return false;
+                    picker.SelectedIndex = index;
+                    return true;
+                case Calendar calendar when DateTime.TryParse(item, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var date):
+                    calendar.SelectedDate = date;
+                    return true;
+                case TimePicker time when TimeSpan.TryParse(item, CultureInfo.InvariantCulture, out var span):
+                    time.Time = span;
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>The web page's script calls back into the app with the data (the user name on sign-in, the confirmation on sign-out).</summary>

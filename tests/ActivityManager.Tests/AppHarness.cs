@@ -65,6 +65,17 @@ namespace ActivityManager.Tests
         public static async Task Type(string field, string text) { Assert.True(Screen.Type(field, text), $"no field {field}"); await Screen.Settle(); }
         public static void Answer(string text) => Dialogs.QueueAnswer(text);
 
+        /// <summary>From Landing: the client id of the live client, then the user's login.</summary>
+        public static async Task LogIn(string user, string password)
+        {
+            await Tap("Login");
+            await Type("Access ID", "WELTETIX-Demo-Live");
+            await Tap("Submit");
+            await Type("Username", user);
+            await Type("Password", password);
+            await Tap("Login");
+        }
+
         /// <summary>The dialogs shown while the action ran.</summary>
         public static async Task<string[]> Shown(Func<Task> action)
         {

@@ -19,12 +19,7 @@ namespace ActivityManager.Tests
         static async Task<AppHarness> AtTheTasks()
         {
             var app = await AppHarness.Start();
-            await User.Tap("Login");
-            await User.Type("Access ID", "WELTETIX-Demo-Live");
-            await User.Tap("Submit");
-            await User.Type("Username", "alice");
-            await User.Type("Password", "Passw0rd!");
-            await User.Tap("Login");
+            await User.LogIn("alice", "Passw0rd!");
             await Loaded();
             return app;
         }

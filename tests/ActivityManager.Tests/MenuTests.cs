@@ -19,12 +19,7 @@ namespace ActivityManager.Tests
         static async Task<AppHarness> LoggedIn(string user, string password)
         {
             var app = await AppHarness.Start();
-            await User.Tap("Login");
-            await User.Type("Access ID", "WELTETIX-Demo-Live");
-            await User.Tap("Submit");
-            await User.Type("Username", user);
-            await User.Type("Password", password);
-            await User.Tap("Login");
+            await User.LogIn(user, password);
             Assert.IsType<MasterDetailView>(User.Page);
             return app;
         }

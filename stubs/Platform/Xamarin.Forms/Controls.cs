@@ -121,6 +121,10 @@ namespace Xamarin.Forms
         public void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
     }
 
+    public class SearchBar : InputView
+    {
+    }
+
     public class Entry : InputView
     {
         public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create(nameof(IsPassword), typeof(bool), typeof(Entry), false);

@@ -81,6 +81,7 @@ namespace Xamarin.Forms
 
         public string AutomationId { get; set; }
         public string ClassId { get; set; }
+        public IList<Effect> Effects { get; } = new List<Effect>();
         public string StyleId { get; set; }
 
         public Element Parent

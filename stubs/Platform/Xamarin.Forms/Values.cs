@@ -154,7 +154,18 @@ namespace Xamarin.Forms
         }
     }
 
-    public abstract class Behavior
+    /// <summary>A platform effect; the renderers that resolve it are not here, so it only travels with its element.</summary>
+    public class Effect
+    {
+    }
+
+    public class RoutingEffect : Effect
+    {
+        protected RoutingEffect(string effectId) { ResolveId = effectId; }
+        public string ResolveId { get; }
+    }
+
+    public abstract class Behavior : BindableObject
     {
         internal abstract void Attach(BindableObject bindable);
     }

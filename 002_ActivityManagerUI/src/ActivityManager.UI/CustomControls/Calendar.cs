@@ -26,19 +26,35 @@ namespace ActivityManager.UI.CustomControls
             set => SetValue(SpecialDatesProperty, value);
         }
 
-        public DayOfWeek StartDay { get; set; }
-        public Color SelectedBackgroundColor { get; set; }
-        public double SelectedBorderWidth { get; set; }
-        public Color BorderColor { get; set; }
-        public Color DatesBackgroundColor { get; set; }
-        public FontAttributes SelectedFontAttributes { get; set; }
-        public double DatesFontSize { get; set; }
-        public double WeekdaysFontSize { get; set; }
-        public Color DatesTextColor { get; set; }
-        public Color DatesTextColorOutsideMonth { get; set; }
-        public Color WeekdaysTextColor { get; set; }
-        public Color TitleLabelTextColor { get; set; }
-        public double SelectedFontSize { get; set; }
-        public Color DatesBackgroundColorOutsideMonth { get; set; }
+        // How the days look: set by the pages, drawn by the platform.
+        public static readonly BindableProperty StartDayProperty = BindableProperty.Create(nameof(StartDay), typeof(DayOfWeek), typeof(Calendar), DayOfWeek.Sunday);
+        public static readonly BindableProperty SelectedBackgroundColorProperty = BindableProperty.Create(nameof(SelectedBackgroundColor), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty SelectedBorderWidthProperty = BindableProperty.Create(nameof(SelectedBorderWidth), typeof(int), typeof(Calendar), 0);
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty DatesBackgroundColorProperty = BindableProperty.Create(nameof(DatesBackgroundColor), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty SelectedFontAttributesProperty = BindableProperty.Create(nameof(SelectedFontAttributes), typeof(FontAttributes), typeof(Calendar), FontAttributes.None);
+        public static readonly BindableProperty DatesFontSizeProperty = BindableProperty.Create(nameof(DatesFontSize), typeof(double), typeof(Calendar), 14d);
+        public static readonly BindableProperty WeekdaysFontSizeProperty = BindableProperty.Create(nameof(WeekdaysFontSize), typeof(double), typeof(Calendar), 14d);
+        public static readonly BindableProperty DatesTextColorProperty = BindableProperty.Create(nameof(DatesTextColor), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty DatesTextColorOutsideMonthProperty = BindableProperty.Create(nameof(DatesTextColorOutsideMonth), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty WeekdaysTextColorProperty = BindableProperty.Create(nameof(WeekdaysTextColor), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty TitleLabelTextColorProperty = BindableProperty.Create(nameof(TitleLabelTextColor), typeof(Color), typeof(Calendar), Color.Default);
+        public static readonly BindableProperty SelectedFontSizeProperty = BindableProperty.Create(nameof(SelectedFontSize), typeof(double), typeof(Calendar), 14d);
+        public static readonly BindableProperty DatesBackgroundColorOutsideMonthProperty = BindableProperty.Create(nameof(DatesBackgroundColorOutsideMonth), typeof(Color), typeof(Calendar), Color.Default);
+
+        public DayOfWeek StartDay { get => (DayOfWeek)GetValue(StartDayProperty); set => SetValue(StartDayProperty, value); }
+        public Color SelectedBackgroundColor { get => (Color)GetValue(SelectedBackgroundColorProperty); set => SetValue(SelectedBackgroundColorProperty, value); }
+        public int SelectedBorderWidth { get => (int)GetValue(SelectedBorderWidthProperty); set => SetValue(SelectedBorderWidthProperty, value); }
+        public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
+        public Color DatesBackgroundColor { get => (Color)GetValue(DatesBackgroundColorProperty); set => SetValue(DatesBackgroundColorProperty, value); }
+        public FontAttributes SelectedFontAttributes { get => (FontAttributes)GetValue(SelectedFontAttributesProperty); set => SetValue(SelectedFontAttributesProperty, value); }
+        public double DatesFontSize { get => (double)GetValue(DatesFontSizeProperty); set => SetValue(DatesFontSizeProperty, value); }
+        public double WeekdaysFontSize { get => (double)GetValue(WeekdaysFontSizeProperty); set => SetValue(WeekdaysFontSizeProperty, value); }
+        public Color DatesTextColor { get => (Color)GetValue(DatesTextColorProperty); set => SetValue(DatesTextColorProperty, value); }
+        public Color DatesTextColorOutsideMonth { get => (Color)GetValue(DatesTextColorOutsideMonthProperty); set => SetValue(DatesTextColorOutsideMonthProperty, value); }
+        public Color WeekdaysTextColor { get => (Color)GetValue(WeekdaysTextColorProperty); set => SetValue(WeekdaysTextColorProperty, value); }
+        public Color TitleLabelTextColor { get => (Color)GetValue(TitleLabelTextColorProperty); set => SetValue(TitleLabelTextColorProperty, value); }
+        public double SelectedFontSize { get => (double)GetValue(SelectedFontSizeProperty); set => SetValue(SelectedFontSizeProperty, value); }
+        public Color DatesBackgroundColorOutsideMonth { get => (Color)GetValue(DatesBackgroundColorOutsideMonthProperty); set => SetValue(DatesBackgroundColorOutsideMonthProperty, value); }
     }
 }

@@ -1,20 +1,15 @@
 using ActivityManager.Core.ViewModels;
-using ActivityManager.Core.ViewModels.LocalMenu;
 using MvvmCross.Forms.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MvvmCross.Forms.Presenters.Attributes;
 using Plugin.FirebasePushNotification;
-using ActivityManager.Core.ViewModels.GlobalMenu;
-using ActivityManager.Core.ViewModels.Main;
 using System;
 using System.Globalization;
-using ActivityManager.Core.Extensions;
 using ActivityManager.Core.Behaviors;
 using ActivityManager.Core.Effects;
 using ActivityManager.Core.InternalServices.Translation;
 using ActivityManager.UI.CustomControls;
-using static ActivityManager.Core.Models.TranslatorKeys;
 using CustomCalendar = ActivityManager.UI.CustomControls.Calendar;
 
 namespace ActivityManager.UI.Views
@@ -23,6 +18,10 @@ namespace ActivityManager.UI.Views
     [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, NoHistory = false, Animated = true)]
     public partial class CreateJobView : MvvmCross.Forms.Views.MvxContentPage
     {
+        private CreateJobView CreateJobPage;
+        private TimePicker TimePickerTimeFrom;
+        private TimePicker TimePickerTimeTo;
+
         public CreateJobView()
         {
             InitializeComponent();

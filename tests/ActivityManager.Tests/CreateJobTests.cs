@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using ActivityManager.Core.InternalServices.Shared;
+using ActivityManager.Core.ViewModels;
+using ActivityManager.Host;
+using ActivityManager.UI.Views;
+using MvvmCross;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ActivityManager.Tests
+{
+    public class CreateJobTests
+    {
+        static Page Detail => ((MasterDetailPage)User.Page).Detail;
+
+        static async Task<AppHarness> AtTheNewTask()
+        {
+            var app = await AppHarness.Start();
+            await User.LogIn("alice", "Passw0rd!");
+            await User.Tap("Plus");
+            Assert.IsType<CreateJobView>(Detail);
+            await Pick("Activity", "A visit to a dealer");
+            await Pick("Retailer", "Northside Motors");
+            return app;
+        }
+
+        static async Task Pick(string field, string item)
+        {
+            Assert.True(Screen.Pick(field, item), $"nothing to pick: {field} = {item}");
+            await Screen.Settle();
+        }
+
+        static string Tomorrow => DateTime.UtcNow.Date.AddDays(1).ToString("yyyy-MM-dd");
+
+        [Fact]
+        public async Task AJobCreatedFromGoodInputIsStoredListedOnItsDayAndKeptThroughASync()
+        {
+            await using var app = await AtTheNewTask();
+            await Pick("DateOfVisit", Tomorrow);
+            await Pick("From", "10:00");
+            await Pick("To", "11:00");
+            await User.Tap("Save");
+            Assert.IsType<JobsView>(Detail);
+
+            var created = (await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs()).Single(j => j.JobId == 0);
+            Assert.Equal(DateTime.UtcNow.Date.AddDays(1), created.AppointmentDate.Date);
+            Assert.Equal("Northside Motors", created.Dealer.DealerName);
+            await User.Tap("AngleRight");
+            Assert.Contains("Northside Motors | (AddressCard) | (Clock) | 10:00 - 11:00", Screen.Render());
+
+            // Sync pushes completed jobs only: the new one stays stored, with the day's list, until it is submitted.
+            await User.Tap("Sync");
+            for (var waited = 0; waited < 20000 && ((JobsViewModel)Detail.BindingContext).IsSyncing; waited += 200)
+                await Task.Delay(200);
+            await Screen.Settle();
+            Assert.Contains(await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs(), j => j.OfflineAppointmentId == created.OfflineAppointmentId);
+        }
+
+        [Fact]
+        public async Task ADateBeforeTodayAStartBeforeNowAndAnEndNotAfterTheStartAreEachRefusedAndReset()
+        {
+            await using var app = await AtTheNewTask();
+            var form = (CreateJobViewModel)Detail.BindingContext;
+
+            Assert.Contains(await User.Shown(() => Pick("DateOfVisit", DateTime.UtcNow.Date.AddDays(-1).ToString("yyyy-MM-dd"))), s => s.Contains("cannot be before today"));
+            Assert.Equal(DateTime.UtcNow.Date, form.NewAppointmentDate);
+
+            Assert.Contains(await User.Shown(() => Pick("From", "00:00")), s => s.Contains("cannot be before current moment"));
+            Assert.Equal(new TimeSpan(DateTime.UtcNow.Hour + 1, 0, 0), form.NewAppointmentTimeFrom);
+
+            await Pick("DateOfVisit", Tomorrow);
+            await Pick("From", "10:00");
+            Assert.Contains(await User.Shown(() => Pick("To", "09:00")), s => s.Contains("cannot be before the start time"));
+            Assert.True(form.NewAppointmentTimeTo > form.NewAppointmentTimeFrom);
+        }
+    }
+}
