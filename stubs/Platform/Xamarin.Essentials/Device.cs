@@ -84,6 +84,16 @@ namespace Xamarin.Essentials
         public static Task<FileResult> PickAsync(PickOptions options = null) => Task.FromResult(new FileResult(Placeholder.NewImageFile()));
     }
 
+    /// <summary>Opens a link (a phone number, a page) in the phone's app for it: here it prints the link.</summary>
+    public static class Launcher
+    {
+        public static Task OpenAsync(Uri uri)
+        {
+            Console.WriteLine($"[open] {uri}");
+            return Task.CompletedTask;
+        }
+    }
+
     /// <summary>A blank 1x1 PNG written to a new file, what the camera and gallery give here.</summary>
     public static class Placeholder
     {

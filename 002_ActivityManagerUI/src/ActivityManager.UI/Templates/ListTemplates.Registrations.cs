@@ -11,6 +11,16 @@ namespace ActivityManager.UI.Templates
             Add("MenuTemplate", new DataTemplate(CreateIconRowCell));
             Add("JobsListTemplate", new DataTemplate(CreateAppointmentCell));
             Add("NotificationsListTemplate", new DataTemplate(CreateNotificationTextCell));
+            Add("JobDetailsAgendaTemplate", new DataTemplate(CreateJobDetailsAgendaCell));
+        }
+
+        /// <summary>An agenda item of the job details page: its title and text.</summary>
+        private static object CreateJobDetailsAgendaCell()
+        {
+            var cell = new TextCell();
+            cell.SetBinding(TextCell.TextProperty, "Title");
+            cell.SetBinding(TextCell.DetailProperty, "Text");
+            return cell;
         }
     }
 }

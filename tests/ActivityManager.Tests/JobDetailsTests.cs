@@ -1,0 +1,26 @@
+using System.Threading.Tasks;
+using ActivityManager.Core.ViewModels;
+using ActivityManager.Host;
+using ActivityManager.UI.Views.GlobalMenu;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ActivityManager.Tests
+{
+    public class JobDetailsTests
+    {
+        [Fact]
+        public async Task TappingAJobShowsItsDetailsWithItsAgenda()
+        {
+            await using var app = await AppHarness.Start();
+            await User.LogIn("alice", "Passw0rd!");
+            for (var waited = 0; waited < 20000 && !((JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext).LoadView; waited += 200)
+                await Task.Delay(200);
+
+            await User.Tap("Quick Fix Garage");
+            Assert.IsType<JobDetailsView>(((MasterDetailPage)User.Page).Detail);
+            Assert.Contains("11:30 - 12:30", Screen.Render());
+            Assert.Contains("- Sales review", Screen.Render());
+        }
+    }
+}
