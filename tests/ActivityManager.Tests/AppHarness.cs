@@ -65,6 +65,14 @@ namespace ActivityManager.Tests
         public static async Task Type(string field, string text) { Assert.True(Screen.Type(field, text), $"no field {field}"); await Screen.Settle(); }
         public static void Answer(string text) => Dialogs.QueueAnswer(text);
 
+        /// <summary>Waits for what a page does in the background past the screen's quiet spells (the tasks page's loading and sync).</summary>
+        public static async Task Until(Func<bool> done)
+        {
+            for (var waited = 0; !done() && waited < 20000; waited += 200)
+                await Task.Delay(200);
+            await Screen.Settle();
+        }
+
         /// <summary>From Landing: the client id of the live client, then the user's login.</summary>
         public static async Task LogIn(string user, string password)
         {

@@ -52,9 +52,7 @@ namespace ActivityManager.Tests
 
             // Sync pushes completed jobs only: the new one stays stored, with the day's list, until it is submitted.
             await User.Tap("Sync");
-            for (var waited = 0; waited < 20000 && ((JobsViewModel)Detail.BindingContext).IsSyncing; waited += 200)
-                await Task.Delay(200);
-            await Screen.Settle();
+            await User.Until(() => !((JobsViewModel)Detail.BindingContext).IsSyncing);
             Assert.Contains(await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs(), j => j.OfflineAppointmentId == created.OfflineAppointmentId);
         }
 

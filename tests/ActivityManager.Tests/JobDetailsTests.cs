@@ -14,8 +14,7 @@ namespace ActivityManager.Tests
         {
             await using var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
-            for (var waited = 0; waited < 20000 && !((JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext).LoadView; waited += 200)
-                await Task.Delay(200);
+            await User.Until(() => ((JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext).LoadView);
 
             await User.Tap("Quick Fix Garage");
             Assert.IsType<JobDetailsView>(((MasterDetailPage)User.Page).Detail);

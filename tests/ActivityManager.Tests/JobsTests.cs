@@ -24,15 +24,7 @@ namespace ActivityManager.Tests
             return app;
         }
 
-        /// <summary>Waits for what the tasks page does in the background (it runs past the screen's quiet spells).</summary>
-        static async Task Until(Func<bool> done)
-        {
-            for (var waited = 0; !done() && waited < 20000; waited += 200)
-                await Task.Delay(200);
-            await Screen.Settle();
-        }
-
-        static Task Loaded() => Until(() => Tasks.LoadView);
+        static Task Loaded() => User.Until(() => Tasks.LoadView);
 
         static JobsViewModel Tasks => (JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext;
 
@@ -76,7 +68,7 @@ namespace ActivityManager.Tests
             job.IsComplete = true;
             await shared.AddToPendingQueue(job);
             await User.Tap("Sync");
-            await Until(() => !Tasks.IsSyncing);
+            await User.Until(() => !Tasks.IsSyncing);
             Assert.True((bool)server.JobsOf(user).Single(j => (int)j["JobId"] == 5001)["IsSynced"]);
             Assert.DoesNotContain(await shared.GetStoredPendingJobs(), j => j.JobId == 5001);
 
@@ -87,7 +79,7 @@ namespace ActivityManager.Tests
             login.AccessToken = "revoked";
             await shared.SetLoggedUser(login);
             await User.Tap("Sync");
-            await Until(() => !Tasks.IsSyncing);
+            await User.Until(() => !Tasks.IsSyncing);
             Assert.False((bool)server.JobsOf(user).Single(j => (int)j["JobId"] == 5002)["IsComplete"]);
             Assert.Contains(await shared.GetStoredPendingJobs(), j => j.JobId == 5002 && !j.IsSynced);
         }

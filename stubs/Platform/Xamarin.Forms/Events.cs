@@ -46,20 +46,3 @@ namespace Xamarin.Forms
         public bool Cancel { get; set; }
     }
 }
-
-namespace Xamarin.Forms.Maps
-{
-    public readonly struct Position
-    {
-        public Position(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
-        public double Latitude { get; }
-        public double Longitude { get; }
-    }
-
-    public class Pin
-    {
-        public Position Position { get; set; }
-        public string Label { get; set; }
-        public string Address { get; set; }
-    }
-}

@@ -5,6 +5,20 @@ namespace Xamarin.Forms.Maps
 {
     public enum MapType { Street, Satellite, Hybrid }
 
+    public readonly struct Position
+    {
+        public Position(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
+        public double Latitude { get; }
+        public double Longitude { get; }
+    }
+
+    public class Pin
+    {
+        public Position Position { get; set; }
+        public string Label { get; set; }
+        public string Address { get; set; }
+    }
+
     public readonly struct Distance
     {
         Distance(double meters) { Meters = meters; }
