@@ -84,6 +84,18 @@ namespace ActivityManager.Tests
             await Tap("Login");
         }
 
+        /// <summary>Alice's tasks page once loaded, then the job's details, and with start its first page.</summary>
+        public static async Task OpenJob(string company, bool start = true)
+        {
+            await LogIn("alice", "Passw0rd!");
+            await Until(() => ((ActivityManager.Core.ViewModels.JobsViewModel)Detail.BindingContext).LoadView);
+            await Tap(company);
+            if (start)
+                await Tap("Play");
+        }
+
+        public static Page Detail => ((MasterDetailPage)Page).Detail;
+
         /// <summary>The dialogs shown while the action ran.</summary>
         public static async Task<string[]> Shown(Func<Task> action)
         {

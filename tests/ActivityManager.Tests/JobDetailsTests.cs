@@ -1,25 +1,79 @@
+using System.Linq;
 using System.Threading.Tasks;
+using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
+using ActivityManager.Server;
+using ActivityManager.UI.Views;
 using ActivityManager.UI.Views.GlobalMenu;
-using Xamarin.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using MvvmCross;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ActivityManager.Tests
 {
     public class JobDetailsTests
     {
+        static JObject ServerJob(AppHarness app, int jobId) => app.Server.Services.GetRequiredService<ServerState>()
+            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == jobId);
+
         [Fact]
         public async Task TappingAJobShowsItsDetailsWithItsAgenda()
         {
             await using var app = await AppHarness.Start();
-            await User.LogIn("alice", "Passw0rd!");
-            await User.Until(() => ((JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext).LoadView);
-
-            await User.Tap("Quick Fix Garage");
-            Assert.IsType<JobDetailsView>(((MasterDetailPage)User.Page).Detail);
+            await User.OpenJob("Quick Fix Garage", start: false);
+            Assert.IsType<JobDetailsView>(User.Detail);
             Assert.Contains("11:30 - 12:30", Screen.Render());
             Assert.Contains("- Sales review", Screen.Render());
+        }
+
+        [Fact]
+        public async Task StartingAnActivityJobOpensItsProfileWhoseSaveReachesTheServer()
+        {
+            await using var app = await AppHarness.Start();
+            await User.OpenJob("Quick Fix Garage");
+            Assert.IsType<ProfileView>(User.Detail);
+
+            await User.Type("Vehicles repaired a month", "35");
+            await User.Tap("Save");
+            await User.Until(() => (string)ServerJob(app, 5002)["ProfileData"][0]["Value"] == "35");
+            Assert.Equal("35", (string)ServerJob(app, 5002)["ProfileData"][0]["Value"]);
+            var stored = await Mvx.IoCProvider.Resolve<ISharedVariables>().GetJobById("5002");
+            Assert.Equal("35", (string)stored.ProfileData[0].Value);
+            Assert.True(Screen.Menu());
+            Assert.Contains("| Agenda", Screen.Render());
+        }
+
+        [Fact]
+        public async Task StartingAnAuditJobOpensItsDetailsAndOneWithoutProfileDataSaysSo()
+        {
+            await using var app = await AppHarness.Start();
+            await User.OpenJob("Northside Motors");
+            Assert.IsType<AuditDetailsView>(User.Detail);
+            Assert.Contains("- Dealer | entry: [Northside Motors]", Screen.Render());
+            Assert.True(Screen.Menu());
+            Assert.Contains("| Checklist", Screen.Render());
+
+            await User.Tap("Tasks");
+            await User.Tap("AngleRight");
+            await User.Tap("14:00 - 15:00");
+            await User.Tap("Play");
+            Assert.True(((AuditDetailsViewModel)User.Detail.BindingContext).NoDetailsAvalable);
+        }
+
+        [Fact]
+        public async Task SubmittingAProfileWithAnEmptyOrNonNumericRequiredFieldShowsItsMessageAndSubmitsNothing()
+        {
+            await using var app = await AppHarness.Start();
+            await User.OpenJob("Quick Fix Garage");
+
+            await User.Type("Vehicles repaired a month", "");
+            Assert.Contains(await User.Shown(() => User.Tap("Submit")), s => s.Contains("Vehicles repaired a month is required"));
+            await User.Type("Vehicles repaired a month", "many");
+            Assert.Contains(await User.Shown(() => User.Tap("Submit")), s => s.Contains("Vehicles repaired a month needs to be numerical"));
+            Assert.IsType<ProfileView>(User.Detail);
+            Assert.Empty(await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredPendingJobs());
         }
     }
 }
