@@ -52,6 +52,10 @@ namespace ActivityManager.Tests
             await User.OpenJob("Northside Motors");
             Assert.IsType<AuditDetailsView>(User.Detail);
             Assert.Contains("- Dealer | entry: [Northside Motors]", Screen.Render());
+            await User.Type("Date", "10/12/2026");
+            await User.Tap("Save");
+            await User.Until(() => (string)ServerJob(app, 5001)["ProfileData"][1]["Value"] == "10/12/2026");
+            Assert.Equal("10/12/2026", (string)ServerJob(app, 5001)["ProfileData"][1]["Value"]);
             Assert.True(Screen.Menu());
             Assert.Contains("| Checklist", Screen.Render());
 
