@@ -86,8 +86,8 @@ namespace ActivityManager.Host
                 case FontAwesomeLabel icon when icon.Icon != ActivityManager.Core.Models.FontAwesomeIcon.None && icon.Text == ((char)(int)icon.Icon).ToString():
                     yield return $"{indent}({icon.Icon})";
                     yield break;
-                case Label label when !string.IsNullOrEmpty(label.Text):
-                    yield return indent + label.Text;
+                case Label label when !string.IsNullOrEmpty(label.Text ?? label.FormattedText?.ToString()):
+                    yield return indent + (label.Text ?? label.FormattedText.ToString());
                     yield break;
                 case Entry entry:
                     yield return $"{indent}{entry.Placeholder ?? entry.StyleId ?? "entry"}: [{(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}]";

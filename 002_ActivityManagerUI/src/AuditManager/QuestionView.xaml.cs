@@ -1,17 +1,7 @@
-using ActivityManager.Core.InternalServices.DynamicDataProcessing.DataProcessing;
-using ActivityManager.Core.InternalServices.DynamicDataProcessing.Helpers.Controls;
-using ActivityManager.Core.DTOs.DynamicFields;
-using ActivityManager.Core.InternalServices.Interface;
-using ActivityManager.Core.InternalServices.StorageProvider.Interface;
 using ActivityManager.Core.InternalServices.Translation;
 using ActivityManager.UI.CustomControls;
 using ActivityManager.UI.CustomControls.DynamicFields;
-using ActivityManager.UI.Dependency;
-using ActivityManager.UI.ViewModels;
-using ActivityManager.UI.ViewModels.AuditManager;
 using Acr.UserDialogs;
-using AnyForms.Data.Models.Dynamic;
-using Microcharts.Forms;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Forms.Presenters.Attributes;
@@ -19,19 +9,11 @@ using MvvmCross.Forms.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ActivityManager.Core.Models;
-using ActivityManager.Core.Services;
 
 namespace ActivityManager.UI.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, Animated = true, NoHistory = false)]
     public partial class QuestionView : MvxContentPage
     {
-        public QuestionView()
-        {
-            InitializeComponent();
-        }
-
         private sealed class QuestionCellTemplate
         {
             internal object LoadDataTemplate()

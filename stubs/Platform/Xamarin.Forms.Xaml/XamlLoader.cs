@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Xaml
 {

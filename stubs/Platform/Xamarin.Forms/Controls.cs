@@ -35,6 +35,23 @@ namespace Xamarin.Forms
         public LineBreakMode LineBreakMode { get => (LineBreakMode)GetValue(LineBreakModeProperty); set => SetValue(LineBreakModeProperty, value); }
         public int MaxLines { get => (int)GetValue(MaxLinesProperty); set => SetValue(MaxLinesProperty, value); }
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
+
+        FormattedString _formattedText;
+        /// <summary>Text made of spans, each bound in the label's context.</summary>
+        public FormattedString FormattedText { get => _formattedText; set { _formattedText = value; OnBindingContextChanged(); } }
+        public override IEnumerable<Element> LogicalChildren => _formattedText == null ? base.LogicalChildren : base.LogicalChildren.Concat(_formattedText.Spans);
+    }
+
+    public class FormattedString
+    {
+        public IList<Span> Spans { get; } = new List<Span>();
+        public override string ToString() => string.Concat(Spans.Select(s => s.Text));
+    }
+
+    public class Span : Element
+    {
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Span), null, propertyChanged: Label.Changed);
+        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     }
 
     public class Button : View

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
@@ -53,25 +54,6 @@ namespace Xamarin.Forms
 
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public interface INameScope
-    {
-        object FindByName(string name);
-        void RegisterName(string name, object scopedElement);
-    }
-
-    public class NameScope : INameScope
-    {
-        public static void SetNameScope(BindableObject bindable, INameScope value)
-        {
-            if (bindable is Element element)
-                element.NameScope = value;
-        }
-
-        readonly Dictionary<string, object> _names = new Dictionary<string, object>();
-        public object FindByName(string name) => _names.TryGetValue(name, out var value) ? value : null;
-        public void RegisterName(string name, object scopedElement) => _names[name] = scopedElement;
     }
 
     public abstract class Element : BindableObject
@@ -223,5 +205,27 @@ namespace Xamarin.Forms
         public void SendStart() => OnStart();
         public void SendSleep() => OnSleep();
         public void SendResume() => OnResume();
+    }
+}
+
+namespace Xamarin.Forms.Internals
+{
+    public interface INameScope
+    {
+        object FindByName(string name);
+        void RegisterName(string name, object scopedElement);
+    }
+
+    public class NameScope : INameScope
+    {
+        public static void SetNameScope(BindableObject bindable, INameScope value)
+        {
+            if (bindable is Element element)
+                element.NameScope = value;
+        }
+
+        readonly Dictionary<string, object> _names = new Dictionary<string, object>();
+        public object FindByName(string name) => _names.TryGetValue(name, out var value) ? value : null;
+        public void RegisterName(string name, object scopedElement) => _names[name] = scopedElement;
     }
 }

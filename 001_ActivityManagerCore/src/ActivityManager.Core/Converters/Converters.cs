@@ -72,4 +72,13 @@ namespace ActivityManager.Core.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
+
+    /// <summary>A question field's answer as the switch's state: a bool, or its text ("true"/"yes").</summary>
+    public class QuestionConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
+            value is bool answer ? answer : value != null && (string.Equals(value.ToString(), "true", StringComparison.OrdinalIgnoreCase) || string.Equals(value.ToString(), "yes", StringComparison.OrdinalIgnoreCase));
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => value is bool answer && answer;
+    }
 }

@@ -387,5 +387,25 @@ namespace ActivityManager.Core.Models
     [IconId("fa-light fa-screwdriver-wrench")]
     [IconCategory("Web Application Icons")]
     ScrewdriverWrench = 0xF7D9,
+
+    [Description("Tools")]
+    [IconId("fa-light fa-tools")]
+    [IconCategory("Web Application Icons")]
+    Tools = 0xF7D9,
+
+    [Description("Paperclip")]
+    [IconId("fa-light fa-paperclip")]
+    [IconCategory("Web Application Icons")]
+    Paperclip = 0xf0c6,
+
+    [Description("List Alt")]
+    [IconId("fa-light fa-list-alt")]
+    [IconCategory("Web Application Icons")]
+    ListAlt = 0xf022,
+
+    [Description("Hashtag")]
+    [IconId("fa-light fa-hashtag")]
+    [IconCategory("Web Application Icons")]
+    Hashtag = 0xf292,
 }
 }

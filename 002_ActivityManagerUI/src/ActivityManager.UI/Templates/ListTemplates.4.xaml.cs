@@ -6,8 +6,6 @@ using Xamarin.Forms.Internals;
 
 namespace ActivityManager.UI.Templates
 {
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Templates\\ListTemplates.xaml")]
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class ListTemplates : global::Xamarin.Forms.ResourceDictionary
 	{
 		internal static object LoadSectionDataTemplate()

@@ -12,6 +12,9 @@ namespace ActivityManager.UI.Templates
             Add("JobsListTemplate", new DataTemplate(CreateAppointmentCell));
             Add("NotificationsListTemplate", new DataTemplate(CreateNotificationTextCell));
             Add("JobDetailsAgendaTemplate", new DataTemplate(CreateJobDetailsAgendaCell));
+            Add("SectionsListTemplate", new DataTemplate(LoadSectionDataTemplate));
+            Add("ClaimsListTemplate", new DataTemplate(CreateClaimCell));
+            Add("QuestionsListTemplate", new DataTemplate(() => new bp().LoadDataTemplate()));
         }
 
         /// <summary>An agenda item of the job details page: its title and text.</summary>

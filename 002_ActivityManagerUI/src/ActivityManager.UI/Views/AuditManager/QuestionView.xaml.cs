@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ActivityManager.Core.Models.Adapters;
 using ActivityManager.Core.ViewModels;
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;

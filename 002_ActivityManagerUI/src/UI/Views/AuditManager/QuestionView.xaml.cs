@@ -155,9 +155,9 @@ namespace ActivityManager.UI.Views
             InformationEntry.SetBinding(IsVisibleProperty, new Binding("SelectedQuestion.PassedInformationTextbox", BindingMode.OneWay));
             fieldsLayout.Children.Add(InformationEntry);
 
-            AttachmentsButton.SetValue(MarginProperty, new Thickness(5, 0, 0, 0));
-            AttachmentsButton.SetValue(VerticalOptionsProperty, LayoutOptions.EndAndExpand);
-            AttachmentsButton.SetValue(HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+            AttachmentsButton.SetValue(View.MarginProperty, new Thickness(5, 0, 0, 0));
+            AttachmentsButton.SetValue(View.VerticalOptionsProperty, LayoutOptions.EndAndExpand);
+            AttachmentsButton.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             AttachmentsButton.SetValue(HeightRequestProperty, 60d);
             AttachmentsButton.RowDefinitions.Add(new RowDefinition());
             AttachmentsButton.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
@@ -177,7 +177,7 @@ namespace ActivityManager.UI.Views
             PassButton.SetBinding(VisualElement.BackgroundColorProperty, new Binding("SelectedQuestion.PassButtonColor", BindingMode.OneWay));
             PassButton.SetValue(Button.TextColorProperty, Color.Black);
             PassButton.Text = GetTranslation("Pass");
-            PassButton.SetValue(HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+            PassButton.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             PassButton.SetBinding(Button.CommandProperty, new Binding("PassCommand", BindingMode.TwoWay));
             PassButton.SetBinding(Button.CommandParameterProperty, new Binding("SelectedQuestion", BindingMode.OneWay));
             PassButton.Clicked += ScrollToEnd;
@@ -185,7 +185,7 @@ namespace ActivityManager.UI.Views
             FailButton.SetBinding(VisualElement.BackgroundColorProperty, new Binding("SelectedQuestion.FailButtonColor", BindingMode.OneWay));
             FailButton.SetValue(Button.TextColorProperty, Color.Black);
             FailButton.Text = GetTranslation("Fail");
-            FailButton.SetValue(HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+            FailButton.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             FailButton.SetBinding(Button.CommandProperty, new Binding("FailCommand", BindingMode.TwoWay));
             FailButton.SetBinding(Button.CommandParameterProperty, new Binding("SelectedQuestion", BindingMode.OneWay));
             FailButton.Clicked += ScrollToEnd;
@@ -193,7 +193,7 @@ namespace ActivityManager.UI.Views
             LetButton.SetBinding(VisualElement.BackgroundColorProperty, new Binding("SelectedQuestion.LetButtonColor", BindingMode.OneWay));
             LetButton.SetValue(Button.TextColorProperty, Color.Black);
             LetButton.Text = GetTranslation("Let");
-            LetButton.SetValue(HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+            LetButton.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             LetButton.SetBinding(Button.CommandProperty, new Binding("LetCommand", BindingMode.TwoWay));
             LetButton.SetBinding(Button.CommandParameterProperty, new Binding("SelectedQuestion", BindingMode.OneWay));
             LetButton.Clicked += ScrollToEnd;
