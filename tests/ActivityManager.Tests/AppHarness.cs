@@ -84,12 +84,14 @@ namespace ActivityManager.Tests
             await Tap("Login");
         }
 
-        /// <summary>Alice's tasks page once loaded, then the job's details, and with start its first page.</summary>
-        public static async Task OpenJob(string company, bool start = true)
+        /// <summary>Alice's tasks page once loaded (on tomorrow's date when asked), then the job's details, and with start its first page.</summary>
+        public static async Task OpenJob(string job, bool start = true, bool tomorrow = false)
         {
             await LogIn("alice", "Passw0rd!");
             await Until(() => ((ActivityManager.Core.ViewModels.JobsViewModel)Detail.BindingContext).LoadView);
-            await Tap(company);
+            if (tomorrow)
+                await Tap("AngleRight");
+            await Tap(job);
             if (start)
                 await Tap("Play");
         }

@@ -81,11 +81,7 @@ namespace ActivityManager.Tests
         public async Task AWarrantyJobsClaimOpensItsOwnChecklist()
         {
             await using var app = await AppHarness.Start();
-            await User.LogIn("alice", "Passw0rd!");
-            await User.Until(() => ((JobsViewModel)User.Detail.BindingContext).LoadView);
-            await User.Tap("AngleRight");
-            await User.Tap("14:00 - 15:00");
-            await User.Tap("Play");
+            await User.OpenJob("14:00 - 15:00", tomorrow: true);
             Assert.True(Screen.Menu());
             await User.Tap("Claims");
             Assert.IsType<ClaimsView>(User.Detail);

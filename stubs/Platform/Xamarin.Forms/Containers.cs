@@ -92,7 +92,7 @@ namespace Xamarin.Forms
     }
 
     /// <summary>Builds a view or cell for an item.</summary>
-    public class DataTemplate
+    public class DataTemplate : Internals.IDataTemplate
     {
         readonly Func<object> _loadTemplate;
 
@@ -102,10 +102,11 @@ namespace Xamarin.Forms
 
         public Type Type { get; }
 
-        public virtual object CreateContent() => _loadTemplate?.Invoke();
+        public virtual object CreateContent() => (LoadTemplate ?? _loadTemplate)?.Invoke();
 
-        /// <summary>Set by the XAML loader for templates written inline.</summary>
+        /// <summary>Set by the XAML loader for templates written inline, and by compiled templates.</summary>
         internal Func<object> LoadTemplate { get; set; }
+        Func<object> Internals.IDataTemplate.LoadTemplate { get => LoadTemplate; set => LoadTemplate = value; }
 
         public object CreateContent(object item, BindableObject container)
         {

@@ -210,6 +210,11 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Internals
 {
+    public interface IDataTemplate
+    {
+        Func<object> LoadTemplate { get; set; }
+    }
+
     public interface INameScope
     {
         object FindByName(string name);
@@ -218,6 +223,8 @@ namespace Xamarin.Forms.Internals
 
     public class NameScope : INameScope
     {
+        public static INameScope GetNameScope(BindableObject bindable) => (bindable as Element)?.NameScope;
+
         public static void SetNameScope(BindableObject bindable, INameScope value)
         {
             if (bindable is Element element)

@@ -278,6 +278,11 @@ namespace Xamarin.Forms.Xaml
     [Flags]
     public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
 
+    public class XamlParseException : Exception
+    {
+        public XamlParseException(string message) : base(message) { }
+    }
+
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
     public sealed class XamlCompilationAttribute : Attribute
     {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
         internal object LoadComplianceRowTemplate()

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace ActivityManager.UI.Templates
 {
@@ -15,6 +16,19 @@ namespace ActivityManager.UI.Templates
             Add("SectionsListTemplate", new DataTemplate(LoadSectionDataTemplate));
             Add("ClaimsListTemplate", new DataTemplate(CreateClaimCell));
             Add("QuestionsListTemplate", new DataTemplate(() => new bp().LoadDataTemplate()));
+            Add("SummaryQuestionContentTemplate", new DataTemplate(CreateSummaryQuestionContent));
+        }
+
+        /// <summary>The questions of an opened summary section, a compliance row each.</summary>
+        private object CreateSummaryQuestionContent()
+        {
+            var questions = new StackLayout { StyleId = "QuestionView" };
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(questions, nameScope);
+            nameScope.RegisterName("QuestionView", questions);
+            questions.SetBinding(BindableLayout.ItemsSourceProperty, "Questions");
+            BindableLayout.SetItemTemplate(questions, new DataTemplate(LoadComplianceRowTemplate));
+            return questions;
         }
 
         /// <summary>An agenda item of the job details page: its title and text.</summary>

@@ -1,25 +1,9 @@
-using ActivityManager.Core.ViewModels;
-using ActivityManager.UI.Helpers;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using Microcharts.Forms;
 using MvvmCross.Forms.Views;
-using MvvmCross.Forms.Presenters.Attributes;
-using ActivityManager.Core.Models;
-using Microcharts;
-using SkiaSharp;
-using ActivityManager.Core.InternalServices.Translation;
 using ActivityManager.UI.CustomControls;
 
 namespace ActivityManager.UI.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(
-        MasterDetailPosition.Detail,
-        Position = MasterDetailPosition.Detail,
-        NoHistory = false,
-        Animated = true
-    )]
     public partial class SummaryView : MvxContentPage
     {
         private View CreateSectionsView()
@@ -105,31 +89,6 @@ namespace ActivityManager.UI.Views
 
             sectionsContainer.Children.Add(sectionsGrid);
             return sectionsContainer;
-        }
-
-        private CustomLabel CreateHeaderLabel(string textKey, int column, LayoutOptions horizontalOptions)
-        {
-            var label = new CustomLabel();
-            Grid.SetRow(label, 0);
-            Grid.SetColumn(label, column);
-            label.Text = (string)((IMarkupExtension)new TranslateExtension { Text = textKey }).ProvideValue(null);
-            label.Margin = new Thickness(0, 0, 0, 0);
-            label.BackgroundColor = Color.Transparent;
-            label.VerticalOptions = LayoutOptions.CenterAndExpand;
-            label.HorizontalOptions = horizontalOptions;
-            label.TextColor = GetLabelTextColor();
-            label.FontAttributes = FontAttributes.Bold;
-            label.FontSize = new OnIdiom<double> { Phone = 10d, Tablet = 12d, Desktop = 12d };
-            return label;
-        }
-
-        private Color GetLabelTextColor()
-        {
-            if (Resources != null && Resources.TryGetValue("labelTextColor", out var pageColor))
-            {
-                return (Color)pageColor;
-            }
-            return (Color)Application.Current.Resources["labelTextColor"];
         }
     }
 }

@@ -1,13 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using MvvmCross.Forms.Presenters.Attributes;
-using ActivityManager.Forms.Services;
-using ActivityManager.Core.ViewModels.AuditManager;
-using Xamarin.Forms.Maps;
-using ActivityManager.Forms.Helpers;
-using ActivityManager.Forms.XControls;
-using ActivityManager.Core.InternalServices.Translation;
-using Xamarin.CommunityToolkit.Helpers;
 using ActivityManager.Core.Models;
 using MvvmCross.Forms.Views;
 using Xamarin.CommunityToolkit.UI.Views;
@@ -15,8 +6,6 @@ using ActivityManager.UI.CustomControls;
 
 namespace ActivityManager.UI.Views
 {
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, Animated = true, NoHistory = false)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SummaryView : MvxContentPage
     {
         private object LoadClaimTemplate()

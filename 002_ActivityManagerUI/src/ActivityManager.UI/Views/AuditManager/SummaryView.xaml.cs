@@ -2,6 +2,7 @@ using ActivityManager.Core.InternalServices.Translation;
 using ActivityManager.Core.Models;
 using ActivityManager.UI.CustomControls;
 using MvvmCross.Forms.Views;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -10,6 +11,40 @@ namespace ActivityManager.UI.Views
 {
     public partial class SummaryView : MvxContentPage
     {
+        private CustomScrollView ScrollContent;
+        private StackLayout DisplayedClaimsView;
+        private StackLayout DisplayedSectionView;
+        private StackLayout SectionView;
+
+        /// <summary>A claim of the summary: its header and, opened, its sections.</summary>
+        private sealed class ClaimTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SummaryView root;
+
+            internal object LoadDataTemplate() => root.LoadClaimTemplate();
+        }
+
+        /// <summary>A section of the summary: its totals and, opened, its questions.</summary>
+        private sealed class SectionTemplateLoader
+        {
+            internal object[] parentValues;
+            internal SummaryView root;
+
+            internal object LoadDataTemplate() => root.CreateSectionItemView();
+        }
+
+        private object LoadClaimDetailsTemplate()
+        {
+            var sections = CreateSectionsView();
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(sections, nameScope);
+            nameScope.RegisterName("SectionView", ((Layout<View>)((Layout<View>)sections).Children[0]).Children.First(x => x.StyleId == "SectionView"));
+            return sections;
+        }
+
+        private View CreateSectionItemView() => (View)CreateSectionExpander();
+
         private void InitializeComponent()
         {
             ScrollContent = new CustomScrollView();

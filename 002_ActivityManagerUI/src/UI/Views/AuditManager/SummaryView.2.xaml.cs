@@ -1,11 +1,6 @@
-using ActivityManager.Core.Constants;
 using ActivityManager.Core.Models;
 using ActivityManager.UI.CustomControls;
-using Microcharts;
-using Microcharts.Forms;
-using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
-using SkiaSharp;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -13,8 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Views
 {
-    [MvxMasterDetailPagePresentation(Animated = true, NoHistory = false, Position = MasterDetailPosition.Detail)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SummaryView : MvxContentPage
     {
         private DataTemplate CreateSectionTemplate()

@@ -9,7 +9,6 @@ using MvvmCross.Forms.Presenters.Attributes;
 using ActivityManager.Core.ViewModels;
 using MvvmCross.Forms.Views;
 using ActivityManager.UI.CustomControls;
-using ActivityManager.Core.Models.PurchaseReport;
 
 namespace ActivityManager.UI.Views
 {
