@@ -21,7 +21,7 @@ namespace Xamarin.Forms.Xaml
                     return Convert.ChangeType(Device_NamedSizes.Size(named), underlying, CultureInfo.InvariantCulture);
                 return Convert.ChangeType(double.Parse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture), underlying, CultureInfo.InvariantCulture);
             }
-            if (underlying == typeof(int) || underlying == typeof(long) || underlying == typeof(short) || underlying == typeof(byte))
+            if (underlying == typeof(int) || underlying == typeof(uint) || underlying == typeof(long) || underlying == typeof(short) || underlying == typeof(byte))
                 return Convert.ChangeType(long.Parse(text.Trim(), CultureInfo.InvariantCulture), underlying, CultureInfo.InvariantCulture);
             if (underlying.IsEnum)
                 return Enum.Parse(underlying, text.Replace('|', ',').Trim(), true);

@@ -82,6 +82,8 @@ namespace Xamarin.Forms.Xaml
             string clrNamespace;
             if (ns == FormsNamespace)
                 clrNamespace = "Xamarin.Forms";
+            else if (ns == "http://xamarin.com/schemas/2020/toolkit")
+                clrNamespace = "Xamarin.CommunityToolkit.UI.Views";
             else if (ns.StartsWith("clr-namespace:"))
                 clrNamespace = ns.Substring("clr-namespace:".Length).Split(';')[0];
             else if (ns == X.NamespaceName)

@@ -28,5 +28,7 @@ namespace ActivityManager.UI.CustomControls
         public float ChartLabelSize { get; set; }
 
         public float ChartMargin { get; set; }
+
+        public float ChartLineSize { get; set; }
     }
 }

@@ -33,6 +33,9 @@ namespace ActivityManager.Core.Models.Job
         public bool IsSynced { get; set; }
         public bool RePush { get; set; }
         public DateTime? Pushed { get; set; }
+        /// <summary>Submitted: green once the server holds it, orange while it is on the device only.</summary>
+        public Color JobState => IsSynced ? Color.Green : Color.Orange;
+        public string SubmittedDateTimeString => Pushed?.ToLocalTime().ToString("dd MMM yyyy HH:mm") ?? string.Empty;
         public double ChartMaxValue { get; set; }
 
         public Color CircleColor

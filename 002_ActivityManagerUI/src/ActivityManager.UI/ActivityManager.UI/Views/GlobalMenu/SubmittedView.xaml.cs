@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Linq;
 using ActivityManager.Core;
-using ActivityManager.Core.AppLinks;
 using ActivityManager.Core.InternalServices.DeviceService;
 using ActivityManager.Core.ViewModels;
 using MvvmCross.Forms.Presenters.Attributes;
