@@ -80,8 +80,16 @@ namespace Xamarin.Essentials
 
     public static class FilePicker
     {
-        /// <summary>Picks the blank placeholder image, as a user picking a photo would.</summary>
-        public static Task<FileResult> PickAsync(PickOptions options = null) => Task.FromResult(new FileResult(Placeholder.NewImageFile()));
+        /// <summary>The file the next pick gives, when a test's own call sets it.</summary>
+        public static string NextPick { get; set; }
+
+        /// <summary>Picks the blank placeholder image, as a user picking a photo would (or the file a test set).</summary>
+        public static Task<FileResult> PickAsync(PickOptions options = null)
+        {
+            var path = NextPick ?? Placeholder.NewImageFile();
+            NextPick = null;
+            return Task.FromResult(new FileResult(path));
+        }
     }
 
     /// <summary>Opens a link (a phone number, a page) in the phone's app for it: here it prints the link.</summary>

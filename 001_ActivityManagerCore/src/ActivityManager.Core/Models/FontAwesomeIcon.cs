@@ -407,5 +407,10 @@ namespace ActivityManager.Core.Models
     [IconId("fa-light fa-hashtag")]
     [IconCategory("Web Application Icons")]
     Hashtag = 0xf292,
+
+    [Description("Circle Regular")]
+    [IconId("fa-regular fa-circle")]
+    [IconCategory("Web Application Icons")]
+    CircleRegular = 0xf111,
 }
 }

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 namespace ActivityManager.UI.Templates
 {
@@ -16,20 +15,12 @@ namespace ActivityManager.UI.Templates
             Add("SectionsListTemplate", new DataTemplate(LoadSectionDataTemplate));
             Add("ClaimsListTemplate", new DataTemplate(CreateClaimCell));
             Add("QuestionsListTemplate", new DataTemplate(() => new bp().LoadDataTemplate()));
-            Add("SummaryQuestionContentTemplate", new DataTemplate(CreateSummaryQuestionContent));
+            Add("SummaryQuestionContentTemplate", new DataTemplate(LoadQuestionView));
+            Add("AttachmentsListTemplate", new DataTemplate(new FileItemTemplate { root = this }.LoadDataTemplate));
         }
 
-        /// <summary>The questions of an opened summary section, a compliance row each.</summary>
-        private object CreateSummaryQuestionContent()
-        {
-            var questions = new StackLayout { StyleId = "QuestionView" };
-            var nameScope = new NameScope();
-            NameScope.SetNameScope(questions, nameScope);
-            nameScope.RegisterName("QuestionView", questions);
-            questions.SetBinding(BindableLayout.ItemsSourceProperty, "Questions");
-            BindableLayout.SetItemTemplate(questions, new DataTemplate(LoadComplianceRowTemplate));
-            return questions;
-        }
+        /// <summary>A question of an opened summary section: its compliance row.</summary>
+        private object LoadQuestionItemView() => LoadComplianceRowTemplate();
 
         /// <summary>An agenda item of the job details page: its title and text.</summary>
         private static object CreateJobDetailsAgendaCell()

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
         private object LoadQuestionView()

@@ -350,7 +350,7 @@ namespace ActivityManager.Core.ViewModels
             {
                 using (UserDialogs.Instance.Loading(WorkingTranslated))
                 {
-                    if (SelectedQuestion.DeletedAttachments == null)
+                    if (SelectedQuestion != null && SelectedQuestion.DeletedAttachments == null)
                     {
                         SelectedQuestion.DeletedAttachments = new List<AttachmentModel>();
                     }
@@ -364,7 +364,7 @@ namespace ActivityManager.Core.ViewModels
                             foreach (var attachment in previousAttachments)
                             {
                                 attachment.IsDeletedOnDevice = true;
-                                SelectedQuestion.DeletedAttachments.Add(attachment);
+                                SelectedQuestion?.DeletedAttachments.Add(attachment);
                             }
                         }
                         existingAttachments?.RemoveAll(c => c.AttachmentId == attachmentId);
@@ -375,8 +375,6 @@ namespace ActivityManager.Core.ViewModels
 
                         NoAttachments = DisplayedAttachmentsList == null || DisplayedAttachmentsList.Count <= 0;
                         ShowAttachmentsList = !NoAttachments;
-                        SelectedQuestion.AttachmentsCount.Value = DisplayedAttachmentsList.Count;
-                        await UpdateQuestion(SelectedSection).ConfigureAwait(false);
                     }
                     else
                     {
