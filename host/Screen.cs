@@ -162,7 +162,9 @@ namespace ActivityManager.Host
             if (text.StartsWith("[ ] "))
             {
                 var row = elements.OfType<ListView>().SelectMany(l => l.Cells).FirstOrDefault(c => Lines(c, "").Any(l => l.Contains(text.Substring(4), StringComparison.OrdinalIgnoreCase)));
-                var blank = row == null ? null : Visible(row).OfType<Button>().FirstOrDefault(b => string.IsNullOrEmpty(b.Text));
+                // the topmost blank button that does something (later children lie on top)
+                var blank = row == null ? null : Visible(row).OfType<Button>().LastOrDefault(b => string.IsNullOrEmpty(b.Text) && b.Command != null)
+                    ?? Visible(row).OfType<Button>().FirstOrDefault(b => string.IsNullOrEmpty(b.Text));
                 blank?.SendClicked();
                 return blank != null;
             }

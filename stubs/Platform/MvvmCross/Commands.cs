@@ -11,7 +11,17 @@ namespace MvvmCross.Base
     {
         static int _count;
 
-        public static bool IsBusy => Volatile.Read(ref _count) > 0;
+        static int _waiting;
+
+        public static bool IsBusy => Volatile.Read(ref _count) - Volatile.Read(ref _waiting) > 0;
+
+        /// <summary>A task that waits for the user (a page opened for a result) does not count as busy.</summary>
+        public static async Task<T> WaitingForUser<T>(Task<T> task)
+        {
+            Interlocked.Increment(ref _waiting);
+            try { return await task; }
+            finally { Interlocked.Decrement(ref _waiting); }
+        }
 
         public static Task Track(Task task)
         {

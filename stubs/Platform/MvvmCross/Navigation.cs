@@ -106,7 +106,8 @@ namespace MvvmCross.Navigation
             }), Show);
             try
             {
-                return (TResult)await completion.Task;
+                // the page waits for its user: that is not work in progress
+                return (TResult)await MvvmCross.Base.MvxBusy.WaitingForUser(completion.Task);
             }
             catch (TaskCanceledException)
             {

@@ -300,6 +300,7 @@ namespace ActivityManager.Core.ViewModels
                     var actionsList = SelectedJob.LastMeetingKeyPointsModel.Actions;
 
                     actionsList?.RemoveAll(x => x.ActionId == SelectedItem.ActionId);
+                    await UpdateActions(actionsList);
                 }
             }
 
@@ -390,7 +391,7 @@ namespace ActivityManager.Core.ViewModels
             {
                 OpenTranslated = OpenTranslated,
                 ClosedTranslated = ClosedTranslated,
-                ActionId = new Guid(),
+                ActionId = Guid.NewGuid(),
                 StatusOpen = true,
                 AgendaMode = AgendaMode,
                 Command = CloseActionCommand
@@ -410,7 +411,7 @@ namespace ActivityManager.Core.ViewModels
 
                     actionsList.Add(resultActionModel);
 
-                    SelectedJob.Agenda.Where(a => a.AgendaItemId == AgendaItem.AgendaItemId).FirstOrDefault().Actions.AddRange(actionsList);
+                    SelectedJob.Agenda.Where(a => a.AgendaItemId == AgendaItem.AgendaItemId).FirstOrDefault().Actions = actionsList;
 
                     await UpdateAgenda(SelectedJob.Agenda);
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using Xamarin.Forms;
 
 namespace ActivityManager.Core.Models.Actions
 {
@@ -31,10 +32,17 @@ namespace ActivityManager.Core.Models.Actions
                 statusOpen = value;
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(StatusText));
+                OnPropertyChanged(nameof(StatusColor));
             }
         }
 
         public string StatusText => StatusOpen ? OpenTranslated : ClosedTranslated;
+        public Color StatusColor => StatusOpen ? Color.Green : Color.Red;
+
+        public string TitleLabel => $"{TitleTranslated}: {Title}";
+        public string ResponsiblePartyLabel => $"{ResponsiblePartyTranslated}: {ResponsibleParty?.Name}";
+        public string ResponsibleNameLabel => $"{ResponsibleNameTranslated}: {ResponsibleName}";
+        public string DueDateLabel => $"{DueDateTranslated}: {DueDate:d}";
 
         public string TitleTranslated { get; set; }
         public string ResponsiblePartyTranslated { get; set; }

@@ -1,17 +1,10 @@
 using ActivityManager.UI.CustomControls;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
-        public ListTemplates()
-        {
-            InitializeComponent();
-        }
-
         internal object LoadActivityItemTemplate()
         {
             var frame = new CustomFrame

@@ -1,0 +1,66 @@
+using System.Linq;
+using System.Threading.Tasks;
+using ActivityManager.Host;
+using ActivityManager.Server;
+using ActivityManager.UI.Views;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ActivityManager.Tests
+{
+    public class ActionsTests
+    {
+        static JArray ServerActions(AppHarness app) => (JArray)app.Server.Services.GetRequiredService<ServerState>()
+            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == 5002)["LastMeetingKeyPointsModel"]["Actions"];
+
+        static async Task AddTwoActions(AppHarness app)
+        {
+            await User.OpenJob("Quick Fix Garage");
+            Assert.True(Screen.Menu());
+            await User.Tap("Actions");
+            Assert.IsType<ActionsView>(User.Detail);
+            foreach (var title in new[] { "Send the price list", "Book a training" })
+            {
+                await User.Tap("Plus");
+                Assert.IsType<ActionsDetailsView>(User.Detail);
+                await User.Type("Action", title);
+                await User.Tap("Save");
+            }
+            await User.Until(() => ServerActions(app).Count == 2);
+        }
+
+        [Fact]
+        public async Task ActionsAddedAndEditedKeepTheirOwnIdsOnTheServer()
+        {
+            await using var app = await AppHarness.Start();
+            await AddTwoActions(app);
+            User.Answer("Edit Action");
+            await User.Tap("Title: Book a training");
+            await User.Type("Action", "Book two trainings");
+            await User.Tap("Save");
+
+            await User.Until(() => ServerActions(app).Any(a => (string)a["Title"] == "Book two trainings"));
+            var actions = ServerActions(app);
+            Assert.Equal(new[] { "Send the price list", "Book two trainings" }, actions.Select(a => (string)a["Title"]));
+            Assert.Equal(2, actions.Select(a => (string)a["ActionId"]).Distinct().Count());
+        }
+
+        [Fact]
+        public async Task ClosingAndDeletingAnActionReachTheServer()
+        {
+            await using var app = await AppHarness.Start();
+            await AddTwoActions(app);
+
+            await User.Tap("[ ] Send the price list");
+            Assert.Contains("Send the price list | Responsible Party: | Responsible Name: | Due Date: " + System.DateTime.Now.AddDays(7).ToString("d") + " | [ ] | Closed", Screen.Render());
+            await User.Until(() => ServerActions(app).Any(a => (bool)a["StatusOpen"] == false));
+            Assert.False((bool)ServerActions(app).Single(a => (string)a["Title"] == "Send the price list")["StatusOpen"]);
+
+            User.Answer("Delete Action");
+            await User.Tap("Title: Book a training");
+            await User.Until(() => ServerActions(app).Count == 1);
+            Assert.Equal("Send the price list", (string)ServerActions(app).Single()["Title"]);
+        }
+    }
+}
