@@ -17,8 +17,7 @@ namespace ActivityManager.Tests
         static async Task AddTwoActions(AppHarness app)
         {
             await User.OpenJob("Quick Fix Garage");
-            Assert.True(Screen.Menu());
-            await User.Tap("Actions");
+            await User.Menu("Actions");
             Assert.IsType<ActionsView>(User.Detail);
             foreach (var title in new[] { "Send the price list", "Book a training" })
             {

@@ -96,6 +96,13 @@ namespace ActivityManager.Tests
                 await Tap("Play");
         }
 
+        /// <summary>Opens the menu and taps its entry.</summary>
+        public static async Task Menu(string entry)
+        {
+            Assert.True(Screen.Menu());
+            await Tap(entry);
+        }
+
         public static Page Detail => ((MasterDetailPage)Page).Detail;
 
         /// <summary>The dialogs shown while the action ran.</summary>

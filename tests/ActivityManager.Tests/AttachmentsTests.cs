@@ -22,8 +22,7 @@ namespace ActivityManager.Tests
         static async Task AtTheAppendices()
         {
             await User.OpenJob("Quick Fix Garage");
-            Assert.True(Screen.Menu());
-            await User.Tap("Appendices");
+            await User.Menu("Appendices");
             Assert.IsType<AttachmentsView>(User.Detail);
         }
 

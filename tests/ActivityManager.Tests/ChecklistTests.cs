@@ -21,8 +21,7 @@ namespace ActivityManager.Tests
         static async Task AtQuestion(string question)
         {
             await User.OpenJob("Northside Motors");
-            Assert.True(Screen.Menu());
-            await User.Tap("Checklist");
+            await User.Menu("Checklist");
             Assert.IsType<ChecklistView>(User.Detail);
             await User.Tap("Workshop");
             Assert.IsType<QuestionListView>(User.Detail);
@@ -82,8 +81,7 @@ namespace ActivityManager.Tests
         {
             await using var app = await AppHarness.Start();
             await User.OpenJob("14:00 - 15:00", tomorrow: true);
-            Assert.True(Screen.Menu());
-            await User.Tap("Claims");
+            await User.Menu("Claims");
             Assert.IsType<ClaimsView>(User.Detail);
             await User.Tap("WC-1001");
             Assert.IsType<ChecklistView>(User.Detail);

@@ -55,8 +55,7 @@ namespace ActivityManager.Tests
             await User.Type("Username", "alice");
             await User.Type("Password", "Passw0rd!");
             await User.Tap("Login");
-            Assert.True(Screen.Menu());
-            await User.Tap("My Account");
+            await User.Menu("My Account");
             Assert.Contains("Alice Auditor (alice)", Screen.Render());
             Assert.Contains("Logs last sent: N/A", Screen.Render());
 

@@ -41,8 +41,7 @@ namespace ActivityManager.Tests
             await using (var app = await LoggedIn("alice", "Passw0rd!"))
             {
                 Assert.Equal(GlobalTargets, Menu.MenuItems.Select(m => m.ViewModel));
-                Assert.True(Screen.Menu());
-                await User.Tap("Tasks");
+                await User.Menu("Tasks");
                 Assert.IsType<JobsView>(((MasterDetailPage)User.Page).Detail);
                 var entries = await ActivityMenu();
                 Assert.Contains("PriceEnquiryViewModel", entries);
@@ -60,8 +59,7 @@ namespace ActivityManager.Tests
         public async Task LogOutClearsTheTokenKeepsTheClientAndReachesTheLoginFormAgainAfterARestart()
         {
             await using var app = await LoggedIn("alice", "Passw0rd!");
-            Assert.True(Screen.Menu());
-            await User.Tap("Log Out");
+            await User.Menu("Log Out");
             Assert.IsType<LoginView>(User.Page);
             var stored = JsonConvert.DeserializeObject<StoredLogin>(File.ReadAllText(app.SystemFile("StoredLogin.json")));
             Assert.True(string.IsNullOrEmpty(stored.AccessToken));

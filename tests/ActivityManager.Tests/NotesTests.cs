@@ -18,8 +18,7 @@ namespace ActivityManager.Tests
         {
             var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
-            Assert.True(Screen.Menu());
-            await User.Tap(entry);
+            await User.Menu(entry);
             return app;
         }
 

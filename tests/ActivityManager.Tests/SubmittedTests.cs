@@ -25,18 +25,15 @@ namespace ActivityManager.Tests
         static async Task<JobListModel> SubmitTheAuditJob(bool offline = false)
         {
             await User.OpenJob("Northside Motors");
-            Assert.True(Screen.Menu());
-            await User.Tap("Checklist");
+            await User.Menu("Checklist");
             await User.Tap("Workshop");
             await User.Tap("Is the workshop clean?");
             await User.Tap("Pass");
-            Assert.True(Screen.Menu());
-            await User.Tap("Summary");
+            await User.Menu("Summary");
             ApplicationSettings.DebugOnlineToggle = !offline;
             await User.Tap("Submit");
             await User.Until(() => ((JobsViewModel)User.Detail.BindingContext).LoadView);
-            Assert.True(Screen.Menu());
-            await User.Tap("Submitted");
+            await User.Menu("Submitted");
             await User.Until(() => Submitted.LoadView);
             return Submitted.DisplayedJobs.Single();
         }

@@ -16,22 +16,16 @@ namespace ActivityManager.Tests
     {
         static SummaryViewModel Summary => (SummaryViewModel)User.Detail.BindingContext;
 
-        static async Task Open(string page)
-        {
-            Assert.True(Screen.Menu());
-            await User.Tap(page);
-        }
-
         static async Task AnswerTheWorkshop()
         {
             await User.OpenJob("Northside Motors");
-            await Open("Checklist");
+            await User.Menu("Checklist");
             await User.Tap("Workshop");
             await User.Tap("Is the workshop clean?");
             await User.Tap("Pass");
             await User.Tap("AngleRight");
             await User.Tap("Fail");
-            await Open("Summary");
+            await User.Menu("Summary");
             Assert.IsType<SummaryView>(User.Detail);
         }
 
@@ -67,7 +61,7 @@ namespace ActivityManager.Tests
         {
             await using var app = await AppHarness.Start();
             await User.OpenJob("Northside Motors");
-            await Open("Summary");
+            await User.Menu("Summary");
 
             Assert.Contains(await User.Shown(() => User.Tap("Submit")), s => s.Contains("Question 1 needs an answer"));
             Assert.IsType<SummaryView>(User.Detail);
@@ -79,7 +73,7 @@ namespace ActivityManager.Tests
         {
             await using var app = await AppHarness.Start();
             await User.OpenJob("14:00 - 15:00", tomorrow: true);
-            await Open("Summary");
+            await User.Menu("Summary");
             Assert.Equal("WC-1001", Summary.DisplayedSummary.Claims.Single().ClaimNumber);
             Assert.Contains("WC-1001", Screen.Render());
         }

@@ -2,6 +2,7 @@
 // answer (confirm, action sheet) comes from a queue that the host or a test's own call fills; with
 // none queued a confirm answers OK and an action sheet answers its cancel button.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
@@ -137,7 +138,10 @@ namespace Acr.UserDialogs
 
         public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
-            var answer = NextAnswer() ?? cancel;
+            // the user can only choose a button the sheet shows
+            var answer = NextAnswer();
+            if (answer != destructive && !(buttons ?? new string[0]).Contains(answer))
+                answer = cancel;
             Show($"[action sheet] {title}: {string.Join(" | ", buttons ?? new string[0])} -> {answer}");
             return Task.FromResult(answer);
         }

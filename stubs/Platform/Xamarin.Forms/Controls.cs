@@ -36,11 +36,16 @@ namespace Xamarin.Forms
         public int MaxLines { get => (int)GetValue(MaxLinesProperty); set => SetValue(MaxLinesProperty, value); }
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
 
+        public TextDecorations TextDecorations { get; set; }
+
         FormattedString _formattedText;
         /// <summary>Text made of spans, each bound in the label's context.</summary>
         public FormattedString FormattedText { get => _formattedText; set { _formattedText = value; OnBindingContextChanged(); } }
         public override IEnumerable<Element> LogicalChildren => _formattedText == null ? base.LogicalChildren : base.LogicalChildren.Concat(_formattedText.Spans);
     }
+
+    [Flags]
+    public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
 
     public class FormattedString
     {

@@ -16,6 +16,7 @@ namespace ActivityManager.UI.Templates
             Add("ClaimsListTemplate", new DataTemplate(CreateClaimCell));
             Add("QuestionsListTemplate", new DataTemplate(() => new bp().LoadDataTemplate()));
             Add("SummaryQuestionContentTemplate", new DataTemplate(LoadQuestionView));
+            Add("AgendaItemsListTemplate", new DataTemplate(new AgendaItemTemplateLoader().LoadDataTemplate));
             Add("ActionsListTemplate", new DataTemplate(LoadActivityItemTemplate));
             Add("AttachmentsListTemplate", new DataTemplate(new FileItemTemplate { root = this }.LoadDataTemplate));
         }

@@ -274,7 +274,7 @@ namespace ActivityManager.Core.ViewModels
 
                     var newActionItem = new ActionPresentationModel(null, null, null, null, false)
                     {
-                        ActionId = Guid.Empty,
+                        ActionId = Guid.NewGuid(),
                         StatusOpen = true,
                     };
 

@@ -5,15 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Templates\\ListTemplates.xaml")]
     public partial class ListTemplates : ResourceDictionary
     {
-        public ListTemplates()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class AgendaItemTemplateLoader
         {
             internal object LoadDataTemplate()

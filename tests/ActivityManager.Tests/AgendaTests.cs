@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using ActivityManager.Core.ViewModels;
+using ActivityManager.Host;
+using ActivityManager.Server;
+using ActivityManager.UI.Views;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ActivityManager.Tests
+{
+    public class AgendaTests
+    {
+        static JObject ServerJob(AppHarness app) => app.Server.Services.GetRequiredService<ServerState>()
+            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == 5002);
+
+        static string[] Agenda => ((AgendaViewModel)User.Detail.BindingContext).DisplayedAgendaItemsList.Select(x => x.Title).ToArray();
+
+        static async Task<NextAppointmentViewModel> BookTheNextVisit()
+        {
+            await User.OpenJob("Quick Fix Garage");
+            await User.Menu("Next Visit");
+            var next = (NextAppointmentViewModel)User.Detail.BindingContext;
+            await User.Until(() => next.SpecialDates != null);
+            Assert.True(Screen.Toggle("BookingSwitch"));
+            return next;
+        }
+
+        static Task<string[]> Pick(string field, string item) => User.Shown(() =>
+        {
+            Assert.True(Screen.Pick(field, item));
+            return Screen.Settle();
+        });
+
+        [Fact]
+        public async Task AnAddedAgendaItemIsEditedAndDeletedWhileTheCompulsoryOneCannotBeDeleted()
+        {
+            await using var app = await AppHarness.Start();
+            await User.OpenJob("Quick Fix Garage");
+            await User.Menu("Agenda");
+            await User.Tap("Plus");
+            Assert.IsType<AgendaDetailsView>(User.Detail);
+            await User.Type("AgendaItemTitle", "Stock check");
+            await User.Tap("Save");
+            Assert.Equal(new[] { "Sales review", "Stock check" }, Agenda);
+
+            User.Answer("Edit Agenda Item");
+            await User.Tap("Stock check");
+            await User.Type("AgendaItemTitle", "Stock count");
+            await User.Tap("Save");
+            Assert.Equal(new[] { "Sales review", "Stock count" }, Agenda);
+
+            User.Answer("Delete agenda item");
+            Assert.Contains(await User.Shown(() => User.Tap("Sales review")), s => s.Contains("View actions for this agenda item | Edit Agenda Item ->"));
+            User.Answer("Delete agenda item");
+            await User.Tap("Stock count");
+            Assert.Equal(new[] { "Sales review" }, Agenda);
+        }
+
+        [Fact]
+        public async Task AnAgendaItemsActionsOpenInAgendaModeAndReachTheServer()
+        {
+            await using var app = await AppHarness.Start();
+            await User.OpenJob("Quick Fix Garage");
+            await User.Menu("Agenda");
+            User.Answer("View actions for this agenda item");
+            await User.Tap("Sales review");
+            Assert.IsType<ActionsView>(User.Detail);
+            await User.Tap("Plus");
+            await User.Type("Action", "Share the sales figures");
+            await User.Tap("Save");
+
+            await User.Until(() => ServerJob(app)["Agenda"][0]["Actions"].Any());
+            Assert.Equal("Share the sales figures", (string)ServerJob(app)["Agenda"][0]["Actions"].Single()["Title"]);
+        }
+
+        [Fact]
+        public async Task ABookedNextAppointmentIsSavedWithItsAgendaPoints()
+        {
+            await using var app = await AppHarness.Start();
+            await BookTheNextVisit();
+            var date = DateTime.UtcNow.Date.AddDays(5);
+            Assert.True(Screen.Pick("Date", date.ToString("yyyy-MM-dd")));
+            Assert.True(Screen.Pick("From", "10:00"));
+            Assert.True(Screen.Pick("To", "11:00"));
+            await User.Tap("Plus");
+            await User.Type("AgendaPoint", "Follow up on filters");
+            await User.Tap("Add");
+            await User.Tap("Save");
+
+            await User.Until(() => ServerJob(app)["NextAppointment"]?.Type == JTokenType.Object);
+            var next = ServerJob(app)["NextAppointment"];
+            Assert.Equal(date, ((DateTime)next["Date"]).Date);
+            Assert.Equal("10:00:00", (string)next["StartTime"]);
+            Assert.Equal("Follow up on filters", (string)next["Agenda"].Single());
+        }
+
+        [Fact]
+        public async Task ANextAppointmentEndingBeforeItStartsOrInThePastIsRefused()
+        {
+            await using var app = await AppHarness.Start();
+            var next = await BookTheNextVisit();
+            Assert.Contains(await Pick("From", "11:00"), s => s.Contains("Start time cannot be less or equal to the end time"));
+            Assert.Equal(new TimeSpan(9, 0, 0), next.AppointmentTimeFrom);
+
+            await Pick("From", "10:00");
+            Assert.Contains(await User.Shown(() => User.Tap("Save")), s => s.Contains("Start time cannot be less or equal to the end time"));
+            Assert.Contains(await Pick("Date", DateTime.UtcNow.Date.AddDays(-1).ToString("yyyy-MM-dd")), s => s.Contains("Appointment date cannot be in the past"));
+            Assert.Equal(DateTime.UtcNow.Date, next.SelectedDate.Date);
+            Assert.Null(next.SelectedJob.NextAppointment);
+        }
+    }
+}
