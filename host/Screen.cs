@@ -221,8 +221,8 @@ namespace ActivityManager.Host
         {
             var elements = All.ToList();
             var label = elements.OfType<Label>().FirstOrDefault(l => string.Equals(l.Text, field, StringComparison.OrdinalIgnoreCase));
-            var target = elements.FirstOrDefault(e => (e is Picker || e is Calendar || e is TimePicker) && Named(e, field))
-                ?? (label == null ? null : elements.Skip(elements.IndexOf(label) + 1).FirstOrDefault(e => e is Picker || e is Calendar || e is TimePicker))
+            var target = elements.FirstOrDefault(e => (e is Picker || e is Calendar || e is TimePicker || e is Slider) && Named(e, field))
+                ?? (label == null ? null : elements.Skip(elements.IndexOf(label) + 1).FirstOrDefault(e => e is Picker || e is Calendar || e is TimePicker || e is Slider))
                 ?? elements.OfType<Picker>().FirstOrDefault(p => string.Equals(p.Title, field, StringComparison.OrdinalIgnoreCase));
             switch (target)
             {
@@ -237,6 +237,9 @@ namespace ActivityManager.Host
                     return true;
                 case TimePicker time when TimeSpan.TryParse(item, CultureInfo.InvariantCulture, out var span):
                     time.Time = span;
+                    return true;
+                case Slider slider when double.TryParse(item, NumberStyles.Float, CultureInfo.InvariantCulture, out var value):
+                    slider.Value = value;
                     return true;
             }
             return false;

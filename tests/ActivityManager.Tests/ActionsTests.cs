@@ -1,9 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using ActivityManager.Host;
-using ActivityManager.Server;
 using ActivityManager.UI.Views;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -11,9 +9,6 @@ namespace ActivityManager.Tests
 {
     public class ActionsTests
     {
-        static JArray ServerActions(AppHarness app) => (JArray)app.Server.Services.GetRequiredService<ServerState>()
-            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == 5002)["LastMeetingKeyPointsModel"]["Actions"];
-
         static async Task AddTwoActions(AppHarness app)
         {
             await User.OpenJob("Quick Fix Garage");
@@ -26,7 +21,7 @@ namespace ActivityManager.Tests
                 await User.Type("Action", title);
                 await User.Tap("Save");
             }
-            await User.Until(() => ServerActions(app).Count == 2);
+            await User.Until(() => ((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]).Count == 2);
         }
 
         [Fact]
@@ -39,8 +34,8 @@ namespace ActivityManager.Tests
             await User.Type("Action", "Book two trainings");
             await User.Tap("Save");
 
-            await User.Until(() => ServerActions(app).Any(a => (string)a["Title"] == "Book two trainings"));
-            var actions = ServerActions(app);
+            await User.Until(() => ((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]).Any(a => (string)a["Title"] == "Book two trainings"));
+            var actions = ((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]);
             Assert.Equal(new[] { "Send the price list", "Book two trainings" }, actions.Select(a => (string)a["Title"]));
             Assert.Equal(2, actions.Select(a => (string)a["ActionId"]).Distinct().Count());
         }
@@ -53,13 +48,13 @@ namespace ActivityManager.Tests
 
             await User.Tap("[ ] Send the price list");
             Assert.Contains("Send the price list | Responsible Party: | Responsible Name: | Due Date: " + System.DateTime.Now.AddDays(7).ToString("d") + " | [ ] | Closed", Screen.Render());
-            await User.Until(() => ServerActions(app).Any(a => (bool)a["StatusOpen"] == false));
-            Assert.False((bool)ServerActions(app).Single(a => (string)a["Title"] == "Send the price list")["StatusOpen"]);
+            await User.Until(() => ((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]).Any(a => (bool)a["StatusOpen"] == false));
+            Assert.False((bool)((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]).Single(a => (string)a["Title"] == "Send the price list")["StatusOpen"]);
 
             User.Answer("Delete Action");
             await User.Tap("Title: Book a training");
-            await User.Until(() => ServerActions(app).Count == 1);
-            Assert.Equal("Send the price list", (string)ServerActions(app).Single()["Title"]);
+            await User.Until(() => ((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]).Count == 1);
+            Assert.Equal("Send the price list", (string)((JArray)app.ServerJob(5002)["LastMeetingKeyPointsModel"]["Actions"]).Single()["Title"]);
         }
     }
 }

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
-using ActivityManager.Server;
 using ActivityManager.UI.Views;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,9 +11,6 @@ namespace ActivityManager.Tests
 {
     public class AgendaTests
     {
-        static JObject ServerJob(AppHarness app) => app.Server.Services.GetRequiredService<ServerState>()
-            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == 5002);
-
         static string[] Agenda => ((AgendaViewModel)User.Detail.BindingContext).DisplayedAgendaItemsList.Select(x => x.Title).ToArray();
 
         static async Task<NextAppointmentViewModel> BookTheNextVisit()
@@ -72,8 +67,8 @@ namespace ActivityManager.Tests
             await User.Type("Action", "Share the sales figures");
             await User.Tap("Save");
 
-            await User.Until(() => ServerJob(app)["Agenda"][0]["Actions"].Any());
-            Assert.Equal("Share the sales figures", (string)ServerJob(app)["Agenda"][0]["Actions"].Single()["Title"]);
+            await User.Until(() => app.ServerJob(5002)["Agenda"][0]["Actions"].Any());
+            Assert.Equal("Share the sales figures", (string)app.ServerJob(5002)["Agenda"][0]["Actions"].Single()["Title"]);
         }
 
         [Fact]
@@ -90,8 +85,8 @@ namespace ActivityManager.Tests
             await User.Tap("Add");
             await User.Tap("Save");
 
-            await User.Until(() => ServerJob(app)["NextAppointment"]?.Type == JTokenType.Object);
-            var next = ServerJob(app)["NextAppointment"];
+            await User.Until(() => app.ServerJob(5002)["NextAppointment"]?.Type == JTokenType.Object);
+            var next = app.ServerJob(5002)["NextAppointment"];
             Assert.Equal(date, ((DateTime)next["Date"]).Date);
             Assert.Equal("10:00:00", (string)next["StartTime"]);
             Assert.Equal("Follow up on filters", (string)next["Agenda"].Single());

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using ActivityManager.Core.InternalServices.Helpers;
 using ActivityManager.Host;
@@ -42,6 +43,10 @@ namespace ActivityManager.Tests
             await Screen.Settle();
             return harness;
         }
+
+        /// <summary>The job as the server stand-in holds it for alice.</summary>
+        public Newtonsoft.Json.Linq.JObject ServerJob(int jobId) => Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<ServerState>(Server.Services)
+            .JobsOf(new Newtonsoft.Json.Linq.JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == jobId);
 
         public string SystemFile(string name) => Path.Combine(DataFolder, "files", "System", name);
 

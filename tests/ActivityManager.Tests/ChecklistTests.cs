@@ -4,20 +4,14 @@ using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.Models;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
-using ActivityManager.Server;
 using ActivityManager.UI.Views;
-using Microsoft.Extensions.DependencyInjection;
 using MvvmCross;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ActivityManager.Tests
 {
     public class ChecklistTests
     {
-        static JToken ServerQuestion(AppHarness app, int jobId, int section, int question) => app.Server.Services.GetRequiredService<ServerState>()
-            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == jobId)["Sections"][section]["Questions"][question];
-
         static async Task AtQuestion(string question)
         {
             await User.OpenJob("Northside Motors");
@@ -39,8 +33,8 @@ namespace ActivityManager.Tests
             await User.Type("ReasonForFailure", "Oil on the floor");
             await User.Tap("Save");
 
-            await User.Until(() => (string)ServerQuestion(app, 5001, 0, 0)["ReasonForFailure"] == "Oil on the floor");
-            var server = ServerQuestion(app, 5001, 0, 0);
+            await User.Until(() => (string)app.ServerJob(5001)["Sections"][0]["Questions"][0]["ReasonForFailure"] == "Oil on the floor");
+            var server = app.ServerJob(5001)["Sections"][0]["Questions"][0];
             Assert.Equal("Fail", (string)server["Passed"]);
             Assert.Equal("12000", (string)server["Data"][0]["Value"]);
             var stored = (await Mvx.IoCProvider.Resolve<ISharedVariables>().GetJobById("5001")).Sections[0].Questions[0];

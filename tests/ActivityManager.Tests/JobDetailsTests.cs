@@ -3,21 +3,15 @@ using System.Threading.Tasks;
 using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
-using ActivityManager.Server;
 using ActivityManager.UI.Views;
 using ActivityManager.UI.Views.GlobalMenu;
-using Microsoft.Extensions.DependencyInjection;
 using MvvmCross;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ActivityManager.Tests
 {
     public class JobDetailsTests
     {
-        static JObject ServerJob(AppHarness app, int jobId) => app.Server.Services.GetRequiredService<ServerState>()
-            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == jobId);
-
         [Fact]
         public async Task TappingAJobShowsItsDetailsWithItsAgenda()
         {
@@ -37,8 +31,8 @@ namespace ActivityManager.Tests
 
             await User.Type("Vehicles repaired a month", "35");
             await User.Tap("Save");
-            await User.Until(() => (string)ServerJob(app, 5002)["ProfileData"][0]["Value"] == "35");
-            Assert.Equal("35", (string)ServerJob(app, 5002)["ProfileData"][0]["Value"]);
+            await User.Until(() => (string)app.ServerJob(5002)["ProfileData"][0]["Value"] == "35");
+            Assert.Equal("35", (string)app.ServerJob(5002)["ProfileData"][0]["Value"]);
             var stored = await Mvx.IoCProvider.Resolve<ISharedVariables>().GetJobById("5002");
             Assert.Equal("35", (string)stored.ProfileData[0].Value);
             Assert.True(Screen.Menu());
@@ -54,8 +48,8 @@ namespace ActivityManager.Tests
             Assert.Contains("- Dealer | entry: [Northside Motors]", Screen.Render());
             await User.Type("Date", "10/12/2026");
             await User.Tap("Save");
-            await User.Until(() => (string)ServerJob(app, 5001)["ProfileData"][1]["Value"] == "10/12/2026");
-            Assert.Equal("10/12/2026", (string)ServerJob(app, 5001)["ProfileData"][1]["Value"]);
+            await User.Until(() => (string)app.ServerJob(5001)["ProfileData"][1]["Value"] == "10/12/2026");
+            Assert.Equal("10/12/2026", (string)app.ServerJob(5001)["ProfileData"][1]["Value"]);
             Assert.True(Screen.Menu());
             Assert.Contains("| Checklist", Screen.Render());
 

@@ -6,7 +6,6 @@ using ActivityManager.Core.InternalServices.Archive;
 using ActivityManager.Core.InternalServices.Helpers;
 using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.InternalServices.Storage;
-using ActivityManager.Server;
 using AutoMapper;
 using Xunit;
 

@@ -5,10 +5,7 @@ using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.Models.Job;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
-using ActivityManager.Server;
-using Microsoft.Extensions.DependencyInjection;
 using MvvmCross;
-using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -17,9 +14,6 @@ namespace ActivityManager.Tests
     public class SubmittedTests
     {
         static SubmittedViewModel Submitted => (SubmittedViewModel)User.Detail.BindingContext;
-
-        static JObject ServerJob(AppHarness app) => app.Server.Services.GetRequiredService<ServerState>()
-            .JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == 5001);
 
         /// <summary>Answers the audit job's required question, submits it from its summary (offline when asked) and opens Submitted.</summary>
         static async Task<JobListModel> SubmitTheAuditJob(bool offline = false)
@@ -45,7 +39,7 @@ namespace ActivityManager.Tests
             try
             {
                 Assert.Equal(Color.Orange, (await SubmitTheAuditJob(offline: true)).JobState);
-                Assert.False((bool)ServerJob(app)["IsComplete"]);
+                Assert.False((bool)app.ServerJob(5001)["IsComplete"]);
             }
             finally
             {
@@ -54,7 +48,7 @@ namespace ActivityManager.Tests
             await User.Tap("Sync");
             await User.Until(() => !Submitted.IsSyncing && Submitted.DisplayedJobs.Single().JobState == Color.Green);
             Assert.Equal(Color.Green, Submitted.DisplayedJobs.Single().JobState);
-            Assert.True((bool)ServerJob(app)["IsComplete"]);
+            Assert.True((bool)app.ServerJob(5001)["IsComplete"]);
         }
 
         [Fact]
@@ -62,12 +56,12 @@ namespace ActivityManager.Tests
         {
             await using var app = await AppHarness.Start();
             await SubmitTheAuditJob();
-            var pushed = (System.DateTime)ServerJob(app)["Pushed"];
+            var pushed = (System.DateTime)app.ServerJob(5001)["Pushed"];
 
             await User.Tap("Northside Motors");
             Assert.Contains(await User.Shown(() => User.Tap("ReSubmit")), s => s.Contains("Task re-submitted"));
-            await User.Until(() => (System.DateTime)ServerJob(app)["Pushed"] > pushed);
-            Assert.True((System.DateTime)ServerJob(app)["Pushed"] > pushed);
+            await User.Until(() => (System.DateTime)app.ServerJob(5001)["Pushed"] > pushed);
+            Assert.True((System.DateTime)app.ServerJob(5001)["Pushed"] > pushed);
         }
 
         [Fact]

@@ -284,6 +284,17 @@ namespace Xamarin.Forms
         public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
     }
 
+    public class Stepper : View
+    {
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(Stepper), 0d, BindingMode.TwoWay,
+            propertyChanged: (b, o, n) => ((Stepper)b).ValueChanged?.Invoke(b, new ValueChangedEventArgs((double)o, (double)n)));
+        public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public double Minimum { get; set; }
+        public double Maximum { get; set; } = 100;
+        public double Increment { get; set; } = 1;
+        public event EventHandler<ValueChangedEventArgs> ValueChanged;
+    }
+
     public class Slider : View
     {
         public static readonly BindableProperty MinimumProperty = BindableProperty.Create(nameof(Minimum), typeof(double), typeof(Slider), 0d);

@@ -1,10 +1,6 @@
-using ActivityManager.Core.Models.ProductGroups;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.UI.CustomControls;
 using ActivityManager.UI.CustomControls.DynamicFields;
-using ActivityManager.UI.Views.ActivityManager.ActivityListControls;
-using ActivityManager.UI.Views.ActivityManager.ActivityViewControls;
-using ActivityManager.UI.Views.SimpleControls;
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using System;

@@ -1,13 +1,11 @@
 using System.ComponentModel;
 using System.Reactive.Linq;
-using ActivityManager.Core.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.CustomControls.DynamicFields
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductGroupStackLayoutControl : StackLayout, INotifyPropertyChanged
     {
         private View CreateProductGroupView()

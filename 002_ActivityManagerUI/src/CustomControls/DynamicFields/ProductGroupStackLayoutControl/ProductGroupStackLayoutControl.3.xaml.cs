@@ -1,13 +1,10 @@
 using System.ComponentModel;
 using ActivityManager.Core.InternalServices.Translation;
-using ActivityManager.UI.Common;
-using ActivityManager.UI.ReportsSection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.CustomControls.DynamicFields
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductGroupStackLayoutControl : StackLayout, INotifyPropertyChanged
     {
         private DataTemplate CreateAverageValuesTemplate()
