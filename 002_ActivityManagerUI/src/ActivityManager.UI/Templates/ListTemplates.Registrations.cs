@@ -17,6 +17,7 @@ namespace ActivityManager.UI.Templates
             Add("QuestionsListTemplate", new DataTemplate(() => new bp().LoadDataTemplate()));
             Add("SummaryQuestionContentTemplate", new DataTemplate(LoadQuestionView));
             Add("AgendaItemsListTemplate", new DataTemplate(new AgendaItemTemplateLoader().LoadDataTemplate));
+            Add("PriceEnquiryListTemplate", new DataTemplate(LoadProductListItemTemplate));
             Add("ActionsListTemplate", new DataTemplate(LoadActivityItemTemplate));
             Add("AttachmentsListTemplate", new DataTemplate(new FileItemTemplate { root = this }.LoadDataTemplate));
         }
