@@ -10,8 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, NoHistory = false, Animated = true)]
     public partial class PurchaseReportView : MvxContentPage
     {
         private object LoadPurchaseItemTemplate()

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ActivityManager.UI.CustomControls;
@@ -7,6 +8,37 @@ using OxyPlot.Xamarin.Forms;
 
 namespace ActivityManager.UI.Views {
     public partial class PurchaseReportView : MvxContentPage {
+        private CustomScrollView ScrollContent;
+        private Grid PurchasePerGrid;
+        private StackLayout PurchaseLoyaltyListView;
+
+        /// <summary>A product group of the report: its header and, opened, its products' units.</summary>
+        private sealed class n {
+            internal object[] parentValues;
+            internal PurchaseReportView root;
+
+            internal object LoadDataTemplate() => root.LoadPurchaseItemTemplate();
+        }
+
+        private object LoadPurchaseDetailTemplate() {
+            var section = (View)CreateVolumeSoldSection();
+            var nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(section, nameScope);
+            nameScope.RegisterName("VolumeSoldListView", FindStyled(section, "VolumeSoldListView"));
+            return section;
+        }
+
+        private static Element FindStyled(Element element, string styleId) =>
+            element.StyleId == styleId ? element : element.LogicalChildren.Select(x => FindStyled(x, styleId)).FirstOrDefault(x => x != null);
+
+        /// <summary>A product's units: the row this page's XAML holds.</summary>
+        private object CreateVolumeSoldItem() {
+            var holder = new ContentPage().LoadFromXaml(typeof(PurchaseReportView));
+            var row = holder.Content;
+            holder.Content = null;
+            return row;
+        }
+
         private void InitializeComponent() {
             NavigationPage.SetHasNavigationBar(this, false);
             BackgroundColor = (Color)FindResource("primaryColor");

@@ -6,15 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Views
 {
-    [MvxMasterDetailPagePresentation(Position = MasterDetailPosition.Detail, Animated = true, NoHistory = false)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseReportView : MvxContentPage
     {
-        public PurchaseReportView()
-        {
-            InitializeComponent();
-        }
-
         private object CreateVolumeSoldSection()
         {
             var section = new StackLayout();
