@@ -20,6 +20,9 @@ namespace ActivityManager.UI
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Xamarin.Forms.Application
     {
+        /// <summary>The page the app shows, as MainView records it.</summary>
+        public Page CurrentPage { get; set; }
+
         public App()
         {
             InitializeComponent();

@@ -182,6 +182,8 @@ namespace Xamarin.Forms
     }
 
     /// <summary>A list: its cells are made from ItemTemplate for each item of ItemsSource.</summary>
+    public enum ScrollBarVisibility { Default, Always, Never }
+
     public abstract class ItemsView<TVisual> : View where TVisual : BindableObject
     {
         public static readonly BindableProperty ItemsSourceProperty = ListView.ItemsSourceProperty;
@@ -220,6 +222,7 @@ namespace Xamarin.Forms
         public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
         public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
         public ListViewSelectionMode SelectionMode { get => (ListViewSelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
+        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
         public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
         public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
         public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }

@@ -412,5 +412,10 @@ namespace ActivityManager.Core.Models
     [IconId("fa-regular fa-circle")]
     [IconCategory("Web Application Icons")]
     CircleRegular = 0xf111,
+
+    [Description("Attachment")]
+    [IconId("fa-light fa-paperclip")]
+    [IconCategory("Web Application Icons")]
+    Attachment = 0xf0c6,
 }
 }

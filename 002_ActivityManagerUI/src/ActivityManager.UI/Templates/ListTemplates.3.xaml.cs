@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePath("Templates\\ListTemplates.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
     }

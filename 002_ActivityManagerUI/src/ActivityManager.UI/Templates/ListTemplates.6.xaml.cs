@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
         private CustomViewCell CreateSalesRowCell()
@@ -59,13 +58,6 @@ namespace ActivityManager.UI.Templates
             label.HorizontalOptions = LayoutOptions.StartAndExpand;
             label.TextColor = (Color)FindStaticResource("labelTextColor");
             return label;
-        }
-
-        private object FindStaticResource(string key)
-        {
-            if (TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

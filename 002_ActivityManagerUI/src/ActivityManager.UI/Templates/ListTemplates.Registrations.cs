@@ -22,6 +22,18 @@ namespace ActivityManager.UI.Templates
             Add("AttachmentsListTemplate", new DataTemplate(new FileItemTemplate { root = this }.LoadDataTemplate));
         }
 
+        private sealed partial class bl
+        {
+            internal object[] parentValues;
+            internal ListTemplates root;
+        }
+
+        private sealed partial class bt
+        {
+            internal object[] parentValues;
+            internal ListTemplates root;
+        }
+
         /// <summary>A question of an opened summary section: its compliance row.</summary>
         private object LoadQuestionItemView() => LoadComplianceRowTemplate();
 

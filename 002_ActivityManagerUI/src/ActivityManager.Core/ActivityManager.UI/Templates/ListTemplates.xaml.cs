@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ActivityManager.UI.Templates
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListTemplates : ResourceDictionary
     {
-        public ListTemplates()
-        {
-            InitializeComponent();
-        }
-
         private object FindResource(string key)
         {
             if (TryGetValue(key, out var value))

@@ -1,15 +1,10 @@
 using System;
-using ActivityManager.Core.ViewModels.LocalMenu;
 using MvvmCross.Forms.Presenters.Attributes;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ActivityManager.Core.Services;
-using ActivityManager.Core.ViewModels.GlobalMenu;
-using ActivityManager.Core.ViewModels.Main;
 using Acr.UserDialogs;
 using ActivityManager.UI.Views.GlobalMenu;
-using ActivityManager.Core.ViewModels.DeveloperSites;
 
 namespace ActivityManager.UI.Views
 {

@@ -3,15 +3,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MvvmCross.Forms.Presenters.Attributes;
 using Plugin.FirebasePushNotification;
-using ActivityManager.Core.ViewModels.LocalMenu;
-using ActivityManager.Core.Extensions;
 using ActivityManager.Core.ViewModels.GlobalMenu;
-using ActivityManager.Core.ViewModels.Main;
 
 namespace ActivityManager.UI.Views.GlobalMenu
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.MasterView, Position = MasterDetailPosition.MasterView)]
+    [MvxMasterDetailPagePresentation(MasterDetailPosition.Master, Position = MasterDetailPosition.Master)]
     public partial class GlobalMenuView : MvvmCross.Forms.Views.MvxContentPage
     {
         public GlobalMenuView()

@@ -5,7 +5,6 @@ namespace ActivityManager.UI.Templates
     using global::Xamarin.Forms.Xaml;
     using global::ActivityManager.UI.CustomControls;
     
-    [XamlFilePath("Templates\\ListTemplates.xaml")]
     public partial class ListTemplates : ResourceDictionary
     {
 

@@ -104,10 +104,5 @@ namespace ActivityManager.UI.Templates
             label.SetBinding(Label.TextProperty, new Binding(path, BindingMode.OneWay));
             return label;
         }
-
-        private object FindResource(string key)
-        {
-            return TryGetValue(key, out var value) ? value : Application.Current.Resources[key];
-        }
     }
 }
