@@ -5,7 +5,10 @@ using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
 using ActivityManager.UI.Views;
+using ActivityManager.Server;
+using Microsoft.Extensions.DependencyInjection;
 using MvvmCross;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -13,12 +16,13 @@ namespace ActivityManager.Tests
 {
     public class CreateJobTests
     {
-        static Page Detail => ((MasterDetailPage)User.Page).Detail;
+        static Page Detail => User.Detail;
 
         static async Task<AppHarness> AtTheNewTask()
         {
             var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
+            await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
             await User.Tap("Plus");
             Assert.IsType<CreateJobView>(Detail);
             await Pick("Activity", "A visit to a dealer");
@@ -54,6 +58,17 @@ namespace ActivityManager.Tests
             await User.Tap("Sync");
             await User.Until(() => !((JobsViewModel)Detail.BindingContext).IsSyncing);
             Assert.Contains(await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs(), j => j.OfflineAppointmentId == created.OfflineAppointmentId);
+
+            // Submitted from its profile page (it has no profile fields to save), it is pushed under its offline id.
+            await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
+            if (!Screen.Render().Contains("10:00 - 11:00"))
+                await User.Tap("AngleRight");
+            await User.Tap("10:00 - 11:00");
+            await User.Tap("Play");
+            await User.Tap("Submit");
+            var jobs = app.Server.Services.GetRequiredService<ServerState>();
+            await User.Until(() => jobs.JobsOf(new JObject { ["UserId"] = 101 }).Any(j => (string)j["OfflineAppointmentId"] == created.OfflineAppointmentId.ToString()));
+            Assert.Contains(jobs.JobsOf(new JObject { ["UserId"] = 101 }), j => (string)j["OfflineAppointmentId"] == created.OfflineAppointmentId.ToString());
         }
 
         [Fact]
