@@ -27,6 +27,7 @@ namespace ActivityManager.Tests
             await User.Tap("Fail");
             await User.Menu("Summary");
             Assert.IsType<SummaryView>(User.Detail);
+            await User.Until(() => Summary.DisplayedSummary.Sections != null);
         }
 
         [Fact]
@@ -74,6 +75,7 @@ namespace ActivityManager.Tests
             await using var app = await AppHarness.Start();
             await User.OpenJob("14:00 - 15:00", tomorrow: true);
             await User.Menu("Summary");
+            await User.Until(() => Summary.DisplayedSummary.Claims != null);
             Assert.Equal("WC-1001", Summary.DisplayedSummary.Claims.Single().ClaimNumber);
             Assert.Contains("WC-1001", Screen.Render());
         }
