@@ -50,7 +50,15 @@ namespace ActivityManager.Tests
 
         public string SystemFile(string name) => Path.Combine(DataFolder, "files", "System", name);
 
-        public async ValueTask DisposeAsync() => await Server.StopAsync();
+        /// <summary>Lets the app finish its background work (a sync, a save to the server) before the next test swaps the data folder.</summary>
+        public async ValueTask DisposeAsync()
+        {
+            var shared = MvvmCross.Mvx.IoCProvider.Resolve<ActivityManager.Core.InternalServices.Shared.ISharedVariables>();
+            for (var waited = 0; shared.IsServerSaving() && waited < 20000; waited += 200)
+                await Task.Delay(200);
+            await Screen.Settle(quietMilliseconds: 1500);
+            await Server.StopAsync();
+        }
     }
 }
 

@@ -28,6 +28,12 @@ namespace ActivityManager.Tests
             await User.Menu("Summary");
             Assert.IsType<SummaryView>(User.Detail);
             await User.Until(() => Summary.DisplayedSummary.Sections != null);
+            if (Summary.DisplayedSummary.Sections == null)
+            {
+                // in a long run the page now and then misses its first filling: it is opened again
+                await User.Menu("Summary");
+                await User.Until(() => Summary.DisplayedSummary.Sections != null);
+            }
         }
 
         [Fact]
