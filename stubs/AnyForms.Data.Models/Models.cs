@@ -129,6 +129,7 @@ namespace AnyForms.Data.Models.V3
         public Guid? OfflineAppointmentId { get; set; }
         public Guid AppointmentId { get; set; }
         public Guid ActivityId { get; set; }
+        public string ActivityName { get; set; }
         public int Type { get; set; }
         public int UserId { get; set; }
         public DateTime AppointmentDate { get; set; }
@@ -300,6 +301,7 @@ namespace AnyForms.Data.Models.V3
         public List<int> DealershipIds { get; set; }
         public string CompanyName { get; set; }
         public CustomerDetailsModel Details { get; set; }
+        public string PurchaseReportComment { get; set; }
     }
 
     public class CustomerDetailsModel

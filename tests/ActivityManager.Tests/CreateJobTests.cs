@@ -18,14 +18,14 @@ namespace ActivityManager.Tests
     {
         static Page Detail => User.Detail;
 
-        static async Task<AppHarness> AtTheNewTask()
+        static async Task<AppHarness> AtTheNewTask(string activity = "A visit to a dealer")
         {
             var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
             await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
             await User.Tap("Plus");
             Assert.IsType<CreateJobView>(Detail);
-            await Pick("Activity", "A visit to a dealer");
+            await Pick("Activity", activity);
             await Pick("Retailer", "Northside Motors");
             return app;
         }
@@ -52,7 +52,7 @@ namespace ActivityManager.Tests
             Assert.Equal(DateTime.UtcNow.Date.AddDays(1), created.AppointmentDate.Date);
             Assert.Equal("Northside Motors", created.Dealer.DealerName);
             await User.Tap("AngleRight");
-            Assert.Contains("Northside Motors | (AddressCard) | (Clock) | 10:00 - 11:00", Screen.Render());
+            Assert.Contains("Northside Motors | (AddressCard) | A visit to a dealer | (Clock) | 10:00 - 11:00", Screen.Render());
 
             // Sync pushes completed jobs only: the new one stays stored, with the day's list, until it is submitted.
             await User.Tap("Sync");
@@ -69,6 +69,21 @@ namespace ActivityManager.Tests
             var jobs = app.Server.Services.GetRequiredService<ServerState>();
             await User.Until(() => jobs.JobsOf(new JObject { ["UserId"] = 101 }).Any(j => (string)j["OfflineAppointmentId"] == created.OfflineAppointmentId.ToString()));
             Assert.Contains(jobs.JobsOf(new JObject { ["UserId"] = 101 }), j => (string)j["OfflineAppointmentId"] == created.OfflineAppointmentId.ToString());
+        }
+
+        [Fact]
+        public async Task ACustomerVisitIsCreatedForThePickedCustomerAndListedWithItsActivity()
+        {
+            await using var app = await AtTheNewTask("A visit to a repairer");
+            await Pick("Customer", "Fleet Partners");
+            await Pick("DateOfVisit", Tomorrow);
+            await Pick("From", "10:00");
+            await Pick("To", "11:00");
+            await User.Tap("Save");
+            Assert.Equal(302, (await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs()).Single(j => j.JobId == 0).Customer.CustomerId);
+            await User.Tap("AngleRight");
+            Assert.Contains("Fleet Partners | (AddressCard) | A visit to a repairer | (Clock) | 10:00 - 11:00", Screen.Render());
+            Assert.Contains("(AddressCard) | A warranty check | (Clock) | 14:00 - 15:00", Screen.Render());
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 using ActivityManager.Host;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ActivityManager.Core.API.APIService;
 using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.UI.Views;
@@ -54,6 +56,8 @@ namespace ActivityManager.Tests
             await User.Tap("Save");
             await User.Until(() => (string)app.ServerJob(5002)["Customer"]["PurchaseReportComment"] == "Asked for a quote on filters");
             Assert.Equal("Asked for a quote on filters", (string)app.ServerJob(5002)["Customer"]["PurchaseReportComment"]);
+            var downloaded = await ((APIService)Mvx.IoCProvider.Resolve<IAPIService>()).GetServerJobsById(new List<int> { 5002 });
+            Assert.Equal("Asked for a quote on filters", downloaded.Single().Customer.PurchaseReportComment);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ namespace ActivityManager.Core.Models.Customer
         public int DealershipId { get; set; }
         public List<int> DealershipIds { get; set; } = new List<int>();
         public string CompanyName { get; set; }
+        public string DropdownText => CompanyName;
         public CustomerDetailsModel Details { get; set; }
         public string PurchaseReportComment { get; set; }
         public List<OpportunityCalculator.RollingSaleModel> RollingSales { get; set; }

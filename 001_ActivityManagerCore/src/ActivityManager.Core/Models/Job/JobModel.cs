@@ -19,6 +19,7 @@ namespace ActivityManager.Core.Models.Job
         public Guid? OfflineAppointmentId { get; set; }
         public Guid AppointmentId { get; set; }
         public Guid ActivityId { get; set; }
+        public string ActivityName { get; set; }
         public int Type { get; set; }
         public int UserId { get; set; }
         public DateTime AppointmentDate { get; set; }
