@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ActivityManager.Core.InternalServices.Storage;
+using ActivityManager.Core.Models.Job;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
 using ActivityManager.UI.Views;
+using MvvmCross;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -52,6 +56,8 @@ namespace ActivityManager.Tests
             User.Answer("Delete agenda item");
             await User.Tap("Stock count");
             Assert.Equal(new[] { "Sales review" }, Agenda);
+            var stored = await Mvx.IoCProvider.Resolve<IFileSystemService>().RetrieveObject<List<JobModel>>("Jobs");
+            Assert.Equal(new[] { "Sales review" }, stored.Single(j => j.JobId == 5002).Agenda.Select(x => x.Title));
         }
 
         [Fact]
@@ -78,8 +84,8 @@ namespace ActivityManager.Tests
             await BookTheNextVisit();
             var date = DateTime.UtcNow.Date.AddDays(5);
             Assert.True(Screen.Pick("Date", date.ToString("yyyy-MM-dd")));
-            Assert.True(Screen.Pick("From", "10:00"));
-            Assert.True(Screen.Pick("To", "11:00"));
+            Assert.True(Screen.Pick("To", "15:00"));
+            Assert.True(Screen.Pick("From", "14:00"));
             await User.Tap("Plus");
             await User.Type("AgendaPoint", "Follow up on filters");
             await User.Tap("Add");
@@ -88,8 +94,15 @@ namespace ActivityManager.Tests
             await User.Until(() => app.ServerJob(5002)["NextAppointment"]?.Type == JTokenType.Object);
             var next = app.ServerJob(5002)["NextAppointment"];
             Assert.Equal(date, ((DateTime)next["Date"]).Date);
-            Assert.Equal("10:00:00", (string)next["StartTime"]);
+            Assert.Equal("14:00:00", (string)next["StartTime"]);
             Assert.Equal("Follow up on filters", (string)next["Agenda"].Single());
+
+            // Opened again, it shows the saved times as they are.
+            await User.Menu("Agenda");
+            Assert.DoesNotContain(await User.Shown(() => User.Menu("Next Visit")), s => s.Contains("Start time"));
+            var reopened = (NextAppointmentViewModel)User.Detail.BindingContext;
+            await User.Until(() => reopened.SpecialDates != null);
+            Assert.Equal((new TimeSpan(14, 0, 0), new TimeSpan(15, 0, 0)), (reopened.AppointmentTimeFrom, reopened.AppointmentTimeTo));
         }
 
         [Fact]

@@ -80,7 +80,15 @@ namespace ActivityManager.Tests
             await User.Tap("WC-1001");
             Assert.IsType<ChecklistView>(User.Detail);
             await User.Tap("Claim checks");
-            Assert.Contains("Is the part returned?", Screen.Render());
+            await User.Tap("Is the part returned?");
+            await User.Tap("Pass");
+            await User.Tap("Save");
+
+            // Back on the claims page while the question page's save runs: the claim is listed and its answer kept.
+            await User.Menu("Claims");
+            Assert.Contains("WC-1001", Screen.Render());
+            var stored = (await Mvx.IoCProvider.Resolve<ISharedVariables>().GetJobById("5003")).Claims[0].Sections[0].Questions[0];
+            Assert.Equal("Pass", stored.Passed.Value);
         }
     }
 }

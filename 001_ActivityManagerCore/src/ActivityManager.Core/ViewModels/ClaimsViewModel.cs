@@ -24,7 +24,8 @@ namespace ActivityManager.Core.ViewModels
         {
             base.ViewAppearing();
             var job = _sharedVariables.GetSelectedJob();
-            Claims = new ObservableCollection<ClaimPresentationModel>((job?.Claims ?? new System.Collections.Generic.List<ClaimModel>())
+            // A copy: the question page's background save replaces items of the job's claims list meanwhile.
+            Claims = new ObservableCollection<ClaimPresentationModel>((job?.Claims?.ToArray() ?? new ClaimModel[0])
                 .Select(x => _mapper.Map<ClaimPresentationModel>(x)));
         }
 

@@ -117,9 +117,11 @@ namespace ActivityManager.Core.ViewModels
 				{
 					AgendaList = new ObservableCollection<string>(SelectedJob.NextAppointment.Agenda);
 				}
+				ValuesSet = false;
 				SelectedDate = SelectedJob.NextAppointment.Date;
 				AppointmentTimeFrom = SelectedJob.NextAppointment.StartTime;
 				AppointmentTimeTo = SelectedJob.NextAppointment.EndTime;
+				ValuesSet = true;
 				AgendaTextVisible = AgendaList != null && AgendaList.Count > 0;
 				BookingNextAppointment = true;
             }

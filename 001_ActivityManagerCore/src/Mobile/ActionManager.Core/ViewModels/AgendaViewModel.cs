@@ -188,6 +188,7 @@ namespace ActivityManager.Core.ViewModels
                 if (SelectedJob.Agenda.Where(a => a.AgendaItemId == SelectedItem.AgendaItemId).FirstOrDefault() != null)
                 {
                     SelectedJob.Agenda.RemoveAll(a => a.AgendaItemId == SelectedItem.AgendaItemId);
+                    await UpdateAgenda(SelectedJob.Agenda);
                 }
                 await UpdateList();
             }
