@@ -22,7 +22,6 @@ namespace ActivityManager.Tests
             await User.OpenJob("Quick Fix Garage");
             await User.Menu("Next Visit");
             var next = (NextAppointmentViewModel)User.Detail.BindingContext;
-            await User.Until(() => next.SpecialDates != null);
             Assert.True(Screen.Toggle("BookingSwitch"));
             return next;
         }
@@ -41,13 +40,13 @@ namespace ActivityManager.Tests
             await User.Menu("Agenda");
             await User.Tap("Plus");
             Assert.IsType<AgendaDetailsView>(User.Detail);
-            await User.Type("AgendaItemTitle", "Stock check");
+            await User.Type("Title", "Stock check");
             await User.Tap("Save");
             Assert.Equal(new[] { "Sales review", "Stock check" }, Agenda);
 
             User.Answer("Edit Agenda Item");
             await User.Tap("Stock check");
-            await User.Type("AgendaItemTitle", "Stock count");
+            await User.Type("Title", "Stock count");
             await User.Tap("Save");
             Assert.Equal(new[] { "Sales review", "Stock count" }, Agenda);
 
@@ -87,7 +86,7 @@ namespace ActivityManager.Tests
             Assert.True(Screen.Pick("To", "15:00"));
             Assert.True(Screen.Pick("From", "14:00"));
             await User.Tap("Plus");
-            await User.Type("AgendaPoint", "Follow up on filters");
+            await User.Type("Agenda point", "Follow up on filters");
             await User.Tap("Add");
             await User.Tap("Save");
 
@@ -101,7 +100,6 @@ namespace ActivityManager.Tests
             await User.Menu("Agenda");
             Assert.DoesNotContain(await User.Shown(() => User.Menu("Next Visit")), s => s.Contains("Start time"));
             var reopened = (NextAppointmentViewModel)User.Detail.BindingContext;
-            await User.Until(() => reopened.SpecialDates != null);
             Assert.Equal((new TimeSpan(14, 0, 0), new TimeSpan(15, 0, 0)), (reopened.AppointmentTimeFrom, reopened.AppointmentTimeTo));
         }
 

@@ -30,7 +30,7 @@ namespace ActivityManager.Tests
             await AtQuestion("Is the workshop clean?");
             await User.Type("Odometer reading", "12000");
             await User.Tap("Fail");
-            await User.Type("ReasonForFailure", "Oil on the floor");
+            await User.Type("Reason for failure", "Oil on the floor");
             await User.Tap("Save");
 
             await User.Until(() => (string)app.ServerJob(5001)["Sections"][0]["Questions"][0]["ReasonForFailure"] == "Oil on the floor");
@@ -65,7 +65,7 @@ namespace ActivityManager.Tests
             var shown = await User.Shown(() => User.Tap("Submit"));
             Assert.Contains(shown, s => s.Contains("Question 1 needs a reason for failure"));
             Assert.DoesNotContain(shown, s => s.Contains("needs an answer"));
-            await User.Type("ReasonForFailure", "Oil on the floor");
+            await User.Type("Reason for failure", "Oil on the floor");
             await User.Tap("Save");
             Assert.Equal(string.Empty, ((QuestionViewModel)User.Detail.BindingContext).ActionButtons.Single(b => b.Icon == FontAwesomeIcon.Warning).Value);
         }

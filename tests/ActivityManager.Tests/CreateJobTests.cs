@@ -22,7 +22,6 @@ namespace ActivityManager.Tests
         {
             var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
-            await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
             await User.Tap("Plus");
             Assert.IsType<CreateJobView>(Detail);
             await Pick("Activity", activity);
@@ -42,7 +41,7 @@ namespace ActivityManager.Tests
         public async Task AJobCreatedFromGoodInputIsStoredListedOnItsDayAndKeptThroughASync()
         {
             await using var app = await AtTheNewTask();
-            await Pick("DateOfVisit", Tomorrow);
+            await Pick("Date of visit", Tomorrow);
             await Pick("From", "10:00");
             await Pick("To", "11:00");
             await User.Tap("Save");
@@ -60,7 +59,6 @@ namespace ActivityManager.Tests
             Assert.Contains(await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs(), j => j.OfflineAppointmentId == created.OfflineAppointmentId);
 
             // Submitted from its profile page (it has no profile fields to save), it is pushed under its offline id.
-            await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
             if (!Screen.Render().Contains("10:00 - 11:00"))
                 await User.Tap("AngleRight");
             await User.Tap("10:00 - 11:00");
@@ -76,7 +74,7 @@ namespace ActivityManager.Tests
         {
             await using var app = await AtTheNewTask("A visit to a repairer");
             await Pick("Customer", "Fleet Partners");
-            await Pick("DateOfVisit", Tomorrow);
+            await Pick("Date of visit", Tomorrow);
             await Pick("From", "10:00");
             await Pick("To", "11:00");
             await User.Tap("Save");
@@ -92,13 +90,13 @@ namespace ActivityManager.Tests
             await using var app = await AtTheNewTask();
             var form = (CreateJobViewModel)Detail.BindingContext;
 
-            Assert.Contains(await User.Shown(() => Pick("DateOfVisit", DateTime.UtcNow.Date.AddDays(-1).ToString("yyyy-MM-dd"))), s => s.Contains("cannot be before today"));
+            Assert.Contains(await User.Shown(() => Pick("Date of visit", DateTime.UtcNow.Date.AddDays(-1).ToString("yyyy-MM-dd"))), s => s.Contains("cannot be before today"));
             Assert.Equal(DateTime.UtcNow.Date, form.NewAppointmentDate);
 
             Assert.Contains(await User.Shown(() => Pick("From", "00:00")), s => s.Contains("cannot be before current moment"));
             Assert.Equal(new TimeSpan(DateTime.UtcNow.Hour + 1, 0, 0), form.NewAppointmentTimeFrom);
 
-            await Pick("DateOfVisit", Tomorrow);
+            await Pick("Date of visit", Tomorrow);
             await Pick("From", "10:00");
             Assert.Contains(await User.Shown(() => Pick("To", "09:00")), s => s.Contains("cannot be before the start time"));
             Assert.True(form.NewAppointmentTimeTo > form.NewAppointmentTimeFrom);

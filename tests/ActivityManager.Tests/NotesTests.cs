@@ -42,7 +42,7 @@ namespace ActivityManager.Tests
             Assert.Equal(2, OnTheServer(app, "Notes").Count);
 
             await User.Tap("Plus");
-            await User.Type("TypeNoteHere", "Call the dealer");
+            await User.Type("Type your note here", "Call the dealer");
             Assert.True(Screen.Toggle("switch"));
             await User.Tap("Save");
             Assert.Equal(new[] { "Call Northside about the brake order", "Call the dealer", "Bring the new catalogue" }, notes.DisplayedNotes.Select(n => n.NoteText));

@@ -21,9 +21,7 @@ namespace ActivityManager.Tests
         {
             await User.Menu("Purchase Report");
             Assert.IsType<PurchaseReportView>(User.Detail);
-            var report = (PurchaseReportViewModel)User.Detail.BindingContext;
-            await User.Until(() => !report.LoadingVisible);
-            return report;
+            return (PurchaseReportViewModel)User.Detail.BindingContext;
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using ActivityManager.Core.InternalServices.Caching;
 using ActivityManager.Core.InternalServices.Localization;
 using ActivityManager.Core.InternalServices.Storage;
 using ActivityManager.Core.InternalServices.Translation.Model;
+using ActivityManager.Host;
 using MvvmCross.IoC;
 using Xamarin.Forms;
 using Xunit;
@@ -51,6 +52,25 @@ namespace ActivityManager.Tests
 
             localize.Culture = new CultureInfo("en-GB");
             Assert.Equal("Log in", await service.GetString("Login", "Login"));
+        }
+
+        [Fact]
+        public async Task TheServersPhrasesShowOnThePagesAndEspanolTurnsTheMenuSpanish()
+        {
+            await using var app = await AppHarness.Start();
+            await User.LogIn("alice", "Passw0rd!");
+            await User.Menu("My Account");
+            Assert.True(Screen.Pick("LanguagePicker", "Español"));
+            await Screen.Settle();
+            Assert.True(Screen.Menu());
+            Assert.Contains("(Calendar) | Tareas", Screen.Render());
+            // A phrase with no Spanish comes in English, not as its key.
+            await User.Tap("Enviadas");
+            Assert.Contains("No submitted tasks on this device", Screen.Render());
+            Assert.True(Screen.Menu());
+            await User.Tap("Mi cuenta");
+            Assert.True(Screen.Pick("LanguagePicker", "English (UK)"));
+            await Screen.Settle();
         }
     }
 
