@@ -22,6 +22,7 @@ namespace ActivityManager.Tests
             await User.OpenJob("Quick Fix Garage");
             await User.Menu("Next Visit");
             var next = (NextAppointmentViewModel)User.Detail.BindingContext;
+            await User.Until(() => next.SpecialDates != null);
             Assert.True(Screen.Toggle("BookingSwitch"));
             return next;
         }
@@ -100,6 +101,7 @@ namespace ActivityManager.Tests
             await User.Menu("Agenda");
             Assert.DoesNotContain(await User.Shown(() => User.Menu("Next Visit")), s => s.Contains("Start time"));
             var reopened = (NextAppointmentViewModel)User.Detail.BindingContext;
+            await User.Until(() => reopened.SpecialDates != null);
             Assert.Equal((new TimeSpan(14, 0, 0), new TimeSpan(15, 0, 0)), (reopened.AppointmentTimeFrom, reopened.AppointmentTimeTo));
         }
 

@@ -78,7 +78,7 @@ namespace ActivityManager.Tests
         public static async Task Type(string field, string text) { Assert.True(Screen.Type(field, text), $"no field {field}"); await Screen.Settle(); }
         public static void Answer(string text) => Dialogs.QueueAnswer(text);
 
-        /// <summary>Waits for what the app does in the background past the screen's quiet spells (a save to the server, a sync).</summary>
+        /// <summary>Waits for what a page does in the background past the screen's quiet spells (the tasks page's loading and sync).</summary>
         public static async Task Until(Func<bool> done)
         {
             for (var waited = 0; !done() && waited < 20000; waited += 200)
@@ -101,6 +101,7 @@ namespace ActivityManager.Tests
         public static async Task OpenJob(string job, bool start = true, bool tomorrow = false)
         {
             await LogIn("alice", "Passw0rd!");
+            await Until(() => ((ActivityManager.Core.ViewModels.JobsViewModel)Detail.BindingContext).LoadView);
             if (tomorrow)
                 await Tap("AngleRight");
             await Tap(job);

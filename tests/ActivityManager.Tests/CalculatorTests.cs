@@ -24,6 +24,7 @@ namespace ActivityManager.Tests
             await User.Menu("Calculator");
             Assert.IsType<OpportunityCalculatorView>(User.Detail);
             var calculator = Page<OpportunityCalculatorViewModel>();
+            await User.Until(() => calculator.RollingSalesVisible);
 
             Assert.Equal(7200, calculator.PurchasePerPotential);
             Assert.Equal(1200, calculator.PurchasePerActual);
@@ -46,6 +47,7 @@ namespace ActivityManager.Tests
             await User.Menu("Sales Calculator");
             Assert.IsType<SalesPenetrationCalculatorView>(User.Detail);
             var calculator = Page<SalesPenetrationCalculatorViewModel>();
+            await User.Until(() => calculator.RollingSalesVisible);
 
             Assert.Equal(480, calculator.AmountOfVehiclesPerYear);
             Assert.Equal(420 * 40 / 1.6, calculator.TotalOpportunityMonthly, 6);
@@ -62,6 +64,7 @@ namespace ActivityManager.Tests
             Mvx.IoCProvider.Resolve<ISharedVariables>().GetSelectedJob().Customer.RollingSales = null;
             await User.Menu("Calculator");
             var calculator = Page<OpportunityCalculatorViewModel>();
+            await User.Until(() => !calculator.LoadingVisible);
             Assert.True(calculator.NoRollingSalesVisible);
             Assert.False(calculator.RollingSalesVisible);
         }

@@ -22,6 +22,7 @@ namespace ActivityManager.Tests
         {
             var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
+            await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
             await User.Tap("Plus");
             Assert.IsType<CreateJobView>(Detail);
             await Pick("Activity", activity);
@@ -59,6 +60,7 @@ namespace ActivityManager.Tests
             Assert.Contains(await Mvx.IoCProvider.Resolve<ISharedVariables>().GetStoredJobs(), j => j.OfflineAppointmentId == created.OfflineAppointmentId);
 
             // Submitted from its profile page (it has no profile fields to save), it is pushed under its offline id.
+            await User.Until(() => ((JobsViewModel)Detail.BindingContext).LoadView);
             if (!Screen.Render().Contains("10:00 - 11:00"))
                 await User.Tap("AngleRight");
             await User.Tap("10:00 - 11:00");

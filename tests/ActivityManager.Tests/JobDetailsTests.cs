@@ -57,6 +57,7 @@ namespace ActivityManager.Tests
             await User.Tap("AngleRight");
             await User.Tap("14:00 - 15:00");
             await User.Tap("Play");
+            await User.Until(() => ((AuditDetailsViewModel)User.Detail.BindingContext).NoDetailsAvalable);
             Assert.True(((AuditDetailsViewModel)User.Detail.BindingContext).NoDetailsAvalable);
         }
 

@@ -20,8 +20,11 @@ namespace ActivityManager.Tests
         {
             var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
+            await Loaded();
             return app;
         }
+
+        static Task Loaded() => User.Until(() => Tasks.LoadView);
 
         static JobsViewModel Tasks => (JobsViewModel)((MasterDetailPage)User.Page).Detail.BindingContext;
 

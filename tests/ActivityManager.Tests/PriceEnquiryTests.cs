@@ -15,6 +15,7 @@ namespace ActivityManager.Tests
         {
             await User.Tap("Plus");
             Assert.IsType<PriceEnquiryDetailsView>(User.Detail);
+            await User.Until(() => ((PriceEnquiryDetailsViewModel)User.Detail.BindingContext).Brands?.Count > 0);
             await User.Type("Product Description", product);
             await User.Type("Quantity", quantity);
             await User.Tap("Save");
@@ -28,6 +29,7 @@ namespace ActivityManager.Tests
             await User.Menu("Price Enquiry");
             await User.Tap("Plus");
             var details = (PriceEnquiryDetailsViewModel)User.Detail.BindingContext;
+            await User.Until(() => details.SelectedBrand != null);
             Assert.Equal(new[] { "Weltex" }, details.Brands.Select(b => b.Name));
             await User.Type("Product Description", "Brake pads");
             await User.Type("Quantity", "a few");

@@ -21,7 +21,9 @@ namespace ActivityManager.Tests
         {
             await User.Menu("Purchase Report");
             Assert.IsType<PurchaseReportView>(User.Detail);
-            return (PurchaseReportViewModel)User.Detail.BindingContext;
+            var report = (PurchaseReportViewModel)User.Detail.BindingContext;
+            await User.Until(() => !report.LoadingVisible);
+            return report;
         }
 
         [Fact]

@@ -26,7 +26,9 @@ namespace ActivityManager.Tests
             await User.Menu("Summary");
             ApplicationSettings.DebugOnlineToggle = !offline;
             await User.Tap("Submit");
+            await User.Until(() => ((JobsViewModel)User.Detail.BindingContext).LoadView);
             await User.Menu("Submitted");
+            await User.Until(() => Submitted.LoadView);
             return Submitted.DisplayedJobs.Single();
         }
 

@@ -56,6 +56,7 @@ namespace ActivityManager.Tests
 
             Assert.Contains(await User.Shown(() => User.Tap("Submit")), s => s.Contains("Task submitted"));
             Assert.IsType<JobsView>(User.Detail);
+            await User.Until(() => ((JobsViewModel)User.Detail.BindingContext).LoadView);
             Assert.DoesNotContain("Northside Motors", Screen.Render());
             var server = app.Server.Services.GetRequiredService<ServerState>().JobsOf(new JObject { ["UserId"] = 101 }).Single(j => (int)j["JobId"] == 5001);
             Assert.True((bool)server["IsComplete"]);
@@ -80,6 +81,7 @@ namespace ActivityManager.Tests
             await using var app = await AppHarness.Start();
             await User.OpenJob("14:00 - 15:00", tomorrow: true);
             await User.Menu("Summary");
+            await User.Until(() => Summary.DisplayedSummary.Claims != null);
             Assert.Equal("WC-1001", Summary.DisplayedSummary.Claims.Single().ClaimNumber);
             Assert.Contains("WC-1001", Screen.Render());
         }
