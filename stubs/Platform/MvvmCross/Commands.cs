@@ -15,25 +15,12 @@ namespace MvvmCross.Base
 
         public static bool IsBusy => Volatile.Read(ref _count) - Volatile.Read(ref _waiting) > 0;
 
-        static readonly AsyncLocal<bool> InCommand = new AsyncLocal<bool>();
-
-        /// <summary>A command's task that waits for the user (a page opened for a result) does not count as busy.</summary>
+        /// <summary>A task that waits for the user (a page opened for a result) does not count as busy.</summary>
         public static async Task<T> WaitingForUser<T>(Task<T> task)
         {
-            if (!InCommand.Value)
-                return await task;
             Interlocked.Increment(ref _waiting);
             try { return await task; }
             finally { Interlocked.Decrement(ref _waiting); }
-        }
-
-        /// <summary>Starts a command's work with its flow marked, so that only its own wait for the user offsets it.</summary>
-        public static Task Track(Func<Task> start)
-        {
-            var outer = InCommand.Value;
-            InCommand.Value = true;
-            try { return Track(start()); }
-            finally { InCommand.Value = outer; }
         }
 
         public static Task Track(Task task)
@@ -136,7 +123,7 @@ namespace MvvmCross.Commands
         /// <summary>As ICommand: starts the work and returns, as MvvmCross does.</summary>
         public void Execute(object parameter) => Observe(ExecuteAsync(parameter));
         public void Execute() => Execute(null);
-        public Task ExecuteAsync(object parameter = null) => CanExecute() ? MvvmCross.Base.MvxBusy.Track(() => _execute()) : Task.CompletedTask;
+        public Task ExecuteAsync(object parameter = null) => CanExecute() ? MvvmCross.Base.MvxBusy.Track(_execute()) : Task.CompletedTask;
     }
 
     public class MvxAsyncCommand<T> : MvxCommandBase, IMvxAsyncCommand<T>
@@ -156,6 +143,6 @@ namespace MvvmCross.Commands
         public void Execute(object parameter) => Observe(ExecuteAsync(Cast<T>(parameter)));
         public void Execute() => Execute(null);
         public void Execute(T parameter) => Observe(ExecuteAsync(parameter));
-        public Task ExecuteAsync(T parameter = default) => CanExecute(parameter) ? MvvmCross.Base.MvxBusy.Track(() => _execute(parameter)) : Task.CompletedTask;
+        public Task ExecuteAsync(T parameter = default) => CanExecute(parameter) ? MvvmCross.Base.MvxBusy.Track(_execute(parameter)) : Task.CompletedTask;
     }
 }
