@@ -40,6 +40,7 @@ namespace ActivityManager.Tests
             Assert.Equal("WELTETIX-Demo-Live", (string)sent["ClientId"]);
 
             await User.Tap("FullSignal");
+            await User.Until(() => Screen.Render().Contains("[Offline]"));
             Assert.Contains("[Offline]", Screen.Render());
             await User.Tap("FileUpload");
             Assert.Single(State(app).Logs);
