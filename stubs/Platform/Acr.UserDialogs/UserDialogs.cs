@@ -146,12 +146,9 @@ namespace Acr.UserDialogs
             return Task.FromResult(answer);
         }
 
-        /// <summary>Whether the loading overlay is up (the phone shows one at a time).</summary>
-        public bool IsLoading { get; private set; }
+        public void ShowLoading(string title = null, MaskType? maskType = null) => Show($"[loading] {title}");
 
-        public void ShowLoading(string title = null, MaskType? maskType = null) { IsLoading = true; Show($"[loading] {title}"); }
-
-        public void HideLoading() => IsLoading = false;
+        public void HideLoading() { }
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
@@ -181,8 +178,8 @@ namespace Acr.UserDialogs
             public string Title { get; set; }
             public int PercentComplete { get; set; }
             public bool IsShowing { get; private set; }
-            public void Show() { IsShowing = _owner.IsLoading = true; _owner.Show($"[loading] {Title}"); }
-            public void Hide() { if (IsShowing) IsShowing = _owner.IsLoading = false; }
+            public void Show() { IsShowing = true; _owner.Show($"[loading] {Title}"); }
+            public void Hide() => IsShowing = false;
             public void Dispose() => Hide();
         }
     }
