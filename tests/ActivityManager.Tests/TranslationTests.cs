@@ -60,12 +60,14 @@ namespace ActivityManager.Tests
             await using var app = await AppHarness.Start();
             await User.LogIn("alice", "Passw0rd!");
             await User.Menu("My Account");
+            await User.Until(() => Screen.Render().Contains("LanguagePicker: <English (UK)>"));
             Assert.True(Screen.Pick("LanguagePicker", "Español"));
             await Screen.Settle();
             Assert.True(Screen.Menu());
             Assert.Contains("(Calendar) | Tareas", Screen.Render());
             // A phrase with no Spanish comes in English, not as its key.
             await User.Tap("Enviadas");
+            await User.Until(() => Screen.Render().Contains("No submitted tasks on this device"));
             Assert.Contains("No submitted tasks on this device", Screen.Render());
             Assert.True(Screen.Menu());
             await User.Tap("Mi cuenta");
