@@ -21,7 +21,7 @@ namespace ActivityManager.Host
             Application.PageChanged += (s, e) => Interlocked.Increment(ref _changes);
         }
 
-        /// <summary>Waits until the screen has stopped changing (the app's async work has settled).</summary>
+        /// <summary>Waits until the screen has stopped changing (the app's async work has settled and its loading overlay is down).</summary>
         public static async Task Settle(int quietMilliseconds = 400, int maxMilliseconds = 20000)
         {
             var waited = 0;
@@ -29,7 +29,7 @@ namespace ActivityManager.Host
             while (waited < maxMilliseconds)
             {
                 var now = Volatile.Read(ref _changes);
-                if (now == last && !MvvmCross.Base.MvxBusy.IsBusy && !UiThread.IsBusy)
+                if (now == last && !MvvmCross.Base.MvxBusy.IsBusy && !UiThread.IsBusy && !((Acr.UserDialogs.ConsoleUserDialogs)Acr.UserDialogs.UserDialogs.Instance).IsLoading)
                     return;
                 last = now;
                 await Task.Delay(quietMilliseconds);
@@ -168,13 +168,8 @@ namespace ActivityManager.Host
                 blank?.SendClicked();
                 return blank != null;
             }
-            foreach (var list in elements.OfType<ListView>())
-                for (int i = 0; i < list.Cells.Count; i++)
-                    if (Lines(list.Cells[i], "").Any(l => string.Equals(l.Trim(), text, StringComparison.OrdinalIgnoreCase) || l.Contains(text, StringComparison.OrdinalIgnoreCase)))
-                    {
-                        list.SendItemTapped(i);
-                        return true;
-                    }
+            if (TapRow(elements, l => string.Equals(l.Trim(), text, StringComparison.OrdinalIgnoreCase)))
+                return true;
             var target = elements.OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                 && (Named(v, text) || v is Label l && string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)
                     || v is FontAwesomeLabel fa && string.Equals(fa.Icon.ToString(), text, StringComparison.OrdinalIgnoreCase)));
@@ -182,10 +177,23 @@ namespace ActivityManager.Host
                 target = elements.OfType<Label>().Where(l => string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase))
                     .Select(l => Ancestors(l).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())).FirstOrDefault(v => v != null);
             if (target == null)
-                return false;
+                return TapRow(elements, l => l.Contains(text, StringComparison.OrdinalIgnoreCase));
             foreach (var recognizer in target.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                 recognizer.SendTapped(target);
             return true;
+        }
+
+        /// <summary>Taps the first list row with a line that matches.</summary>
+        static bool TapRow(List<Element> elements, Func<string, bool> matches)
+        {
+            foreach (var list in elements.OfType<ListView>())
+                for (int i = 0; i < list.Cells.Count; i++)
+                    if (Lines(list.Cells[i], "").Any(matches))
+                    {
+                        list.SendItemTapped(i);
+                        return true;
+                    }
+            return false;
         }
 
         static IEnumerable<Element> Ancestors(Element element)

@@ -56,6 +56,19 @@ namespace ActivityManager.Tests
         }
 
         [Fact]
+        public async Task TodaysJobsShowOnceTheLoginEndsAndAJobsMenuLeadsBackToThem()
+        {
+            await using var app = await LoggedIn("alice", "Passw0rd!");
+            var screen = Screen.Render();
+            Assert.Contains("A dealer audit", screen);
+            Assert.Contains("A visit to a dealer", screen);
+            await User.Tap("A visit to a dealer");
+            await User.Tap("Play");
+            await User.Menu("Tasks");
+            Assert.IsType<JobsView>(User.Detail);
+        }
+
+        [Fact]
         public async Task LogOutClearsTheTokenKeepsTheClientAndReachesTheLoginFormAgainAfterARestart()
         {
             await using var app = await LoggedIn("alice", "Passw0rd!");

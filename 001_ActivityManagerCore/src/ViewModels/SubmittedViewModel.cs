@@ -332,6 +332,7 @@ namespace ActivityManager.Core.ViewModels
                         done = !pushSendingTask.IsCompleted;
                         await Task.Delay(500);
                     }
+                    UserDialogs.Instance.ShowLoading(WorkingTranslated);
                     await pushSendingTask.ContinueWith(OnPushedCompleted).ConfigureAwait(false);
                     
                     p.ProgressChanged -= QueueProgress_ProgressChanged;
@@ -344,7 +345,6 @@ namespace ActivityManager.Core.ViewModels
             finally
             {
                 Progress?.Dispose();
-                UserDialogs.Instance.ShowLoading(WorkingTranslated);
             }
         }
 

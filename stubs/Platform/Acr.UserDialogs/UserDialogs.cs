@@ -146,9 +146,16 @@ namespace Acr.UserDialogs
             return Task.FromResult(answer);
         }
 
-        public void ShowLoading(string title = null, MaskType? maskType = null) => Show($"[loading] {title}");
+        // The overlay that is up: the phone shows one at a time, the last one shown.
+        object _overlay;
+        readonly object _loadingOverlay = new object();
 
-        public void HideLoading() { }
+        /// <summary>Whether a loading overlay is up.</summary>
+        public bool IsLoading => _overlay != null;
+
+        public void ShowLoading(string title = null, MaskType? maskType = null) { _overlay = _loadingOverlay; Show($"[loading] {title}"); }
+
+        public void HideLoading() => Interlocked.CompareExchange(ref _overlay, null, _loadingOverlay);
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
@@ -178,8 +185,8 @@ namespace Acr.UserDialogs
             public string Title { get; set; }
             public int PercentComplete { get; set; }
             public bool IsShowing { get; private set; }
-            public void Show() { IsShowing = true; _owner.Show($"[loading] {Title}"); }
-            public void Hide() => IsShowing = false;
+            public void Show() { IsShowing = true; _owner._overlay = this; _owner.Show($"[loading] {Title}"); }
+            public void Hide() { IsShowing = false; Interlocked.CompareExchange(ref _owner._overlay, null, this); }
             public void Dispose() => Hide();
         }
     }

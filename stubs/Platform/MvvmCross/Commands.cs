@@ -66,11 +66,9 @@ namespace MvvmCross.Commands
 
         protected static T Cast<T>(object parameter) => parameter is T t ? t : default;
 
-        protected static async void Observe(Task task)
-        {
-            try { await task; }
-            catch (Exception e) { Console.Error.WriteLine($"Command failed: {e}"); }
-        }
+        // Not an async void: the command's task is tracked by MvxBusy, which lets a page opened for a result wait for the user.
+        protected static void Observe(Task task) =>
+            task.ContinueWith(t => Console.Error.WriteLine($"Command failed: {t.Exception.InnerException}"), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     public class MvxCommand : MvxCommandBase, IMvxCommand

@@ -22,10 +22,12 @@ namespace Xamarin.Forms
 
         public static double GetNamedSize(NamedSize size, Type targetElementType) => Device_NamedSizes.Size(size);
 
+        /// <summary>A timer of the running app: it ends with the app, once another has started in its place.</summary>
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
+            var app = Application.Current;
             var timer = new System.Threading.Timer(_ => { });
-            timer = new System.Threading.Timer(_ => UiThread.Enqueue(() => { if (!callback()) timer.Dispose(); }), null, interval, interval);
+            timer = new System.Threading.Timer(_ => UiThread.Enqueue(() => { if (app != Application.Current || !callback()) timer.Dispose(); }), null, interval, interval);
         }
     }
 

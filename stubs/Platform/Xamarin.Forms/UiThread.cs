@@ -18,6 +18,9 @@ namespace Xamarin.Forms
             public override void Post(SendOrPostCallback d, object state) => Enqueue(() => d(state));
             public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
             public override SynchronizationContext CreateCopy() => this;
+            // An async void handler started on the UI thread counts as UI work until it has finished.
+            public override void OperationStarted() => Interlocked.Increment(ref _pending);
+            public override void OperationCompleted() => Interlocked.Decrement(ref _pending);
         }
 
         static UiThread()
@@ -37,7 +40,7 @@ namespace Xamarin.Forms
 
         public static bool IsUiThread => Thread.CurrentThread == Thread;
 
-        /// <summary>Whether UI work is queued or running.</summary>
+        /// <summary>Whether UI work is queued or running, an async handler started on the UI thread included.</summary>
         public static bool IsBusy => Volatile.Read(ref _pending) > 0;
 
         public static void Enqueue(Action action)

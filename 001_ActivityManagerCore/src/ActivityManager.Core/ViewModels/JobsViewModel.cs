@@ -931,6 +931,7 @@ namespace ActivityManager.Core.ViewModels
                         await Task.Delay(500);
                     }
 
+                    UserDialogs.Instance.ShowLoading(WorkingTranslated);
                     await pushSendingTask.ContinueWith(OnPushedCompleted).ConfigureAwait(false);
                     queueProgress.ProgressChanged -= QueueProgress_ProgressChanged;
                 }
@@ -942,7 +943,6 @@ namespace ActivityManager.Core.ViewModels
             finally
             {
                 Progress?.Dispose();
-                UserDialogs.Instance.ShowLoading(WorkingTranslated);
             }
         }
 
