@@ -147,15 +147,16 @@ namespace Acr.UserDialogs
         }
 
         // The overlay that is up: the phone shows one at a time, the last one shown.
-        object _overlay;
-        readonly object _loadingOverlay = new object();
+        ProgressDialog _overlay;
+        // The dialog that ShowLoading put up, which HideLoading takes down.
+        IProgressDialog _loading;
 
         /// <summary>Whether a loading overlay is up.</summary>
         public bool IsLoading => _overlay != null;
 
-        public void ShowLoading(string title = null, MaskType? maskType = null) { _overlay = _loadingOverlay; Show($"[loading] {title}"); }
+        public void ShowLoading(string title = null, MaskType? maskType = null) => _loading = Loading(title);
 
-        public void HideLoading() => Interlocked.CompareExchange(ref _overlay, null, _loadingOverlay);
+        public void HideLoading() => _loading?.Hide();
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
