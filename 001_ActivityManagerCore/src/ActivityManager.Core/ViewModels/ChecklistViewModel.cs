@@ -36,7 +36,8 @@ namespace ActivityManager.Core.ViewModels
             if (_claim != null)
                 _sharedVariables.SetSelectedClaim(_claim);
 
-            var source = _claim != null ? _claim.Sections : job?.Sections ?? new List<SectionModel>();
+            // A copy: the question page's background save replaces items of these sections meanwhile.
+            var source = (_claim != null ? _claim.Sections : job?.Sections ?? new List<SectionModel>()).ToArray();
             Sections = new ObservableCollection<SectionPresentationModel>(source.Select(x =>
             {
                 var section = _mapper.Map<SectionPresentationModel>(x);

@@ -24,9 +24,10 @@ namespace ActivityManager.Core.ViewModels
         {
             base.ViewAppearing();
             var job = _sharedVariables.GetSelectedJob();
-            // A copy: the question page's background save replaces items of the job's claims list meanwhile.
+            // Copies: the question page's background save replaces items of the job's claims list and of a claim's sections meanwhile.
             Claims = new ObservableCollection<ClaimPresentationModel>((job?.Claims?.ToArray() ?? new ClaimModel[0])
-                .Select(x => _mapper.Map<ClaimPresentationModel>(x)));
+                .Select(x => _mapper.Map<ClaimPresentationModel>(new ClaimModel { Id = x.Id, ClaimNumber = x.ClaimNumber,
+                    RepairOrderNumber = x.RepairOrderNumber, ChassisNumber = x.ChassisNumber, Sections = x.Sections.ToList() })));
         }
 
         public ObservableCollection<ClaimPresentationModel> Claims
