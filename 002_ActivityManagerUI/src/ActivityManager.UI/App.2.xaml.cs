@@ -55,7 +55,7 @@ namespace ActivityManager.UI
                 Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("75"),
                 WinPhone = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("75")
             });
-            Resources.Add("entryTextColor", Color.White);
+            Resources.Add("entryTextColor", Color.Black);
             Resources.Add("entryBackgroundColor", Color.White);
             Resources.Add("defaultFontFamily", new OnPlatform<string>());
 

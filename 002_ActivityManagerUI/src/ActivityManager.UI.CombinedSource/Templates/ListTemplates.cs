@@ -40,7 +40,7 @@ namespace ActivityManager.UI.Templates
 				var root = new ActivityManager.UI.CustomControls.CustomViewCell ();
 				var NameScope = new global::Xamarin.Forms.Internals.NameScope ();
 				global::Xamarin.Forms.Internals.NameScope.SetNameScope (root, NameScope);
-				NameScope.RegisterName ("hslCanvasView", hslCanvasView);
+				((global::Xamarin.Forms.Internals.INameScope)NameScope).RegisterName ("hslCanvasView", hslCanvasView);
 				if (hslCanvasView.StyleId == null) {
 					hslCanvasView.StyleId = "hslCanvasView";
 				}

@@ -31,15 +31,15 @@ namespace ActivityManager.UI.CustomControls
         public static readonly BindableProperty ActionBarTimerResetProperty =
                                     BindableProperty.Create(nameof(ActionBarTimerReset), typeof(bool), typeof(CustomActionBar), false, BindingMode.OneWay);
 
-        private static Grid MainContent;
+        private Grid MainContent;
 
-        private static StackLayout StackContent;
+        private StackLayout StackContent;
 
-        private static StackLayout StackNavigation;
+        private StackLayout StackNavigation;
 
-        private static StackLayout StackTitle;
+        private StackLayout StackTitle;
 
-        private static FontAwesomeLabel TitleText;
+        private FontAwesomeLabel TitleText;
 
         public CustomActionBar()
         {
@@ -106,7 +106,7 @@ namespace ActivityManager.UI.CustomControls
             StackTitle = stackTitle;
         }
 
-        private static BadgeIcon GenerateButtons(CommandButton commandButton)
+        private BadgeIcon GenerateButtons(CommandButton commandButton)
         {
             var menuItem = new BadgeIcon
             {
@@ -162,23 +162,24 @@ namespace ActivityManager.UI.CustomControls
             var control = (CustomActionBar)bindable;
 
             var collection = (ObservableCollection<CommandButton>)newValue;
+
+            while (control.StackContent.Children.Count > 0)
+            {
+                control.StackContent.Children.RemoveAt(0);
+            }
+            while (control.StackNavigation.Children.Count > 0)
+            {
+                control.StackNavigation.Children.RemoveAt(0);
+            }
+
             if (collection == null || collection.Count == 0)
             {
                 return;
             }
 
-            while (StackContent.Children.Count > 0)
-            {
-                StackContent.Children.RemoveAt(0);
-            }
-            while (StackNavigation.Children.Count > 0)
-            {
-                StackNavigation.Children.RemoveAt(0);
-            }
-
             foreach (var commandButton in collection)
             {
-                GenerateButtons(commandButton);
+                control.GenerateButtons(commandButton);
             }
         }
 
@@ -189,7 +190,7 @@ namespace ActivityManager.UI.CustomControls
             {
                 if (!string.IsNullOrEmpty(title))
                 {
-                    TitleText.Text = title;
+                    control.TitleText.Text = title;
                 }
             }
         }

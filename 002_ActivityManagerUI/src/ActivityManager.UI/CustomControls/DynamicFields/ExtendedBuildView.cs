@@ -155,8 +155,8 @@ namespace ActivityManager.UI.CustomControls.DynamicFields
             control.SetBinding(DropdownControl.RequiredProperty,
 							   "Required",
 							   BindingMode.OneWay);
-			control.SetBinding(DropdownControl.TitleSizeProperty,
-							   "16");
+			control.SetValue(DropdownControl.TitleSizeProperty,
+							   16d);
 
 			return control;
         }
@@ -278,7 +278,7 @@ namespace ActivityManager.UI.CustomControls.DynamicFields
         {
             foreach (var field in fields)
             {
-                switch (field.Type.ToUpper())
+                switch (field.Type?.ToUpper())
                 {
                     case "TEXT":
                         CleanTextField(field);

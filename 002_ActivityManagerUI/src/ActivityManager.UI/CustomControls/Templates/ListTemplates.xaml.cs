@@ -112,7 +112,7 @@ namespace ActivityManager.UI.Templates
                 detailsStack.Children.Add(detailsGrid);
                 contentStack.Children.Add(detailsStack);
                 rootGrid.Children.Add(contentStack);
-                rootGrid.Children.Add(CreateSeparator(0));
+                rootGrid.Children.Add(CreateSeparator(1));
 
                 var cell = new CustomViewCell();
                 cell.View = rootGrid;

@@ -10,11 +10,11 @@ namespace ActivityManager.UI.CustomControls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CurvedFooter : Grid
     {
-        private static Grid MainContent;
-        private static SKCanvasView canvasLine;
-        private static SKCanvasView canvasCurve;
-        private static Color primaryColor;
-        private static Color labelColor;
+        private Grid MainContent;
+        private SKCanvasView canvasLine;
+        private SKCanvasView canvasCurve;
+        private Color primaryColor;
+        private Color labelColor;
 
         public static readonly BindableProperty FooterButtonsProperty =
             BindableProperty.Create(
@@ -63,7 +63,7 @@ namespace ActivityManager.UI.CustomControls
             Children.Add(ActionBarContent,0,0);
         }
 
-        private static FontAwesomeLabel GenerateButtons(CommandButton commandButton)
+        private FontAwesomeLabel GenerateButtons(CommandButton commandButton)
         {
             var baseSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
             var commandLabel = new FontAwesomeLabel
@@ -119,12 +119,12 @@ namespace ActivityManager.UI.CustomControls
             var mainPage = (CurvedFooter) bindable;
             var commands = (ObservableCollection<CommandButton>) newValue;
             if (commands == null || commands.Count < 1) return;
-            while (MainContent.Children.Count > 0) MainContent.Children.RemoveAt(0);
-            MainContent.Children.Add(canvasLine, 0, 0);
-            SetColumnSpan(canvasLine, 5);
+            while (mainPage.MainContent.Children.Count > 0) mainPage.MainContent.Children.RemoveAt(0);
+            mainPage.MainContent.Children.Add(mainPage.canvasLine, 0, 0);
+            SetColumnSpan(mainPage.canvasLine, 5);
             foreach (var command in commands)
-                GenerateButtons(command);
-            MainContent.Children.Add(canvasCurve, 2, 0);
+                mainPage.GenerateButtons(command);
+            mainPage.MainContent.Children.Add(mainPage.canvasCurve, 2, 0);
         }
         
         private void OnHslCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)

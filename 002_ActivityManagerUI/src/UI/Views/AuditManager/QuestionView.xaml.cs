@@ -88,7 +88,7 @@ namespace ActivityManager.UI.Views
             QuestionsList.SetBinding(CustomListView.ScrollBackProperty, new Binding("ScrollBackToItem", BindingMode.OneWay));
             var itemTemplate = new DataTemplate(() =>
             {
-                var cell = new ViewCell();
+                var cell = new QuestionCellTemplate().LoadDataTemplate();
                 return cell;
             }
             );
