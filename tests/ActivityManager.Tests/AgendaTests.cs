@@ -69,12 +69,24 @@ namespace ActivityManager.Tests
             User.Answer("View actions for this agenda item");
             await User.Tap("Sales review");
             Assert.IsType<ActionsView>(User.Detail);
-            await User.Tap("Plus");
-            await User.Type("Action", "Share the sales figures");
-            await User.Tap("Save");
+            foreach (var title in new[] { "Share the sales figures", "Agree the targets" })
+            {
+                await User.Tap("Plus");
+                await User.Type("Action", title);
+                await User.Tap("Save");
+            }
+            JToken Actions() => app.ServerJob(5002)["Agenda"][0]["Actions"];
+            await User.Until(() => Actions().Count() == 2);
+            Assert.Equal(new[] { "Share the sales figures", "Agree the targets" }, Actions().Select(a => (string)a["Title"]));
 
-            await User.Until(() => app.ServerJob(5002)["Agenda"][0]["Actions"].Any());
-            Assert.Equal("Share the sales figures", (string)app.ServerJob(5002)["Agenda"][0]["Actions"].Single()["Title"]);
+            User.Answer("Delete Action");
+            await User.Tap("Title: Share the sales figures");
+            User.Answer("Edit Action");
+            await User.Tap("Title: Agree the targets");
+            await User.Type("Action", "Agree the new targets");
+            await User.Tap("Save");
+            await User.Until(() => Actions().Select(a => (string)a["Title"]).SequenceEqual(new[] { "Agree the new targets" }));
+            Assert.Equal("Agree the new targets", (string)Actions().Single()["Title"]);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ActivityManager.Core.InternalServices.Helpers;
+using ActivityManager.Core.InternalServices.Shared;
 using ActivityManager.Core.InternalServices.Storage;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
@@ -61,12 +62,23 @@ namespace ActivityManager.Tests
         }
 
         [Fact]
-        public async Task PushingAnAppendixAgainSaysWhenItIsAlreadyPushedOrTheAppIsOffline()
+        public async Task PushingAnAppendixSaysOnlyWhatTheServerTookAndWhenItIsAlreadyPushedOrTheAppIsOffline()
         {
             await using var app = await AppHarness.Start();
             await AtTheAppendices();
+            var shared = Mvx.IoCProvider.Resolve<ISharedVariables>();
+            var login = await shared.GetStoredLogin();
+            var token = login.AccessToken;
+            login.AccessToken = "revoked";
+            await shared.SetLoggedUser(login);
             await AddFromTheCamera();
             var name = Attachments.DisplayedAttachmentsList.Single().FileName;
+            User.Answer("Push to Server");
+            Assert.DoesNotContain(await User.Shown(() => User.Tap(name)), s => s.Contains("Pushed to Server"));
+            login.AccessToken = token;
+            await shared.SetLoggedUser(login);
+            User.Answer("Push to Server");
+            Assert.Contains(await User.Shown(() => User.Tap(name)), s => s.Contains(name + ": Pushed to Server"));
             await User.Until(() => Attachments.DisplayedAttachmentsList.Single().CircleColor == Xamarin.Forms.Color.Green);
 
             User.Answer("Push to Server");

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ActivityManager.Core.InternalServices.Helpers;
 using ActivityManager.Core.InternalServices.Shared;
+using ActivityManager.Core.InternalServices.Storage;
 using ActivityManager.Core.ViewModels;
 using ActivityManager.Host;
 using ActivityManager.Server;
@@ -49,6 +50,8 @@ namespace ActivityManager.Tests
                 Assert.True(Screen.Menu());
                 Assert.Contains(await User.Shown(() => User.Tap("Tasks")), s => s.Contains("not online"));
                 Assert.Equal(new[] { 5001, 5002 }, Listed);
+                await User.Tap("Sync");
+                Assert.False(((Acr.UserDialogs.ConsoleUserDialogs)Acr.UserDialogs.UserDialogs.Instance).IsLoading);
             }
             finally
             {
@@ -67,8 +70,10 @@ namespace ActivityManager.Tests
             var job = (await shared.GetStoredJobs()).Single(j => j.JobId == 5001);
             job.IsComplete = true;
             await shared.AddToPendingQueue(job);
+            (await shared.GetStoredJobs()).Single(j => j.JobId == 5003).Pushed = DateTime.UtcNow.AddDays(-20);
             await User.Tap("Sync");
             await User.Until(() => !Tasks.IsSyncing);
+            Assert.DoesNotContain(await shared.GetStoredJobs(), j => j.JobId == 5003);
             Assert.True((bool)server.JobsOf(user).Single(j => (int)j["JobId"] == 5001)["IsSynced"]);
             Assert.DoesNotContain(await shared.GetStoredPendingJobs(), j => j.JobId == 5001);
 
@@ -82,6 +87,10 @@ namespace ActivityManager.Tests
             await User.Until(() => !Tasks.IsSyncing);
             Assert.False((bool)server.JobsOf(user).Single(j => (int)j["JobId"] == 5002)["IsComplete"]);
             Assert.Contains(await shared.GetStoredPendingJobs(), j => j.JobId == 5002 && !j.IsSynced);
+
+            var files = Mvx.IoCProvider.Resolve<IFileSystemService>();
+            await new SharedVariables(files).AddToPendingQueue(job);
+            Assert.Equal(new[] { 5002, 5001 }, (await files.RetrieveObject<System.Collections.Generic.List<ActivityManager.Core.Models.Job.JobModel>>("PendingSending")).Select(j => j.JobId));
         }
     }
 }

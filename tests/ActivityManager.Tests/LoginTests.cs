@@ -80,6 +80,12 @@ namespace ActivityManager.Tests
 
                 await using (var expired = await Restart(first))
                     Assert.IsType<LoginView>(User.Page);
+
+                stored.Success = false;
+                File.WriteAllText(path, JsonConvert.SerializeObject(stored));
+                File.Delete(first.SystemFile("ClientConfig"));
+                await using (var withoutConfiguration = await Restart(first))
+                    Assert.IsType<ClientView>(User.Page);
             }
         }
 

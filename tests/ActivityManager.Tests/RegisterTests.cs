@@ -28,6 +28,10 @@ namespace ActivityManager.Tests
             Assert.IsType<RegisterView>(User.Page);
 
             await Fill("rita@example.com", "rita@example.com", "Str0ng!Pass", "Str0ng!Pass", agree: true);
+            await User.Tap("Terms and Conditions");
+            Assert.IsType<TermsWebView>(User.Page);
+            Assert.True(Xamarin.Forms.UiThread.Invoke(app.Setup.Presenter.GoBack));
+            await Screen.Settle();
             await User.Tap("Register");
             Assert.IsType<RegisterSuccessView>(User.Page);
 

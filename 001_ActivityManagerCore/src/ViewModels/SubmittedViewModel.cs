@@ -333,7 +333,7 @@ namespace ActivityManager.Core.ViewModels
                         await Task.Delay(500);
                     }
                     UserDialogs.Instance.ShowLoading(WorkingTranslated);
-                    await pushSendingTask.ContinueWith(OnPushedCompleted).ConfigureAwait(false);
+                    await pushSendingTask.ContinueWith(OnPushedCompleted).Unwrap().ConfigureAwait(false);
                     
                     p.ProgressChanged -= QueueProgress_ProgressChanged;
                 }
@@ -348,7 +348,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
-        private async void OnPushedCompleted(Task args)
+        private async Task OnPushedCompleted(Task args)
         {
             Progress?.Dispose();
             try {

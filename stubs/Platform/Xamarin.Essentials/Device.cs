@@ -41,6 +41,7 @@ namespace Xamarin.Essentials
     {
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => Xamarin.Forms.UiThread.InvokeAsync(funcTask);
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => Xamarin.Forms.UiThread.InvokeAsync(funcTask);
+        public static Task InvokeOnMainThreadAsync(Action action) => Xamarin.Forms.UiThread.InvokeAsync(() => { action(); return Task.CompletedTask; });
         public static void BeginInvokeOnMainThread(Action action) => Xamarin.Forms.UiThread.Enqueue(action);
     }
 

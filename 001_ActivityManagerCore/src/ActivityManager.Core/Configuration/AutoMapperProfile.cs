@@ -190,7 +190,7 @@ namespace ActivityManager.Core.Configuration
 
             #region BrandDealershipModel
             CreateMap<Data.BrandDealershipModel, Brand.BrandDealershipModel>();
-            CreateMap<Brand.BrandDealershipModel, Data.AgendaModel>();
+            CreateMap<Brand.BrandDealershipModel, Data.BrandDealershipModel>();
             #endregion
 
             #region BrandModel
@@ -384,7 +384,7 @@ namespace ActivityManager.Core.Configuration
 
             #region OpportunityCalculatorItemModel
             CreateMap<Data.OpportunityCalculatorItemModel, Opportunity.OpportunityCalculatorItemModel>()
-                .ForMember(s => s.Icon, opt => opt.MapFrom(d => d.Icon));
+                .ForMember(s => s.Icon, opt => opt.MapFrom(d => GetIcon(d.Icon)));
 
             CreateMap<Opportunity.OpportunityCalculatorItemModel, Data.OpportunityCalculatorItemModel>()
                 .ForMember(s => s.Icon, opt => opt.MapFrom(d => d.Icon.ToString()));

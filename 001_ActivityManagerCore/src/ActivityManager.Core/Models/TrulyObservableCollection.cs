@@ -19,6 +19,13 @@ namespace ActivityManager.Core.Models
                 Add(item);
         }
 
+        protected override void ClearItems()
+        {
+            foreach (INotifyPropertyChanged item in this)
+                item.PropertyChanged -= ItemPropertyChanged;
+            base.ClearItems();
+        }
+
         void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.NewItems != null)

@@ -283,9 +283,8 @@ namespace ActivityManager.Core.ViewModels
                 {
                     if (AgendaItem.Actions != null)
                     {
-                        AgendaItem.Actions.RemoveAll(x => x.ActionId == SelectedItem.ActionId);
-
-                        var actionsList = AgendaItem.Actions;
+                        var actionsList = SelectedJob.Agenda.Find(a => a.AgendaItemId == AgendaItem.AgendaItemId).Actions ?? new List<ActionModel>();
+                        actionsList.RemoveAll(x => x.ActionId == SelectedItem.ActionId);
 
                         var actionIModelList = _mapper.Map<List<ActionModel>>(actionsList);
 
@@ -319,9 +318,9 @@ namespace ActivityManager.Core.ViewModels
 
                 if (AgendaMode)
                 {
-                    var actionsList = AgendaItem.Actions;
+                    var actionsList = SelectedJob.Agenda.Find(a => a.AgendaItemId == AgendaItem.AgendaItemId).Actions;
 
-                    actionsList ??= new List<ActionPresentationModel>();
+                    actionsList ??= new List<ActionModel>();
 
                     if (resultAction != null)
                     {
@@ -406,7 +405,7 @@ namespace ActivityManager.Core.ViewModels
                 if (AgendaMode)
                 {
                     var parentAgendaItem = AgendaItem;
-                    var actionsList = _mapper.Map<AgendaModel>(parentAgendaItem).Actions;
+                    var actionsList = SelectedJob.Agenda.Find(a => a.AgendaItemId == parentAgendaItem.AgendaItemId).Actions;
                     actionsList ??= new List<ActionModel>();
 
                     actionsList.Add(resultActionModel);

@@ -328,7 +328,7 @@ namespace ActivityManager.Core.ViewModels
                         CustomerTask = _apiService.GetCustomers(refresh);
                         DealerTask = _apiService.GetDealers(refresh);
 
-                        Task.Run(async () => await Task.WhenAll(new Task[] { BrandTask, DealerTask, CustomerTask }).ContinueWith(OnBackgroundDownloaded, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(false));
+                        Task.Run(async () => await Task.WhenAll(new Task[] { BrandTask, DealerTask, CustomerTask }).ContinueWith(OnBackgroundDownloaded).ConfigureAwait(false));
                     }
                     else
                     {
@@ -338,13 +338,14 @@ namespace ActivityManager.Core.ViewModels
                 catch (Exception e)
                 {
                     Log.Error("Background Tasks failed: {0}", e.Message);
+                    _isBackgroundTaskRunning = false;
                 }
             }
         }
 
         private async Task OnBackgroundDownloaded(Task args)
         {
-            if (!BrandTask.IsCompleted)
+            if (!BrandTask.IsCompletedSuccessfully)
             {
                 _isBackgroundTaskRunning = false;
                 return;
@@ -898,6 +899,7 @@ namespace ActivityManager.Core.ViewModels
                 var pendingCount = (await _sharedVariables.GetStoredPendingJobs()).Count;
                 Log.Information("Pending jobs: {0}", pendingCount);
                 IsSyncing = false;
+                UserDialogs.Instance.HideLoading();
                 return;
             }
 
@@ -932,7 +934,7 @@ namespace ActivityManager.Core.ViewModels
                     }
 
                     UserDialogs.Instance.ShowLoading(WorkingTranslated);
-                    await pushSendingTask.ContinueWith(OnPushedCompleted).ConfigureAwait(false);
+                    await pushSendingTask.ContinueWith(OnPushedCompleted).Unwrap().ConfigureAwait(false);
                     queueProgress.ProgressChanged -= QueueProgress_ProgressChanged;
                 }
             }
@@ -946,7 +948,7 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
-        private async void OnPushedCompleted(Task args)
+        private async Task OnPushedCompleted(Task args)
         {
             Progress?.Dispose();
             try

@@ -81,7 +81,7 @@ namespace ActivityManager.Core.ViewModels
 
             if (ClientConfig != null)
             {
-                if (!string.IsNullOrEmpty(ClientConfig.SecondaryColor))
+                if (!string.IsNullOrEmpty(ClientConfig.ButtonBackgroundColor))
                 {
                     CompletedButtonColor = Xamarin.Forms.Color.FromHex(ClientConfig.ButtonBackgroundColor);
                 }
@@ -198,7 +198,7 @@ namespace ActivityManager.Core.ViewModels
                 item.CommandParameter.IsDueColor = item.CommandParameter.DueDate.Date <= DateTime.UtcNow.Date && !item.CommandParameter.IsCompleted ? ColorConstants.AppSoftRed : NoDueColor;
             }
 
-            await _apiService.MarkNote(id, item.CommandParameter.IsCompleted).ConfigureAwait(false);
+            await _apiService.MarkNote(id, item.CommandParameter.IsCompleted);
 
             while (DisplayedNotes.Count > 0)
             {
@@ -441,6 +441,7 @@ namespace ActivityManager.Core.ViewModels
                 note.UserId = login.UserId;
                 note.NoteId = Guid.NewGuid();
 
+                AllNotes ??= new TrulyObservableCollection<NoteModel>();
                 AllNotes.Add(note);
 
                 NewNoteText = string.Empty;

@@ -199,6 +199,7 @@ namespace ActivityManager.Core.ViewModels
                 await UpdateJobOpportunityCalculator(data);
 
                 DisplayedOpportunityCalculatorList = itemList;
+                _oldItem = null;
 				IEnumerable<ObservableGroup<string, OpportunityCalculatorPresentationModel>> groupList = itemList.GroupBy(item => item.ProductGroup).Select(itemGroup => new ObservableGroup<string, OpportunityCalculatorPresentationModel>(itemGroup.Key, itemGroup));
 				if (groupList != null && groupList.Any())
 				{
@@ -355,7 +356,7 @@ namespace ActivityManager.Core.ViewModels
 			if (SelectedJob is not null && !_saving)
 			{
 				_saving = true;
-				if (SelectedJob.ProfileData.Exists(x => x.Id == "Profile.NumberOfVehiclesRepaired"))
+				if (SelectedJob.ProfileData != null)
 				{
 					var profileData = SelectedJob.ProfileData.Find(x => x.Id == "Profile.NumberOfVehiclesRepaired");
 					if (profileData != null)

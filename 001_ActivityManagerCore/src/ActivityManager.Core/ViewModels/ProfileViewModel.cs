@@ -235,9 +235,7 @@ namespace ActivityManager.Core.ViewModels
             }
             else
             {
-                using (UserDialogs.Instance.Toast(FailToast))
-                {
-                }
+                UserDialogs.Instance.Toast(FailToast);
             }
         }
 

@@ -452,6 +452,7 @@ namespace ActivityManager.Core.ViewModels
             if (SelectedJob == null)
             {
                 Log.Error("Failed getting the selected job");
+                UserDialogs.Instance.HideLoading();
                 return;
             }
 
@@ -843,7 +844,7 @@ namespace ActivityManager.Core.ViewModels
             if (SelectedJob != null && !_saving)
             {
                 _saving = true;
-                SelectedJob.Customer.PurchaseReportComment = CommentText;
+                SelectedJob.Customer?.PurchaseReportComment = CommentText;
                 await _sharedVariables.UpdateJob(SelectedJob, false);
                 ServerSave("PurchaseReportViewModel: SaveJob");
                 _saving = false;
@@ -854,9 +855,7 @@ namespace ActivityManager.Core.ViewModels
             }
             else
             {
-                using (var dialog = UserDialogs.Instance.Toast(FailToast))
-                {
-                }
+                UserDialogs.Instance.Toast(FailToast);
             }
         }
     }

@@ -112,7 +112,7 @@ namespace ActivityManager.Core.ViewModels
             else
             {
                 CompletedColor = Color.FromHex(ClientConfig.CompleteColor);
-                IncompleteColor = Color.FromHex(ClientConfig.NotStartedColor);
+                IncompleteColor = Color.FromHex(ClientConfig.IncompleteColor);
             }
         }
 

@@ -719,7 +719,7 @@ namespace ActivityManager.Core.ViewModels
                 Log.Fatal(ex, "GetSection");
             }
 
-            return new SectionPresentationModel();
+            return null;
         }
 
         private async Task SwipedQuestion(SwipeDirection arg)

@@ -122,6 +122,9 @@ namespace ActivityManager.Core.ViewModels
             {
                 Mvx.IoCProvider.TryResolve(out Localizer);
             }
+
+            InitializeFields();
+            AddValidations();
         }
 
         public override async Task Initialize()
@@ -174,9 +177,6 @@ namespace ActivityManager.Core.ViewModels
             PrivacyPolicyText = translatedString;
             translatedString = await _translationService.GetString("AgreeToTheTermsAndConditions", "Agree to the Terms and Conditions").ConfigureAwait(false);
             HasAgreedToTermsText = translatedString;
-
-            InitializeFields();
-            AddValidations();
         }
 
         private void InitializeFields()

@@ -91,6 +91,7 @@ namespace ActivityManager.Core.ViewModels
             if (SelectedJob == null)
             {
                 Log.Error("Failed getting the selected job");
+                UserDialogs.Instance.HideLoading();
                 return;
             }
 
@@ -186,6 +187,11 @@ namespace ActivityManager.Core.ViewModels
                 Log.Error("Opportunity Calculator UpdateUI timed out");
                 viewVisible = false;
             }
+            catch (Exception e)
+            {
+                Log.Error("Opportunity Calculator UpdateUI failed: {0}", e.Message);
+                viewVisible = false;
+            }
 
             RollingSalesVisible = viewVisible;
             NoRollingSalesVisible = !viewVisible;
@@ -206,7 +212,7 @@ namespace ActivityManager.Core.ViewModels
                 _saving = true;
 
                 // Check for profile object
-                if (SelectedJob.ProfileData.Exists(x => x.Id == "Profile.NumberOfVehiclesRepaired"))
+                if (SelectedJob.ProfileData != null)
                 {
                     DynamicFieldModel profileData = SelectedJob.ProfileData.Find(x => x.Id == "Profile.NumberOfVehiclesRepaired");
 

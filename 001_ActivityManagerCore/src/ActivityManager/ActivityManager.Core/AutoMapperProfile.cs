@@ -105,7 +105,7 @@ namespace ActivityManager.Core.Configuration
 
                 case ".mp3":
                 case ".aac":
-                case ".flacc":
+                case ".flac":
                 case ".m4a":
                 case ".m4p":
                 case ".wav":

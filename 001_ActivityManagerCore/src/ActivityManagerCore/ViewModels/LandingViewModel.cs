@@ -100,7 +100,7 @@ namespace ActivityManager.Core.ViewModels
                 else
                 {
                     Log.Information("Refresh Login Credentials");
-                    if (ClientConfig.IsWebView)
+                    if (ClientConfig?.IsWebView == true)
                     {
                         await _navigationService.Navigate<LoginWebViewModel>().ConfigureAwait(false);
                     }

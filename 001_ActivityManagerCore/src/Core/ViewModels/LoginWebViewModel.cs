@@ -51,7 +51,7 @@ namespace ActivityManager.Core.ViewModels
             LoginText = await _translationService.GetString("Login", "Login").ConfigureAwait(false);
             LoginIcon = FontAwesomeIcon.SignIn;
 
-            Languages = new ObservableCollection<LanguageModel>(ClientConfig.Languages);
+            Languages = new ObservableCollection<LanguageModel>(ClientConfig?.Languages ?? Enumerable.Empty<LanguageModel>());
 
 			 if (Localizer != null)
 				{

@@ -45,7 +45,7 @@ namespace ActivityManager.Core.ViewModels
 
             base.ViewAppearing();
 
-            Languages = new ObservableCollection<LanguageModel>(ClientConfig.Languages);
+            Languages = new ObservableCollection<LanguageModel>(ClientConfig?.Languages ?? Enumerable.Empty<LanguageModel>());
 
             if (Localizer != null)
             {

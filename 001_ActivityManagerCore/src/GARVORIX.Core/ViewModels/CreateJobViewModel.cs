@@ -113,7 +113,7 @@ namespace ActivityManager.Core.ViewModels
             _sharedVariables.IsAuditView = false;
 
             //Set defaults:
-            NewAppointmentDate = DateTime.UtcNow.AddDays(7);
+            NewAppointmentDate = DateTime.UtcNow.Date.AddDays(7);
             NewAppointmentTimeFrom = new TimeSpan(9, 0, 0);
             NewAppointmentTimeTo = new TimeSpan(10, 0, 0);
 
@@ -209,7 +209,7 @@ namespace ActivityManager.Core.ViewModels
             {
                 if (SelectedActivity.JobModelMetadata.ProfileData.Any(x => x.Value is JObject))
                 {
-                    var subConfigs = config.ProfileData.Where(x => x.Value is JObject).ToList();
+                    var subConfigs = SelectedActivity.JobModelMetadata.ProfileData.Where(x => x.Value is JObject).ToList();
 
                     if (subConfigs != null && subConfigs.Any())
                     {
@@ -244,7 +244,7 @@ namespace ActivityManager.Core.ViewModels
                     }
                 }
 
-                myNewJob.ProfileData = config.ProfileData;
+                myNewJob.ProfileData = config.ProfileData ?? myNewJob.ProfileData;
             }
 
             if (SelectedCustomer == null)
@@ -767,7 +767,7 @@ namespace ActivityManager.Core.ViewModels
             {
                 UserDialogs.Instance.Alert(EndBeforeStartTranslated, WarningTranslated, OkTranslated);
 
-                if (SelectedActivity != null)
+                if (SelectedActivity != null && SelectedActivity.DefaultLength > DateTime.MinValue)
                 {
                     var defaultLengthAsTimeSpan = SelectedActivity.DefaultLength - DateTime.MinValue;
                     NewAppointmentTimeTo = NewAppointmentTimeFrom + defaultLengthAsTimeSpan;
@@ -882,7 +882,7 @@ namespace ActivityManager.Core.ViewModels
                     }
                     else
                     {
-                        Customers = new ObservableCollection<CustomerModel>(AllCustomers);
+                        Customers = new ObservableCollection<CustomerModel>(AllCustomers ?? new List<CustomerModel>());
                         CustomerVisible = false;
                         RestOfFieldsVisible = false;
                         CustomerFieldsVisible = false;
@@ -900,7 +900,7 @@ namespace ActivityManager.Core.ViewModels
 
         private void ResetRestOfFields()
         {
-            NewAppointmentDate = DateTime.UtcNow.AddDays(1);
+            NewAppointmentDate = DateTime.UtcNow.Date.AddDays(1);
             NewAppointmentTimeFrom = new TimeSpan(DateTime.UtcNow.Hour + 1, 0, 0);
 
             //Set the appointment defaults from the selected activity (if there is one)

@@ -202,8 +202,8 @@ namespace ActivityManager.Core.API.APIService
                         if (directory.Count > 1)
                             cacheDirectories.AddRange(directory.Take(directory.Count - 1).ToList());
 
-                        await _fileSystemService.DeleteFile("Zip");
-                        await _fileSystemService.StoreObject("Zip", zFile.Value);
+                        await _fileSystemService.DeleteFile(directory.Last(), cacheDirectories.ToArray());
+                        await _fileSystemService.WriteFileBytes(zFile.Value, directory.Last(), cacheDirectories.ToArray());
                     }
 
                     Log.Information("Downloaded content zip file.");
@@ -255,7 +255,7 @@ namespace ActivityManager.Core.API.APIService
 
             Log.Information("Stored Job Count: {0}", _jobs.Count);
 
-            var userJobs = _jobs.Where(x => x.UserId.ToString() == login.UserId && (!x.Pushed.HasValue || x.Pushed.Value <= DateTime.UtcNow.AddDays(14))).ToList();
+            var userJobs = _jobs.Where(x => x.UserId.ToString() == login.UserId && (!x.Pushed.HasValue || x.Pushed.Value > DateTime.UtcNow.AddDays(-14))).ToList();
 
             Log.Information("Stored User Job Count: {0}", userJobs.Count);
 
@@ -475,16 +475,16 @@ namespace ActivityManager.Core.API.APIService
             }
 
             // Background process to re-bind attachments to the JobId if JobId was zero before loading the job (attachments added prior to connectivity)
-            _jobs.ForEach(async x => await RebindAuditAttachments(x.JobId));
+            await Task.WhenAll(_jobs.Select(x => RebindAuditAttachments(x.JobId)));
 
-            // delete attachments for jobs that were marked as pushed
-            var pushedJobs = _jobs.ToList().Where(x => x.Pushed.HasValue && x.Pushed.Value >= DateTime.UtcNow.AddDays(14)).ToList();
+            // delete attachments for jobs that were marked as pushed more than 14 days ago
+            var pushedJobs = _jobs.ToList().Where(x => x.Pushed.HasValue && x.Pushed.Value <= DateTime.UtcNow.AddDays(-14)).ToList();
             foreach (var doomedJob in pushedJobs)
             {
                 await _sharedVariablesService.DeleteAttachmentsFromJob(doomedJob);
             }
 
-            return _jobs.Where(x => !x.Pushed.HasValue || x.Pushed.Value <= DateTime.UtcNow.AddDays(14)).ToList();  // Filter out any jobs that are have the Pushed flag
+            return _jobs.Where(x => !x.Pushed.HasValue || x.Pushed.Value > DateTime.UtcNow.AddDays(-14)).ToList();  // Filter out any jobs that were pushed more than 14 days ago
         }
 
         public static byte[] ObjectToByteArray(object obj)
@@ -763,6 +763,7 @@ namespace ActivityManager.Core.API.APIService
                 Thread.Sleep(500);
                 _pushPendingToServerCount++;
                 await PushPendingToServer(cancellationToken, progress);
+                return;
             }
             else if (serverSaving && cancellationToken.IsCancellationRequested)
             {
@@ -773,6 +774,7 @@ namespace ActivityManager.Core.API.APIService
             else if (_pushPendingToServerCount > 5)
             {
                 Log.Information("Tried 5 times to PushPendingToServer, but failed");
+                _pushPendingToServerCount = 0;
                 return;
             }
 
@@ -845,7 +847,8 @@ namespace ActivityManager.Core.API.APIService
         {
             try
             {
-                await PushToServer(job);
+                if (!await PushToServer(job))
+                    return false;
                 await PushAttachmentsToServer(job, cancellationToken);
             }
             catch (OperationCanceledException)
@@ -1063,6 +1066,7 @@ namespace ActivityManager.Core.API.APIService
                     else
                     {
                         Log.Warning("{0} failed to sent to the server", attachment.FileName);
+                        return false;
                     }
 
                     await Task.Delay(500);
@@ -1195,14 +1199,14 @@ namespace ActivityManager.Core.API.APIService
                                 CacheKey = questionAttachmentFilename
                             };
 
-                            if (!storedAttachments.Exists(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.CacheKey == questionAttachmentFilename))
+                            if (!storedAttachments.Exists(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.CacheKey == questionAttachmentFilename && x.FileName == fileName))
                             {
                                 questionAttachments.Add(field);
                                 Log.Information("{0} needed to be rebound to JobId {1}, Question reference {2} (Id {3})", fileName, jobId, question.Number, question.QuestionId);
                             }
                             else
                             {
-                                var savedQuestions = storedAttachments.Find(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.CacheKey == questionAttachmentFilename);
+                                var savedQuestions = storedAttachments.Find(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.CacheKey == questionAttachmentFilename && x.FileName == fileName);
                                 questionAttachments.Add(savedQuestions);
                             }
                         }
@@ -1234,7 +1238,7 @@ namespace ActivityManager.Core.API.APIService
 
                             foreach (var fileName in fileNames) // Rebind each image to the current job
                             {
-                                var filePath = await _sharedVariablesService.GetAttachmentFilePath(fileName, false, login.CurrentClientId, jobId.ToString(), null, question?.QuestionId);
+                                var filePath = await _sharedVariablesService.GetAttachmentFilePath(fileName, false, login.CurrentClientId, jobId.ToString(), warrantyClaim?.Id, question?.QuestionId);
 
                                 var field = new AttachmentModel(filePath, new byte[0], Guid.NewGuid())
                                 {
@@ -1245,14 +1249,14 @@ namespace ActivityManager.Core.API.APIService
                                     WarrantyClaimId = warrantyClaim.Id
                                 };
 
-                                if (!storedAttachments.Exists(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.WarrantyClaimId == warrantyClaim.Id && x.CacheKey == questionAttachmentFilename))
+                                if (!storedAttachments.Exists(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.WarrantyClaimId == warrantyClaim.Id && x.CacheKey == questionAttachmentFilename && x.FileName == fileName))
                                 {
                                     questionAttachments.Add(field);
                                     Log.Information("{0} needed to be rebound to JobId {1}, ClaimId {2}, Question reference {3} (Id {4})", fileName, jobId, warrantyClaim.Id, question.Number, question.QuestionId);
                                 }
                                 else
                                 {
-                                    var savedQuestions = storedAttachments.Find(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.WarrantyClaimId == warrantyClaim.Id && x.CacheKey == questionAttachmentFilename);
+                                    var savedQuestions = storedAttachments.Find(x => x.JobId == jobId && x.QuestionId == question.QuestionId && x.QuestionReference == question.Number && x.WarrantyClaimId == warrantyClaim.Id && x.CacheKey == questionAttachmentFilename && x.FileName == fileName);
                                     questionAttachments.Add(savedQuestions);
                                 }
                             }
@@ -1277,7 +1281,7 @@ namespace ActivityManager.Core.API.APIService
 
             var storedJobs = await GetAllJobs();
             var pendingJobs = await _sharedVariablesService.GetStoredPendingJobs();
-            var allJobs = storedJobs.Concat(pendingJobs);
+            var allJobs = storedJobs.Concat(pendingJobs ?? new List<JobModel>());
 
             long totalBytesDeleted = 0;
 

@@ -128,7 +128,7 @@ namespace ActivityManager.Core.API.HttpClient
 
 					//Remove from Attachment list
 					var newJsonFiles = (await _fileSystemService.ReadFileJson<IEnumerable<IHTTPAttachmentRequest>>("BackgroundFiles", new[] { "System" })).ToList();
-					if (newJsonFiles.Any(x => x.Attachment.FileName == request.Attachment.FileName))
+					if (sent.IsSuccessStatusCode && newJsonFiles.Any(x => x.Attachment.FileName == request.Attachment.FileName))
 					{
 
 						newJsonFiles.RemoveAll(x => x.Attachment.FileName == request.Attachment.FileName);

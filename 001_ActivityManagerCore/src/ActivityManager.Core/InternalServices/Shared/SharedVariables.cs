@@ -211,7 +211,7 @@ namespace ActivityManager.Core.InternalServices.Shared
         public async Task UpdateJob(JobModel job, bool delete = false)
         {
             if (AllJobs == null)
-                await GetStoredJobs();
+                AllJobs = await GetStoredJobs() ?? new List<JobModel>();
 
 
             JobModel jobToRemove = AllJobs.Find(x => x.JobId == job.JobId && job.JobId != 0);
@@ -274,7 +274,7 @@ namespace ActivityManager.Core.InternalServices.Shared
         public async Task AddToPendingQueue(JobModel job)
         {
             if (PendingJobs == null)
-                PendingJobs = new List<JobModel>();
+                await GetStoredPendingJobs();
 
             JobModel jobToRemove = PendingJobs.Find(x => x.JobId == job.JobId && job.JobId != 0);
 
@@ -517,6 +517,9 @@ namespace ActivityManager.Core.InternalServices.Shared
             SelectedJob = null;
             AllJobs = null;
             SelectedSection = null;
+            PendingJobs = null;
+            SelectedClaim = null;
+            _clientId = null;
             await _fileSystemService.DeleteAll();
         }
 

@@ -68,7 +68,8 @@ namespace ActivityManager.Core.InternalServices.SynchronizationService
             }
             Log.Information("Network Access Changed: {0}", e.NetworkAccess);
             Log.Information("Connection Profile Changed: {0}", e.ConnectionProfiles.FirstOrDefault());
-            UserDialogs.Instance.Toast(toastConfig);
+            if (toastConfig != null)
+                UserDialogs.Instance.Toast(toastConfig);
 
             var cancellationSource = new CancellationTokenSource();
             await _apiService.PushPendingToServer(cancellationSource.Token);

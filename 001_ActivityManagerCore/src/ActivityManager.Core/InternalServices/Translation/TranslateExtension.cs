@@ -43,12 +43,12 @@ namespace ActivityManager.Core.InternalServices.Translation
         public object ProvideValue(IServiceProvider serviceProvider)
         {            
             if (Text == null)
-                return Task.FromResult(string.Empty);
+                return string.Empty;
 
             if (ci == null)
                 ci = new CultureInfo("en");
 
-            var ret = _translationService.GetString(Text, Text).Result;
+            var ret = Task.Run(() => _translationService.GetString(Text, Text)).Result;
             if (ret == null)
                 ret = Text;
             return ret;

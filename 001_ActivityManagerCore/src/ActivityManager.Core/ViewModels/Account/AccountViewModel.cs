@@ -71,7 +71,7 @@ namespace ActivityManager.Core.ViewModels
 
 		public override async void ViewAppearing()
 		{
-			if (_sharedVariables.GetStoredLogin() == null) return;
+			if (await _sharedVariables.GetStoredLogin() == null) return;
 			
 			UserDialogs.Instance.ShowLoading(WorkingTranslated);
 

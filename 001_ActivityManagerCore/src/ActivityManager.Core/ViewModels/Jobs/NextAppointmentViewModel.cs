@@ -366,7 +366,7 @@ namespace ActivityManager.Core.ViewModels
 				UserDialogs.Instance.Alert(StartTimeGreaterThanEndTime);
 				valid = false;
 			}
-			if (SelectedDate.Date < DateTime.UtcNow.Date)
+			if (SelectedDate.Date < DateTime.Today)
 			{
 				UserDialogs.Instance.Alert(AppointmentDateInThePast);
 				valid = false;

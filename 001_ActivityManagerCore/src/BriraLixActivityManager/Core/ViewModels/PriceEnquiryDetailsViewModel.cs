@@ -75,9 +75,9 @@ namespace ActivityManager.Core.ViewModels
             if (EditionMode)
             {
                 var index = Brands.Select((Value, Index) => new { Value, Index })
-                                  .Single(p => p.Value.BrandId == PriceEnquiry.Brand.BrandId)
+                                  .SingleOrDefault(p => p.Value.BrandId == PriceEnquiry.Brand.BrandId)?
                                   .Index;
-                SelectedBrand = Brands[index];
+                SelectedBrand = index.HasValue ? Brands[index.Value] : null;
                 Description = PriceEnquiry.ProductDescription;
                 CompetitorOffer = PriceEnquiry.CompetitorOffer;
                 PartNumbers = PriceEnquiry.PartNumber;

@@ -29,7 +29,7 @@ namespace ActivityManager.Core.Models.PurchaseReport
         {
             get
             {
-              return  string.Format("{0:N0}%",(TotalQuestionsPassed / TotalQuestions) * 100);
+              return  string.Format("{0:N0}%", TotalQuestions == 0 ? 0 : (TotalQuestionsPassed / TotalQuestions) * 100);
             }
         }
         public string QuestionsComplete

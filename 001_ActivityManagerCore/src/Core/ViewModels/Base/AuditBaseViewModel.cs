@@ -129,6 +129,9 @@ namespace ActivityManager.Core.ViewModels.Base
                 return;
             }
 
+            _sharedVariables.IsJobView = false;
+            _sharedVariables.IsAuditView = true;
+
             IsRequiredTranslated = await _translationService.GetString("IsRequired", "is required").ConfigureAwait(false);
             NeedsToBeNumericalTranslated = await _translationService.GetString("NeedsToBeNumerical", "needs to be numerical").ConfigureAwait(false);
             LastAutosaveTranslated = await _translationService.GetString("LastAutosave", "Last Autosave: {0}").ConfigureAwait(false);
@@ -148,15 +151,12 @@ namespace ActivityManager.Core.ViewModels.Base
                 NotificationsTask = _apiService.GetBadgeNotifications(false);
                 Task.Run(async () => await Task.WhenAll(NotesTask, NotificationsTask).ContinueWith(OnBackgroundDownloaded));
             }
-
-            _sharedVariables.IsJobView = false;
-            _sharedVariables.IsAuditView = true;
         }
 
         private async void OnBackgroundDownloaded(Task arg1)
         {
-            var notes = NotesTask.Result;
-            var notifications = NotificationsTask.Result;
+            var notes = NotesTask?.Result ?? 0;
+            var notifications = NotificationsTask?.Result ?? 0;
 
             StringNotes = notes == 0 ? string.Empty : notes.ToString();
             StringNotifications = notifications == 0 ? string.Empty : notifications.ToString();
@@ -489,7 +489,7 @@ namespace ActivityManager.Core.ViewModels.Base
                 }
             };
 
-            if (SelectedJob.Type == TaskType.Audit || SelectedJob.Type == TaskType.HP)
+            if (SelectedJob?.Type == TaskType.Audit || SelectedJob?.Type == TaskType.HP)
             {
                 var isAuditView = _sharedVariables.IsAuditView;
                 if (isAuditView)

@@ -80,13 +80,14 @@ namespace ActivityManager.Core.ViewModels
         public override async void ViewAppearing()
         {
             base.ViewAppearing();
-            var workingTranslated = await _translationService.GetString("Working", "Working...").ConfigureAwait(false);
+            var workingTranslated = await _translationService.GetString("Working", "Working...");
             WorkingTranslated = workingTranslated;
             UserDialogs.Instance.ShowLoading(WorkingTranslated);
             var files = await _logReader.AvailableLogFiles();
             if (files != null && files.Count > 0)
             {
                 _currentLogFile = files.Last();
+                LogFiles.Clear();
                 foreach (var file in files)
                 {
                     LogFiles.Add(file);
@@ -95,6 +96,7 @@ namespace ActivityManager.Core.ViewModels
                     SelectedLogFile = LogFiles.FirstOrDefault();
             }
 
+            LogLevels.Clear();
             foreach (var name in Enum.GetNames(typeof(LogEventLevel)))
             {
                 LogLevels.Add(name);

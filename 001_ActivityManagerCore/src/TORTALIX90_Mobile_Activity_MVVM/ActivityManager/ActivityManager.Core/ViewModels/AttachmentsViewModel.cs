@@ -371,7 +371,7 @@ namespace ActivityManager.Core.ViewModels
                         await _fileService.StoreObject(_attachmentCacheKey, existingAttachments).ConfigureAwait(false);
                         SuccessToast.Message = $"{SelectedItem.FileName}: {DeletedTranslated}";
                         _toast = UserDialogs.Instance.Toast(SuccessToast);
-                        DisplayedAttachmentsList.Remove(SelectedItem);
+                        await Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(() => DisplayedAttachmentsList.Remove(SelectedItem));
 
                         NoAttachments = DisplayedAttachmentsList == null || DisplayedAttachmentsList.Count <= 0;
                         ShowAttachmentsList = !NoAttachments;
@@ -392,7 +392,7 @@ namespace ActivityManager.Core.ViewModels
                         await _fileService.StoreObject(_attachmentCacheKey, existingAttachments).ConfigureAwait(false);
                         SuccessToast.Message = $"{SelectedItem.FileName}: {DeletedTranslated}";
                         _toast = UserDialogs.Instance.Toast(SuccessToast);
-                        DisplayedAttachmentsList.Remove(SelectedItem);
+                        await Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(() => DisplayedAttachmentsList.Remove(SelectedItem));
 
                         NoAttachments = DisplayedAttachmentsList == null || DisplayedAttachmentsList.Count <= 0;
                         ShowAttachmentsList = !NoAttachments;
@@ -427,9 +427,11 @@ namespace ActivityManager.Core.ViewModels
                             }
                             if (!attachmentItem.HasPushedToServer)
                             {
-                                await PushAttachmentToServer(attachmentItem);
-                                SuccessToast.Message = $"{SelectedItem.FileName}: {PushedToServerTranslated}";
-                                _toast = UserDialogs.Instance.Toast(SuccessToast);
+                                if (await PushAttachmentToServer(attachmentItem))
+                                {
+                                    SuccessToast.Message = $"{SelectedItem.FileName}: {PushedToServerTranslated}";
+                                    _toast = UserDialogs.Instance.Toast(SuccessToast);
+                                }
                             }
                             else
                             {
@@ -526,9 +528,9 @@ namespace ActivityManager.Core.ViewModels
             }
         }
 
-        private async Task PushAttachmentToServer(AttachmentModel attachment)
+        private async Task<bool> PushAttachmentToServer(AttachmentModel attachment)
         {
-            await _apiService.PushAttachmentToServer(attachment, this.CurrentJobId)
+            return await await _apiService.PushAttachmentToServer(attachment, this.CurrentJobId)
             .ContinueWith(async (task) =>
             {
                 if (task.IsFaulted)
@@ -536,7 +538,7 @@ namespace ActivityManager.Core.ViewModels
                     Log.Error("Unable to push {0} attachment due to timeout", attachment.FileName);
                     var attachments = await PopulateAttachmentsList(attachment.CacheKey);
                     this.DisplayedAttachmentsList = attachments;
-                    return;
+                    return false;
                 }
                 else if (!await task)
                 {
@@ -544,7 +546,7 @@ namespace ActivityManager.Core.ViewModels
                 }
                 var attachmentsList = await PopulateAttachmentsList(attachment.CacheKey);
                 this.DisplayedAttachmentsList = attachmentsList;
-
+                return task.Result;
             }, TaskContinuationOptions.None);
         }
 
