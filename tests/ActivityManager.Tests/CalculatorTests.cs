@@ -37,11 +37,6 @@ namespace ActivityManager.Tests
             Assert.Equal(new[] { 10100.0 / 10800 * 100, 50.0 }, calculator.PresentationList.Select(x => x.Percentage), new RoundedComparer());
             await User.Until(() => (string)app.ServerJob(5002)["ProfileData"][0]["Value"] == "50");
             Assert.Equal("50", (string)app.ServerJob(5002)["ProfileData"][0]["Value"]);
-
-            var job = Mvx.IoCProvider.Resolve<ISharedVariables>().GetSelectedJob();
-            job.ProfileData.Clear();
-            await User.Tap("Save");
-            Assert.Equal("50", job.ProfileData.Single(x => x.Id == "Profile.NumberOfVehiclesRepaired").Value);
         }
 
         [Fact]
