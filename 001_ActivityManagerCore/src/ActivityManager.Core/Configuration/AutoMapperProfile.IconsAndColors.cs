@@ -42,13 +42,12 @@ namespace ActivityManager.Core.Configuration
 
         private Models.FontAwesomeIcon GetIcon(object item)
         {
-            var icon = Models.FontAwesomeIcon.Unknown;
-            if (item is Models.FontAwesomeIcon)
-                return (Models.FontAwesomeIcon)item;
-            else if (item is string str && !string.IsNullOrEmpty(item.ToString()))
+            if (item is Models.FontAwesomeIcon icon)
+                return icon;
+            else if (item is string str && !string.IsNullOrEmpty(str))
                 return (Models.FontAwesomeIcon)Enum.Parse(typeof(Models.FontAwesomeIcon), str);
 
-            return icon;
+            return Models.FontAwesomeIcon.Unknown;
         }
 
         private Models.FontAwesomeIcon GetIcon(AnyForms.Data.Models.V3.AttachmentModel s)

@@ -390,7 +390,7 @@ namespace ActivityManager.Core.Configuration
                 .ForMember(s => s.Icon, opt => opt.MapFrom(d => d.Icon.ToString()));
             #endregion
 
-            #region OpporunityCalculatorModel
+            #region OpportunityCalculatorModel
             CreateMap<Data.OpportunityCalculatorModel, Opportunity.OpportunityCalculatorModel>();
             CreateMap<Opportunity.OpportunityCalculatorModel, Data.OpportunityCalculatorModel>();
             #endregion

@@ -32,8 +32,8 @@ namespace ActivityManager.Core.ViewModels
             AddAgendaItemCommand = new MvxAsyncCommand<object>(AddAgendaItem);
             AddActionToAgendaItemCommand = new MvxAsyncCommand<object>(AddActionToAgendaItem);
 
-            bool NextIsNavigationActive = string.IsNullOrEmpty(MenuViewModel.NextViewModel) ? true : false;
-            bool PreviousIsNavigationActive = string.IsNullOrEmpty(MenuViewModel.PreviousViewModel) ? true : false;
+            bool disableNext = string.IsNullOrEmpty(MenuViewModel.NextViewModel);
+            bool disableBack = string.IsNullOrEmpty(MenuViewModel.PreviousViewModel);
             BottomButtons = new ObservableCollection<CommandButton>
             {
                 new CommandButton
@@ -42,7 +42,7 @@ namespace ActivityManager.Core.ViewModels
                     Icon = FontAwesomeIcon.AngleLeft,
                     Command = MenuViewModel.NavigateCommand,
                     CommandParameter = MenuViewModel.PreviousViewModel,
-                    Disabled = PreviousIsNavigationActive
+                    Disabled = disableBack
                 },
                 new CommandButton
                 {
@@ -69,7 +69,7 @@ namespace ActivityManager.Core.ViewModels
                     Command = MenuViewModel.NavigateCommand,
                     CommandParameter = MenuViewModel.NextViewModel,
                     Icon = FontAwesomeIcon.AngleRight,
-                    Disabled = NextIsNavigationActive
+                    Disabled = disableNext
                 },
             };
         }

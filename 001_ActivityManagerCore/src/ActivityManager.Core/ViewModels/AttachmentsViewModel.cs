@@ -133,8 +133,8 @@ namespace ActivityManager.Core.ViewModels
             {
                 ViewTitle = await _translationService.GetString("Appendices", "Appendices").ConfigureAwait(false);
                 NoAttachmentsLabel = await _translationService.GetString("NoAppendices", "No Appendices").ConfigureAwait(false);
-                var lastViewModel = !string.IsNullOrEmpty(MenuViewModel.NextViewModel);
-                var finalViewModel = !string.IsNullOrEmpty(MenuViewModel.PreviousViewModel);
+                var hasNext = !string.IsNullOrEmpty(MenuViewModel.NextViewModel);
+                var hasPrevious = !string.IsNullOrEmpty(MenuViewModel.PreviousViewModel);
                 BottomButtons = new ObservableCollection<CommandButton>
                 {
                     new CommandButton
@@ -143,7 +143,7 @@ namespace ActivityManager.Core.ViewModels
                         Icon = FontAwesomeIcon.AngleLeft,
                         Command = MenuViewModel.NavigateCommand,
                         CommandParameter = MenuViewModel.PreviousViewModel,
-                        Disabled = !finalViewModel
+                        Disabled = !hasPrevious
                     },
                     new CommandButton
                     {
@@ -169,7 +169,7 @@ namespace ActivityManager.Core.ViewModels
                         Command = MenuViewModel.NavigateCommand,
                         CommandParameter = MenuViewModel.NextViewModel,
                         Icon = FontAwesomeIcon.AngleRight,
-                        Disabled = !lastViewModel
+                        Disabled = !hasNext
                     }
                 };
                 var currentJob = _sharedVariables.GetSelectedJob();
@@ -219,8 +219,7 @@ namespace ActivityManager.Core.ViewModels
                         attachment.QuestionReference = SelectedQuestion.Number;
                         attachment.CacheKey = _attachmentCacheKey;
                         var path = Path.GetDirectoryName(attachment.Path);
-                        byte[] data = await _fileService.ReadFileBytes(attachment.FileName, path).ConfigureAwait(false);
-                        attachment.Data = data;
+                        attachment.Data = await _fileService.ReadFileBytes(attachment.FileName, path).ConfigureAwait(false);
                         attachmentsToDisplay.Add(attachment);
                     }
                     this.DisplayedAttachmentsList = new ObservableCollection<AttachmentPresentationModel>(_mapper.Map<List<AttachmentPresentationModel>>(attachmentsToDisplay));
@@ -289,8 +288,7 @@ namespace ActivityManager.Core.ViewModels
                 foreach (AttachmentModel attachment in attachments)
                 {
                     var path = Path.GetDirectoryName(attachment.Path);
-                    byte[] data = await _fileService.ReadFileBytes(attachment.FileName, path);
-                    attachment.Data = data;
+                    attachment.Data = await _fileService.ReadFileBytes(attachment.FileName, path);
                 }
                 itemList = new ObservableCollection<AttachmentPresentationModel>(_mapper.Map<List<AttachmentPresentationModel>>(attachments));
             }
@@ -401,7 +399,7 @@ namespace ActivityManager.Core.ViewModels
                     }
 
                     // REDISPLAY VALIDATION MESSAGES
-                    if (SelectedJob.Type == 1)
+                    if (SelectedJob.Type == TaskType.Audit)
                     {
                         await RunValidation(null).ConfigureAwait(false);
                     }
@@ -473,19 +471,19 @@ namespace ActivityManager.Core.ViewModels
 
         private async Task SaveNewAttachment(AttachmentPresentationModel newAttachment)
         {
-            var filePath = await _sharedVariables.GetAttachmentFilePath(newAttachment.FileName, StandAloneMode, CurrentClientId, CurrentJobId.ToString(), this._claimModel?.Id, this.SelectedQuestion?.QuestionId);
+            var filePath = await _sharedVariables.GetAttachmentFilePath(newAttachment.FileName, StandAloneMode, CurrentClientId, CurrentJobId, this._claimModel?.Id, this.SelectedQuestion?.QuestionId);
             if (StandAloneMode)
             {
                 var existingAttachments = await _fileService.RetrieveObject<List<AttachmentModel>>(_attachmentCacheKey);
                 var attachments = existingAttachments ?? new List<AttachmentModel>();
-                await _fileService.WriteFileBytes(newAttachment.Data, filePath, new[] { CurrentClientId, CurrentJobId.ToString() });
+                await _fileService.WriteFileBytes(newAttachment.Data, filePath, new[] { CurrentClientId, CurrentJobId });
                 AttachmentModel newItem = new AttachmentModel(filePath, new byte[0], newAttachment.AttachmentId, true)
                 {
                     CacheKey = this._attachmentCacheKey
                 };
-                if (int.TryParse(CurrentJobId, out int ntskey))
+                if (int.TryParse(CurrentJobId, out int jobId))
                 {
-                    newItem.JobId = ntskey;
+                    newItem.JobId = jobId;
                 }
                 else
                 {
@@ -498,7 +496,7 @@ namespace ActivityManager.Core.ViewModels
             }
             else
             {
-                await _fileService.WriteFileBytes(newAttachment.Data, filePath, new[] { CurrentClientId, CurrentJobId.ToString() });
+                await _fileService.WriteFileBytes(newAttachment.Data, filePath, new[] { CurrentClientId, CurrentJobId });
                 AttachmentModel newItem = new AttachmentModel(filePath, new byte[0], newAttachment.AttachmentId, true)
                 {
                     JobId = SelectedJob.JobId,
@@ -522,7 +520,7 @@ namespace ActivityManager.Core.ViewModels
             }
             NoAttachments = DisplayedAttachmentsList == null || DisplayedAttachmentsList.Count <= 0;
             ShowAttachmentsList = !NoAttachments;
-            if (SelectedJob.Type == 1)
+            if (SelectedJob.Type == TaskType.Audit)
             {
                 await RunValidation(null);
             }
@@ -536,16 +534,14 @@ namespace ActivityManager.Core.ViewModels
                 if (task.IsFaulted)
                 {
                     Log.Error("Unable to push {0} attachment due to timeout", attachment.FileName);
-                    var attachments = await PopulateAttachmentsList(attachment.CacheKey);
-                    this.DisplayedAttachmentsList = attachments;
+                    this.DisplayedAttachmentsList = await PopulateAttachmentsList(attachment.CacheKey);
                     return false;
                 }
                 else if (!await task)
                 {
                     Log.Error("Unable to push {0} attachment", attachment.FileName);
                 }
-                var attachmentsList = await PopulateAttachmentsList(attachment.CacheKey);
-                this.DisplayedAttachmentsList = attachmentsList;
+                this.DisplayedAttachmentsList = await PopulateAttachmentsList(attachment.CacheKey);
                 return task.Result;
             }, TaskContinuationOptions.None);
         }

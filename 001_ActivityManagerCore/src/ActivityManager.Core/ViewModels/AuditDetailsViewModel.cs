@@ -189,7 +189,7 @@ namespace ActivityManager.Core.ViewModels
                     await RunValidation(null);
                 }
                 ServerSave("AuditDetailsViewModel: SaveJob");
-                if (!(arg is Boolean) || (bool)arg == true)
+                if (!(arg is Boolean) || (bool)arg)
                 {
                     UserDialogs.Instance.Toast(SuccessToast);
                 }

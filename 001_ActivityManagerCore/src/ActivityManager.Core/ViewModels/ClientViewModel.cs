@@ -55,8 +55,7 @@ namespace ActivityManager.Core.ViewModels
         public async Task Init()
         {
             await _apiService.DownloadClients(true);
-            var config = await _sharedVarService.GetClientConfig().ConfigureAwait(false);
-            ClientConfig = config;
+            ClientConfig = await _sharedVarService.GetClientConfig().ConfigureAwait(false);
             ClientBackgroundImage = ImageSource.FromFile(ImageConstants.ClientBackgroundImage);
             if (ClientConfig != null && !string.IsNullOrEmpty(ClientConfig.LanguageSelected))
             {

@@ -191,8 +191,7 @@ namespace ActivityManager.Core.ViewModels
 
             if (AllCustomers != null && AllCustomers.Count > 0)
             {
-                CustomerModel myCustomer = _mapper.Map<CustomerModel>(this);
-                myNewJob.Customer = myCustomer;
+                myNewJob.Customer = _mapper.Map<CustomerModel>(this);
             }
 
             if (AllDealers != null && AllDealers.Count > 0)
@@ -323,10 +322,8 @@ namespace ActivityManager.Core.ViewModels
 
         private Task FilterActivities(object parameter)
         {
-            if (parameter is TextChangedEventArgs)
+            if (parameter is TextChangedEventArgs myEvent)
             {
-                TextChangedEventArgs myEvent = parameter as TextChangedEventArgs;
-
                 if (!string.IsNullOrEmpty(myEvent.NewTextValue))
                 {
                     var searchValue = myEvent.NewTextValue.ToLowerInvariant();
@@ -339,7 +336,7 @@ namespace ActivityManager.Core.ViewModels
                     }
                     else
                     {
-                        FilteredActivities = new ObservableCollection<ActivityModel>(new ObservableCollection<ActivityModel>());
+                        FilteredActivities = new ObservableCollection<ActivityModel>();
                     }
                 }
                 else
@@ -414,10 +411,8 @@ namespace ActivityManager.Core.ViewModels
 
         private Task FilterDealers(object parameter)
         {
-            if (parameter is TextChangedEventArgs)
+            if (parameter is TextChangedEventArgs myEvent)
             {
-                TextChangedEventArgs myEvent = parameter as TextChangedEventArgs;
-
                 if (!string.IsNullOrEmpty(myEvent.NewTextValue))
                 {
                     var searchValue = myEvent.NewTextValue.ToLowerInvariant();
@@ -430,7 +425,7 @@ namespace ActivityManager.Core.ViewModels
                     }
                     else
                     {
-                        FilteredDealers = new ObservableCollection<DealerModel>(new ObservableCollection<DealerModel>());
+                        FilteredDealers = new ObservableCollection<DealerModel>();
                     }
                 }
                 else
@@ -652,10 +647,8 @@ namespace ActivityManager.Core.ViewModels
 
         private Task FilterCustomers(object parameter)
         {
-            if (parameter is TextChangedEventArgs)
+            if (parameter is TextChangedEventArgs myEvent)
             {
-                TextChangedEventArgs myEvent = parameter as TextChangedEventArgs;
-
                 if (!string.IsNullOrEmpty(myEvent.NewTextValue))
                 {
                     var searchValue = myEvent.NewTextValue.ToLowerInvariant();
@@ -668,7 +661,7 @@ namespace ActivityManager.Core.ViewModels
                     }
                     else
                     {
-                        FilteredCustomers = new ObservableCollection<CustomerModel>(new ObservableCollection<CustomerModel>());
+                        FilteredCustomers = new ObservableCollection<CustomerModel>();
                     }
                 }
                 else
@@ -824,8 +817,7 @@ namespace ActivityManager.Core.ViewModels
 
             using (UserDialogs.Instance.Loading(LoadingRetailersTranslated))
             {
-                List<DealerModel> myDealers = await _apiService.GetDealers(SelectedActivity.ActivityId).ConfigureAwait(false);
-                AllDealers = myDealers;
+                AllDealers = await _apiService.GetDealers(SelectedActivity.ActivityId).ConfigureAwait(false);
 
                 if (AllDealers != null && AllDealers.Count > 0)
                 {
@@ -867,8 +859,7 @@ namespace ActivityManager.Core.ViewModels
 
                 using (UserDialogs.Instance.Loading(LoadingCustomersTranslated))
                 {
-                    List<CustomerModel> myCustomers = await _apiService.GetCustomers(SelectedDealer.DealerId, myAddNewCustomerOption).ConfigureAwait(false);
-                    AllCustomers = myCustomers;
+                    AllCustomers = await _apiService.GetCustomers(SelectedDealer.DealerId, myAddNewCustomerOption).ConfigureAwait(false);
 
                     if (AllCustomers != null && AllCustomers.Count > 0)
                     {

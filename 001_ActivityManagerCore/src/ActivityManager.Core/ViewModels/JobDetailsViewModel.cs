@@ -56,9 +56,9 @@ namespace ActivityManager.Core.ViewModels
         }
         public override void Prepare(BaseModel parameter)
         {
-            if (parameter is JobListModel)
+            if (parameter is JobListModel job)
             {
-                SelectedJobList = parameter as JobListModel;
+                SelectedJobList = job;
             }
         }
         public override async void ViewAppearing()
@@ -72,8 +72,7 @@ namespace ActivityManager.Core.ViewModels
                 Agendas = new ObservableCollection<AgendaModel>(SelectedJobList.Agenda);
                 if (Agendas.Count > 0)
                 {
-                    var result = await _translationService.GetString(Agendas[0].JobDetailsTitleLocalisationKey, Agendas[0].JobDetailsTitle).ConfigureAwait(false);
-                    HeaderTitle = result;
+                    HeaderTitle = await _translationService.GetString(Agendas[0].JobDetailsTitleLocalisationKey, Agendas[0].JobDetailsTitle).ConfigureAwait(false);
                 }
 
                 HasAgenda = true;
@@ -125,7 +124,7 @@ namespace ActivityManager.Core.ViewModels
             if (SelectedJobList != null)
             {
 
-                var menu = (MenuOptions)Enum.ToObject(typeof(MenuOptions), SelectedJobList.Type);
+                var menu = (MenuOptions)SelectedJobList.Type;
 
                 _messengerService.Publish(new RefreshMenuItems(this)
                 {
@@ -133,8 +132,8 @@ namespace ActivityManager.Core.ViewModels
                 });
                 await Task.Delay(200);
                 // set the job id
-                string JobId = SelectedJobList.JobId == 0 ? SelectedJobList.OfflineAppointmentId.ToString() : SelectedJobList.JobId.ToString();
-                await _sharedVariables.SetSelectedJob(JobId);
+                string jobId = SelectedJobList.JobId == 0 ? SelectedJobList.OfflineAppointmentId.ToString() : SelectedJobList.JobId.ToString();
+                await _sharedVariables.SetSelectedJob(jobId);
 
                 if (menu == MenuOptions.ActivityManager)
                 {

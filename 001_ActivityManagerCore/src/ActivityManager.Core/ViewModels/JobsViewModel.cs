@@ -645,8 +645,7 @@ namespace ActivityManager.Core.ViewModels
                 if (nextJob != null)
                 {
                     SelectedDate = nextJob.Date;
-                    var jobsForSameDay = await GetJobsForDate(SelectedDate);
-                    DisplayedJobs = jobsForSameDay;
+                    DisplayedJobs = await GetJobsForDate(SelectedDate);
                     nextJob = Jobs.FirstOrDefault(x => x.Date.Date > SelectedDate.Date);
                     if (nextJob == null)
                     {
@@ -677,8 +676,7 @@ namespace ActivityManager.Core.ViewModels
                 if (previousJob != null)
                 {
                     SelectedDate = previousJob.Date;
-                    var jobsForSameDay = await GetJobsForDate(SelectedDate);
-                    DisplayedJobs = jobsForSameDay;
+                    DisplayedJobs = await GetJobsForDate(SelectedDate);
                     previousJob = Jobs.FirstOrDefault(x => x.Date.Date < SelectedDate.Date);
                     if (previousJob == null)
                     {

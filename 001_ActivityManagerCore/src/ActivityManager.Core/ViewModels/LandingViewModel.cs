@@ -67,9 +67,7 @@ namespace ActivityManager.Core.ViewModels
         public async Task Init()
         {
             SetupLogging();
-            ClientConfiguration clientConfig =
-                await _sharedVarService.GetClientConfig().ConfigureAwait(false);
-            ClientConfig = clientConfig;
+            ClientConfig = await _sharedVarService.GetClientConfig().ConfigureAwait(false);
             var login = await _sharedVarService.GetStoredLogin().ConfigureAwait(false);
 
             Log.Information("Network Access: {0}", Connectivity.NetworkAccess);

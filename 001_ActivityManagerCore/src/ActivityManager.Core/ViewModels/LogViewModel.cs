@@ -80,8 +80,7 @@ namespace ActivityManager.Core.ViewModels
         public override async void ViewAppearing()
         {
             base.ViewAppearing();
-            var workingTranslated = await _translationService.GetString("Working", "Working...");
-            WorkingTranslated = workingTranslated;
+            WorkingTranslated = await _translationService.GetString("Working", "Working...");
             UserDialogs.Instance.ShowLoading(WorkingTranslated);
             var files = await _logReader.AvailableLogFiles();
             if (files != null && files.Count > 0)
@@ -101,8 +100,8 @@ namespace ActivityManager.Core.ViewModels
             {
                 LogLevels.Add(name);
             }
-            var file1 = await _logReader.ReadFile(_currentLogFile);
-            LogText = string.IsNullOrEmpty(file1) ? string.Empty : file1;
+            var currentLog = await _logReader.ReadFile(_currentLogFile);
+            LogText = string.IsNullOrEmpty(currentLog) ? string.Empty : currentLog;
             SelectedLogLevel = LogLevels.FirstOrDefault();
             await SetOnlineButton();
             await SetHDButton();

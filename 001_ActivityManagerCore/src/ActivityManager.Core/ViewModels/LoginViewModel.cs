@@ -92,14 +92,9 @@ namespace ActivityManager.Core.ViewModels
                 LoginBackgroundImage = ImageSource.FromStream(() => new MemoryStream(ClientConfig.LoginBackgroundImage));
             }
 
-            string translate = await _translationService.GetString("Username", "Username").ConfigureAwait(false);
-            UsernamePlaceHolder = translate;
-
-            translate = await _translationService.GetString("Password", "Password").ConfigureAwait(false);
-            PasswordPlaceHolder = translate;
-
-            translate = await _translationService.GetString("Login", "Login").ConfigureAwait(false);
-            LoginText = translate;
+            UsernamePlaceHolder = await _translationService.GetString("Username", "Username").ConfigureAwait(false);
+            PasswordPlaceHolder = await _translationService.GetString("Password", "Password").ConfigureAwait(false);
+            LoginText = await _translationService.GetString("Login", "Login").ConfigureAwait(false);
 
             LoginIcon = FontAwesomeIcon.SignIn;
 
@@ -325,14 +320,9 @@ namespace ActivityManager.Core.ViewModels
             {
                 Localizer.SetLocale(new CultureInfo(SelectedLanguage.Code));
 
-                string translate = await _translationService.GetString("Username", "Username").ConfigureAwait(false);
-                UsernamePlaceHolder = translate;
-
-                translate = await _translationService.GetString("Password", "Password").ConfigureAwait(false);
-                PasswordPlaceHolder = translate;
-
-                translate = await _translationService.GetString("Login", "Login").ConfigureAwait(false);
-                LoginText = translate;
+                UsernamePlaceHolder = await _translationService.GetString("Username", "Username").ConfigureAwait(false);
+                PasswordPlaceHolder = await _translationService.GetString("Password", "Password").ConfigureAwait(false);
+                LoginText = await _translationService.GetString("Login", "Login").ConfigureAwait(false);
 
                 LoginIcon = FontAwesomeIcon.SignIn;
             }

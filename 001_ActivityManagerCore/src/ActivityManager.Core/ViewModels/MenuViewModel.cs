@@ -388,7 +388,7 @@ namespace ActivityManager.Core.ViewModels
         /// <returns></returns>
         private async Task<ObservableCollection<MenuItemModel>> CreateActivityManagerMenu()
         {
-            var MyMenu = new ObservableCollection<MenuItemModel>
+            var ItemList = new ObservableCollection<MenuItemModel>
             {
                 new MenuItemModel(await _translationService.GetString("Profile", "Profile").ConfigureAwait(false), NavigateCommand, typeof(ProfileViewModel).Name, FontAttributes.None, Models.FontAwesomeIcon.InfoSquare, Models.FontAwesomeIcon.None, true),
                 new MenuItemModel(await _translationService.GetString("Agenda", "Agenda").ConfigureAwait(false), NavigateCommand, typeof(AgendaViewModel).Name, FontAttributes.None, Models.FontAwesomeIcon.ListUL, Models.FontAwesomeIcon.None, true),
@@ -397,7 +397,6 @@ namespace ActivityManager.Core.ViewModels
 
             // menu options that aren't central to the process must be checked if the user has access
             // these may change from time to time
-            var ItemList = MyMenu;
             var hasPriceEnquiryMenu = await _apiService.HasRole("Menu_PriceEnquiry").ConfigureAwait(false);
             if (hasPriceEnquiryMenu)
             {

@@ -225,21 +225,21 @@ namespace ActivityManager.Core.ViewModels
             }
 
             //New Section
-            var newesesNew = new TrulyObservableCollection<NoteModel>(list.Where(a => !a.IsCompleted && a.HasReminder));
-            newesesNew = new TrulyObservableCollection<NoteModel>(newesesNew.OrderBy(a => a.DueDate));
+            var reminderNotes = new TrulyObservableCollection<NoteModel>(list.Where(a => !a.IsCompleted && a.HasReminder));
+            reminderNotes = new TrulyObservableCollection<NoteModel>(reminderNotes.OrderBy(a => a.DueDate));
 
             var Notes = new TrulyObservableCollection<NoteModel>(list.Where(a => !a.IsCompleted && !a.HasReminder));
             Notes = new TrulyObservableCollection<NoteModel>(Notes.OrderBy(a => a.DueDate));
 
-            TrulyObservableCollection<NoteModel> allNotes = new TrulyObservableCollection<NoteModel>(newesesNew.Concat(Notes));
+            TrulyObservableCollection<NoteModel> allNotes = new TrulyObservableCollection<NoteModel>(reminderNotes.Concat(Notes));
 
             //Completed Section
-            TrulyObservableCollection<NoteModel> completedNewesNew = new TrulyObservableCollection<NoteModel>(new TrulyObservableCollection<NoteModel>(list.Where(a => a.IsCompleted && a.HasReminder)).OrderBy(a => a.DueDate));
+            TrulyObservableCollection<NoteModel> completedReminderNotes = new TrulyObservableCollection<NoteModel>(list.Where(a => a.IsCompleted && a.HasReminder).OrderBy(a => a.DueDate));
 
             var completedNotes = new TrulyObservableCollection<NoteModel>(list.Where(a => a.IsCompleted && !a.HasReminder));
             completedNotes = new TrulyObservableCollection<NoteModel>(completedNotes.OrderBy(a => a.DueDate));
 
-            TrulyObservableCollection<NoteModel> completedNotesConcat = new TrulyObservableCollection<NoteModel>(completedNewesNew.Concat(completedNotes));
+            TrulyObservableCollection<NoteModel> completedNotesConcat = new TrulyObservableCollection<NoteModel>(completedReminderNotes.Concat(completedNotes));
 
             var toReturn = new TrulyObservableCollection<NoteModel>(allNotes.Concat(completedNotesConcat));
 
@@ -255,7 +255,7 @@ namespace ActivityManager.Core.ViewModels
 
             await base.Initialize();
 
-            ObservableCollection<NoteModel> dueNotes = new ObservableCollection<NoteModel>(newesesNew.Where(a => a.DueDate.Date <= DateTime.UtcNow.Date));
+            ObservableCollection<NoteModel> dueNotes = new ObservableCollection<NoteModel>(reminderNotes.Where(a => a.DueDate.Date <= DateTime.UtcNow.Date));
 
             NumberOfDueNotes = dueNotes.Count > 0 ? dueNotes.Count.ToString() : string.Empty;
             NotificationsTask = _apiService.GetBadgeNotifications(false);
@@ -338,7 +338,7 @@ namespace ActivityManager.Core.ViewModels
                 {
                     viewModelName = nameof(AgendaViewModel);
                 }
-                else if (job.Type == 1)
+                else if (job.Type == TaskType.Audit)
                 {
                     viewModelName = nameof(SummaryViewModel);
                 }

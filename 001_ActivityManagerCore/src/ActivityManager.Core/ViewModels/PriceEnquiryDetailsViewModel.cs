@@ -46,9 +46,9 @@ namespace ActivityManager.Core.ViewModels
         #region xamarin events
         public override void Prepare(BaseModel parameter)
         {
-            if (parameter != null && parameter is PriceEnquiryPresentationModel && parameter is PriceEnquiryPresentationModel _PriceEnquiry)
+            if (parameter is PriceEnquiryPresentationModel priceEnquiry)
             {
-                PriceEnquiry = _PriceEnquiry;
+                PriceEnquiry = priceEnquiry;
                 if (PriceEnquiry.PriceEnquiryId == Guid.Empty)
                 {
                     EditionMode = false;

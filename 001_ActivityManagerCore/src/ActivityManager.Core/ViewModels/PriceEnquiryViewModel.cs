@@ -52,16 +52,16 @@ namespace ActivityManager.Core.ViewModels
         {
             AddPriceEnquiryCommand = new MvxAsyncCommand<object>(AddPriceEnquiry);
 
-            var PreviousViewModelHasValue = string.IsNullOrEmpty(MenuViewModel.NextViewModel);
-            var NextViewModelHasValue = string.IsNullOrEmpty(MenuViewModel.PreviousViewModel);
+            var disableNext = string.IsNullOrEmpty(MenuViewModel.NextViewModel);
+            var disableBack = string.IsNullOrEmpty(MenuViewModel.PreviousViewModel);
 
             BottomButtons = new ObservableCollection<CommandButton>
             {
-                new CommandButton() { Location = LocationEnum.Left, Icon = FontAwesomeIcon.AngleLeft, Command = MenuViewModel.NavigateCommand, CommandParameter = MenuViewModel.PreviousViewModel, Disabled = NextViewModelHasValue },
+                new CommandButton() { Location = LocationEnum.Left, Icon = FontAwesomeIcon.AngleLeft, Command = MenuViewModel.NavigateCommand, CommandParameter = MenuViewModel.PreviousViewModel, Disabled = disableBack },
                 new CommandButton() { Location = LocationEnum.MidLeft, Icon = FontAwesomeIcon.Save, Disabled = true },
                 new CommandButton() { Command = AddPriceEnquiryCommand,  Location = LocationEnum.Center, Icon = FontAwesomeIcon.Plus },
                 new CommandButton() { Location = LocationEnum.MidRight, Icon = FontAwesomeIcon.Submit, Command = SubmitCommand },
-                new CommandButton() { Location = LocationEnum.Right, Command = MenuViewModel.NavigateCommand, CommandParameter= MenuViewModel.NextViewModel, Icon= FontAwesomeIcon.AngleRight, Disabled = PreviousViewModelHasValue },
+                new CommandButton() { Location = LocationEnum.Right, Command = MenuViewModel.NavigateCommand, CommandParameter= MenuViewModel.NextViewModel, Icon= FontAwesomeIcon.AngleRight, Disabled = disableNext },
 
             };
         }

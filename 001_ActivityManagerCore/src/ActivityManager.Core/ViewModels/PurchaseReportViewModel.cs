@@ -71,14 +71,14 @@ namespace ActivityManager.Core.ViewModels
         {
             get
             {
-                int num = 0;
+                int height = 0;
                 if (displayedPurchaseReportList != null)
                 {
-                    num = 50 * displayedPurchaseReportList.Count + 10;
+                    height = 50 * displayedPurchaseReportList.Count + 10;
                     if (AccordionDefaultOpen)
-                        num += 25 * displayedPurchaseReportList.Sum(x => x.VolumeSoldList.Count(y => y.IsVisible)) + 10;
+                        height += 25 * displayedPurchaseReportList.Sum(x => x.VolumeSoldList.Count(y => y.IsVisible)) + 10;
                 }
-                return num;
+                return height;
             }
         }
 
@@ -600,7 +600,7 @@ namespace ActivityManager.Core.ViewModels
                 var volumeSoldSumPrevYear = volumeGroup.Where(x => x.PeriodDate >= new DateTime(DateTime.UtcNow.Year, 1, 1).AddYears(-1) &&
                 x.PeriodDate < new DateTime(DateTime.UtcNow.Year, 1, 1)).Sum(x => x.Units);
 
-                var items1 = new List<VolumeSoldItem>();
+                var volumeSoldItems = new List<VolumeSoldItem>();
 
                 var itemGroups = volumeGroup.GroupBy(x => x.Product).ToList();
 
@@ -617,7 +617,7 @@ namespace ActivityManager.Core.ViewModels
                     var itemSoldSumPrevYear = itemGroup.Where(x => x.PeriodDate >= new DateTime(DateTime.UtcNow.Year, 1, 1).AddYears(-1) &&
                     x.PeriodDate < new DateTime(DateTime.UtcNow.Year, 1, 1)).Sum(x => x.Units);
 
-                    items1.Add(new VolumeSoldItem
+                    volumeSoldItems.Add(new VolumeSoldItem
                     {
                         Description = itemGroup.Key,
                         IsVisible = true,
@@ -640,7 +640,7 @@ namespace ActivityManager.Core.ViewModels
                     Q3 = volumeSoldSum3Q,
                     Q4 = volumeSoldSum4Q,
                     SalesPreviousYear = volumeSoldSumPrevYear,
-                    Items = items1
+                    Items = volumeSoldItems
                 });
             }
 

@@ -130,8 +130,7 @@ namespace ActivityManager.Core.ViewModels
         public override async Task Initialize()
         {
             await base.Initialize();
-            ClientConfiguration config = await _apiService.GetClientConfiguration().ConfigureAwait(false);
-            ClientConfig = config;
+            ClientConfig = await _apiService.GetClientConfiguration().ConfigureAwait(false);
 
             Languages = new ObservableCollection<LanguageModel>(GetLanguages());
 

@@ -31,8 +31,8 @@ namespace ActivityManager.Core.ViewModels
         bool accordionDefaultOpen;
         public SummaryViewModel()
         {
-            var disablePrev = !string.IsNullOrEmpty(MenuViewModel.PreviousViewModel) ? false : true;
-            var disableNext = !string.IsNullOrEmpty(MenuViewModel.NextViewModel) ? false : true;
+            var disablePrev = string.IsNullOrEmpty(MenuViewModel.PreviousViewModel);
+            var disableNext = string.IsNullOrEmpty(MenuViewModel.NextViewModel);
             BottomButtons = new ObservableCollection<CommandButton>
                 {
                     new CommandButton { Location = LocationEnum.Left, Icon = FontAwesomeIcon.AngleLeft, Command = MenuViewModel.NavigateCommand, CommandParameter = MenuViewModel.PreviousViewModel, Disabled = disablePrev },
@@ -141,7 +141,7 @@ namespace ActivityManager.Core.ViewModels
                                 Number = question.Number,
                                 ShortName = question.Name,
                                 IsAnswered = question.Answered.Value,
-                                IsPassed = question.Passed.Value == "Pass" ? true : false
+                                IsPassed = question.Passed.Value == "Pass"
                             };
                             sectionItem.Questions.Add(questionItem);
                         }
@@ -207,7 +207,7 @@ namespace ActivityManager.Core.ViewModels
                         Number = question.Number,
                         ShortName = question.Name,
                         IsAnswered = question.Answered.Value,
-                        IsPassed = question.Passed.Value == "Pass" ? true : false
+                        IsPassed = question.Passed.Value == "Pass"
                     };
                     sectionItem.Questions.Add(questionItem);
                 }

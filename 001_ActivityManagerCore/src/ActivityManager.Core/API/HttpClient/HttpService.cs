@@ -154,16 +154,16 @@ namespace ActivityManager.Core.API.HttpClient
 		public static async Task<bool> IsConnected()
 		{
 			//Variables
-			bool CheckConnection = CrossConnectivity.Current.IsConnected && ApplicationSettings.DebugOnlineToggle;
+			bool connected = CrossConnectivity.Current.IsConnected && ApplicationSettings.DebugOnlineToggle;
 
 			//Check if the device is connected
-			if (CheckConnection)
+			if (connected)
 			{
 				//Check if the device is connected to the internet
-				CheckConnection = await CrossConnectivity.Current.IsRemoteReachable("https://www.vendor.example", TimeSpan.FromSeconds(20));
+				connected = await CrossConnectivity.Current.IsRemoteReachable("https://www.vendor.example", TimeSpan.FromSeconds(20));
 			}
 
-			return CheckConnection; //Return Status Back to the Caller
+			return connected; //Return Status Back to the Caller
 		}
 
 		public static async Task<MapTo> ExecuteRequestMapped<O, MapFrom, MapTo>(O request)
@@ -181,12 +181,12 @@ namespace ActivityManager.Core.API.HttpClient
 				if (request.AuthenticationHeaderValue != null)
 					client.DefaultRequestHeaders.Authorization = request.AuthenticationHeaderValue;
 
-				HttpResponseMessage httpclient = null;
+				HttpResponseMessage response = null;
 
 				if (request.Type.Equals(HttpMethod.Post.ToString(), StringComparison.OrdinalIgnoreCase))
 				{
-					StringContent c = new StringContent(JsonConvert.SerializeObject(request, JsonSettings), Encoding.Unicode, "application/json");
-					httpclient = await client.PostAsync(request.Url, c, cts.Token);
+					StringContent content = new StringContent(JsonConvert.SerializeObject(request, JsonSettings), Encoding.Unicode, "application/json");
+					response = await client.PostAsync(request.Url, content, cts.Token);
 				}
 				else if (request.Type.Equals(HttpMethod.Get.ToString(), StringComparison.OrdinalIgnoreCase))
 				{
@@ -211,14 +211,14 @@ namespace ActivityManager.Core.API.HttpClient
 				}
 
 
-				if (httpclient != null)
+				if (response != null)
 				{
-					var result = await httpclient.Content.ReadAsJsonAsync<MapFrom>();
+					var result = await response.Content.ReadAsJsonAsync<MapFrom>();
 
 					if (result != null)
 					{
 						Log.Verbose("Completed request for {0}", request.Url);
-						httpclient.Dispose();
+						response.Dispose();
 						return _mapper.Map<MapFrom, MapTo>(result);
 					}
 					else
@@ -227,14 +227,14 @@ namespace ActivityManager.Core.API.HttpClient
 					}
 				}
 			}
-			catch (SEHException e1)
+			catch (SEHException e)
 			{
-				Log.Error(e1, e1.Message);
+				Log.Error(e, e.Message);
 				throw; //Rethrow it up to the caller
 			}
-			catch (TaskCanceledException e1)
+			catch (TaskCanceledException e)
 			{
-				Log.Error(e1, e1.Message);
+				Log.Error(e, e.Message);
 				throw; //Rethrow it up to the caller
 			}
 			catch (Exception e)
@@ -280,14 +280,14 @@ namespace ActivityManager.Core.API.HttpClient
 					throw new InvalidOperationException("Unhandled request type: " + request.Type);
 				}
 			}
-			catch (SEHException e1)
+			catch (SEHException e)
 			{
-				Log.Error(e1, e1.Message);
+				Log.Error(e, e.Message);
 				throw; //Rethrow it up to the caller
 			}
-			catch (TaskCanceledException e1)
+			catch (TaskCanceledException e)
 			{
-				Log.Error(e1, e1.Message);
+				Log.Error(e, e.Message);
 				throw; //Rethrow it up to the caller
 			}
 			catch (JsonSerializationException)
@@ -314,7 +314,6 @@ namespace ActivityManager.Core.API.HttpClient
 				if (request.AuthenticationHeaderValue != null)
 					client.DefaultRequestHeaders.Authorization = request.AuthenticationHeaderValue;
 
-				using HttpResponseMessage response = new HttpResponseMessage();
 				if (request.Type.Equals(HttpMethod.Post.ToString(), StringComparison.OrdinalIgnoreCase))
 				{
 					var result = await client.PostAsync(request.Url, new StringContent(JsonConvert.SerializeObject(request, JsonSettings), Encoding.Unicode, "application/json"), cts.Token);
@@ -332,9 +331,9 @@ namespace ActivityManager.Core.API.HttpClient
 					throw new InvalidOperationException("Unhandled request type: " + request.Type);
 				}
 			}
-			catch (TaskCanceledException e1)
+			catch (TaskCanceledException e)
 			{
-				Log.Error(e1, e1.Message);
+				Log.Error(e, e.Message);
 				throw; //Rethrow it up to the caller
 			}
 			catch (Exception e)
@@ -368,7 +367,6 @@ namespace ActivityManager.Core.API.HttpClient
 						{
 							content.Add(new StreamContent(memoryStream), "file", guid);
 
-							using HttpResponseMessage response = new HttpResponseMessage();
 							if (request.Type.Equals(HttpMethod.Post.ToString(), StringComparison.OrdinalIgnoreCase))
 							{
 								var result = await client.PostAsync(request.Url, content, cts.Token);
@@ -384,9 +382,9 @@ namespace ActivityManager.Core.API.HttpClient
 					}
 				}
 			}
-			catch (TaskCanceledException e1)
+			catch (TaskCanceledException e)
 			{
-				Log.Error(e1, e1.Message);
+				Log.Error(e, e.Message);
 				throw; //Rethrow it up to the caller
 			}
 			catch (Exception e)

@@ -3,11 +3,11 @@ using System.Threading.Tasks;
 
 namespace ActivityManager.Core.InternalServices.Caching
 {
-  public interface IInMemoryCache<t>
+  public interface IInMemoryCache<T>
   {
-        Task<t> Get(string key);
-        Task<t> GetOrAdd(string key, Func<string, Task<t>> addFactory);
-        Task<t> Add(string key, Func<string, Task<t>> addFactory);
+        Task<T> Get(string key);
+        Task<T> GetOrAdd(string key, Func<string, Task<T>> addFactory);
+        Task<T> Add(string key, Func<string, Task<T>> addFactory);
         void Reset();
   }
 }

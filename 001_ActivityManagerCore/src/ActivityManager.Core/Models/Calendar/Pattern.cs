@@ -11,6 +11,6 @@ namespace ActivityManager.Core.Models.Calendar
     public class Pattern
     {
         public float WidthPercent { get; set; }
-        public float HightPercent { get; set; }
+        public float HeightPercent { get; set; }
     }
 }

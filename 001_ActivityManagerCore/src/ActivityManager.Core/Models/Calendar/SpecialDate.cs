@@ -46,7 +46,7 @@ namespace ActivityManager.Core.Models.Calendar
             var i = t - columns;
             while (i > -1)
             {
-                top = top + Pattern[i].HightPercent;
+                top = top + Pattern[i].HeightPercent;
                 i = i - columns;
             }
             return top;

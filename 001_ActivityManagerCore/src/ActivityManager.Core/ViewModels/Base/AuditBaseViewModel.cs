@@ -153,7 +153,7 @@ namespace ActivityManager.Core.ViewModels.Base
             }
         }
 
-        private async void OnBackgroundDownloaded(Task arg1)
+        private async void OnBackgroundDownloaded(Task downloads)
         {
             var notes = NotesTask?.Result ?? 0;
             var notifications = NotificationsTask?.Result ?? 0;
@@ -261,7 +261,7 @@ namespace ActivityManager.Core.ViewModels.Base
             ErrorCounter = errorList.Count > 0 ? errorList.Count.ToString() : string.Empty;
             ActionButtons = await SetupActionButtons();
 
-            if (arg is bool arg1 && arg1 && errorList.Count > 0)
+            if (arg is bool showErrors && showErrors && errorList.Count > 0)
             {
                 var warning = errorList.Aggregate((a, b) => a + Environment.NewLine + b);
                 UserDialogs.Instance.Alert(warning);

@@ -43,7 +43,7 @@ namespace ActivityManager.Core.ViewModels
 			AddAgendaToListCommand = new MvxAsyncCommand<object>(AddToList);
 			ShowAgendaCommand = new MvxAsyncCommand<object>(ShowAgendaTextBox);
 			SaveCommand = new MvxAsyncCommand<object>(SaveJob);
-			ToggleAppointmentCommand = new MvxAsyncCommand<bool>(ToogleAppointment);
+			ToggleAppointmentCommand = new MvxAsyncCommand<bool>(ToggleAppointment);
 			SubmitLocalCommand = new MvxAsyncCommand<object>(SubmitLocal);
 			BottomButtons = new ObservableCollection<CommandButton>(new List<CommandButton>{
 				new CommandButton {
@@ -382,7 +382,7 @@ namespace ActivityManager.Core.ViewModels
 			await SaveJob(false);
             await SubmitCommand.ExecuteAsync(null);
 		}
-		private async Task ToogleAppointment(bool arg)
+		private async Task ToggleAppointment(bool arg)
 		{
 			if (arg)
 			{
