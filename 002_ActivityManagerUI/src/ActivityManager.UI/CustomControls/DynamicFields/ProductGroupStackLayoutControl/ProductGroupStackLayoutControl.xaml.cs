@@ -1,155 +1,121 @@
-using System.ComponentModel;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using ActivityManager.Core.Models.OpportunityCalculator;
+using ActivityManager.Core.ViewModels;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
-namespace ActivityManager.UI.CustomControls.DynamicFields;
-
-[XamlCompilation(XamlCompilationOptions.Compile)]
-public partial class ProductGroupStackLayoutControl : StackLayout, INotifyPropertyChanged
+namespace ActivityManager.UI.CustomControls.DynamicFields
 {
-    private void InitializeComponent()
+    public partial class ProductGroupStackLayoutControl : StackLayout
     {
-        var componentTitle = new CustomLabel();
-        var tabButtonGrid = new Grid();
-        var groupLoyaltyTitle = new CustomLabel();
-        var groupLoyaltyLabel = new CustomLabel();
-        var loyaltyStack = new StackLayout();
-        var groupActualMonthTitle = new CustomLabel();
-        var groupActualMonthLabel = new CustomLabel();
-        var actualMonthStack = new StackLayout();
-        var groupActualYearTitle = new CustomLabel();
-        var groupActualYearLabel = new CustomLabel();
-        var actualYearStack = new StackLayout();
-        var groupValueStack = new StackLayout();
-        var itemTemplate = new DataTemplate();
-        var purchaseLoyaltyListView = new StackLayout();
+        public static readonly BindableProperty TabButtonsProperty =
+            BindableProperty.Create(nameof(TabButtons), typeof(IEnumerable<string>), typeof(ProductGroupStackLayoutControl), propertyChanged: HandleTabButtonsPropertyChanged);
 
-        INameScope nameScope = NameScope.GetNameScope(this) ?? new NameScope();
-        NameScope.SetNameScope(this, nameScope);
+        public static readonly BindableProperty TabButtonVisibleProperty =
+            BindableProperty.Create(nameof(TabButtonVisible), typeof(bool), typeof(ProductGroupStackLayoutControl), true, BindingMode.TwoWay, propertyChanged: HandleTabButtonVisiblePropertyChanged);
+        public static readonly BindableProperty PresentationModelProperty =
+            BindableProperty.Create(nameof(PresentationModel), typeof(ObservableCollection<OpportunityCalculatorPresentationModel>), typeof(ProductGroupStackLayoutControl), propertyChanged: HandlePresentationModelPropertyChanged);
 
-        void Register(string name, Element element)
+        public static readonly BindableProperty AmountOfVehiclesProperty =
+            BindableProperty.Create(nameof(AmountOfVehicles), typeof(int), typeof(ProductGroupStackLayoutControl), 0, BindingMode.TwoWay, propertyChanged: HandleAmountOfVehiclesPropertyChanged);
+        public static readonly BindableProperty GroupPurchaseLoyaltyProperty =
+            BindableProperty.Create(nameof(GroupPurchaseLoyalty), typeof(string), typeof(ProductGroupStackLayoutControl), null, BindingMode.TwoWay, propertyChanged: HandleGroupPurchaseLoyaltyPropertyChanged);
+        public static readonly BindableProperty GroupActualYearProperty =
+            BindableProperty.Create(nameof(GroupActualYear), typeof(string), typeof(ProductGroupStackLayoutControl), propertyChanged: HandleGroupActualYearPropertyChanged);
+        public static readonly BindableProperty GroupActualMonthProperty =
+            BindableProperty.Create(nameof(GroupActualMonth), typeof(string), typeof(ProductGroupStackLayoutControl), propertyChanged: HandleGroupActualMonthPropertyChanged);
+        public static readonly BindableProperty TitleProperty =
+            BindableProperty.Create(nameof(Title), typeof(string), typeof(ProductGroupStackLayoutControl), propertyChanged: HandleTitlePropertyChanged);
+
+        private StackLayout ProductGroupStack;
+        private CustomLabel ComponentTitle;
+        private Grid TabButtonGrid;
+        private StackLayout GroupValueStack;
+        private CustomLabel GroupLoyaltyTitle;
+        private CustomLabel GroupLoyaltyLabel;
+        private CustomLabel GroupActualMonthTitle;
+        private CustomLabel GroupActualMonthLabel;
+        private CustomLabel GroupActualYearTitle;
+        private CustomLabel GroupActualYearLabel;
+        private StackLayout PurchaseLoyaltyListView;
+
+        public ProductGroupStackLayoutControl()
         {
-            nameScope.RegisterName(name, element);
-            if (element.StyleId == null)
+            InitializeComponent();
+        }
+
+        public IEnumerable<string> TabButtons { get => (IEnumerable<string>)GetValue(TabButtonsProperty); set => SetValue(TabButtonsProperty, value); }
+        public bool TabButtonVisible { get => (bool)GetValue(TabButtonVisibleProperty); set => SetValue(TabButtonVisibleProperty, value); }
+        public ObservableCollection<OpportunityCalculatorPresentationModel> PresentationModel { get => (ObservableCollection<OpportunityCalculatorPresentationModel>)GetValue(PresentationModelProperty); set => SetValue(PresentationModelProperty, value); }
+        public int AmountOfVehicles { get => (int)GetValue(AmountOfVehiclesProperty); set => SetValue(AmountOfVehiclesProperty, value); }
+        public string GroupPurchaseLoyalty { get => (string)GetValue(GroupPurchaseLoyaltyProperty); set => SetValue(GroupPurchaseLoyaltyProperty, value); }
+        public string GroupActualYear { get => (string)GetValue(GroupActualYearProperty); set => SetValue(GroupActualYearProperty, value); }
+        public string GroupActualMonth { get => (string)GetValue(GroupActualMonthProperty); set => SetValue(GroupActualMonthProperty, value); }
+        public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
+
+        /// <summary>A tab per product group; a tab shows its group's items.</summary>
+        private static void HandleTabButtonsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var control = (ProductGroupStackLayoutControl)bindable;
+            control.TabButtonGrid.Children.Clear();
+            var column = 0;
+            foreach (var group in (IEnumerable<string>)newValue ?? new List<string>())
             {
-                element.StyleId = name;
+                var position = column;
+                var tab = new CustomButton { Text = group };
+                tab.Clicked += (s, e) => { if (control.BindingContext is OpportunityCalculatorViewModel calculator) calculator.PositionSelected = position; };
+                Grid.SetColumn(tab, column++);
+                control.TabButtonGrid.Children.Add(tab);
             }
         }
 
-        Register("ProductGroupStack", this);
-        Register("ComponentTitle", componentTitle);
-        Register("TabButtonGrid", tabButtonGrid);
-        Register("GroupValueStack", groupValueStack);
-        Register("GroupLoyaltyTitle", groupLoyaltyTitle);
-        Register("GroupLoyaltyLabel", groupLoyaltyLabel);
-        Register("GroupActualMonthTitle", groupActualMonthTitle);
-        Register("GroupActualMonthLabel", groupActualMonthLabel);
-        Register("GroupActualYearTitle", groupActualYearTitle);
-        Register("GroupActualYearLabel", groupActualYearLabel);
-        Register("PurchaseLoyaltyListView", purchaseLoyaltyListView);
+        private static void HandleTabButtonVisiblePropertyChanged(BindableObject bindable, object oldValue, object newValue) =>
+            ((ProductGroupStackLayoutControl)bindable).TabButtonGrid.IsVisible = (bool)newValue;
 
-        ProductGroupStack = this;
-        ComponentTitle = componentTitle;
-        TabButtonGrid = tabButtonGrid;
-        GroupValueStack = groupValueStack;
-        GroupLoyaltyTitle = groupLoyaltyTitle;
-        GroupLoyaltyLabel = groupLoyaltyLabel;
-        GroupActualMonthTitle = groupActualMonthTitle;
-        GroupActualMonthLabel = groupActualMonthLabel;
-        GroupActualYearTitle = groupActualYearTitle;
-        GroupActualYearLabel = groupActualYearLabel;
-        PurchaseLoyaltyListView = purchaseLoyaltyListView;
+        private static void HandlePresentationModelPropertyChanged(BindableObject bindable, object oldValue, object newValue) =>
+            BindableLayout.SetItemsSource(((ProductGroupStackLayoutControl)bindable).PurchaseLoyaltyListView, (IEnumerable<OpportunityCalculatorPresentationModel>)newValue);
 
-        HorizontalOptions = LayoutOptions.FillAndExpand;
-        Padding = new Thickness(0d);
-        Margin = new Thickness(0d);
-
-        componentTitle.HorizontalOptions = LayoutOptions.Center;
-        componentTitle.Margin = new Thickness(0, 5, 0, 5);
-        componentTitle.VerticalOptions = LayoutOptions.Start;
-        componentTitle.FontSize = Device.GetNamedSize(NamedSize.Large, componentTitle);
-        componentTitle.SetBinding(Label.TextProperty, new Binding("Title", BindingMode.OneWay));
-        Children.Add(componentTitle);
-
-        tabButtonGrid.Padding = new Thickness(20);
-        tabButtonGrid.ColumnDefinitions = new ColumnDefinitionCollection
+        /// <summary>The items' figures follow the number of vehicles: they are shown again.</summary>
+        private static void HandleAmountOfVehiclesPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            new ColumnDefinition { Width = GridLength.Star },
-            new ColumnDefinition { Width = GridLength.Star }
-        };
-        tabButtonGrid.RowDefinitions = new RowDefinitionCollection
+            var control = (ProductGroupStackLayoutControl)bindable;
+            BindableLayout.SetItemsSource(control.PurchaseLoyaltyListView, null);
+            BindableLayout.SetItemsSource(control.PurchaseLoyaltyListView, control.PresentationModel);
+        }
+
+        private static void HandleGroupPurchaseLoyaltyPropertyChanged(BindableObject bindable, object oldValue, object newValue) =>
+            ((ProductGroupStackLayoutControl)bindable).GroupLoyaltyLabel.Text = (string)newValue;
+
+        private static void HandleGroupActualYearPropertyChanged(BindableObject bindable, object oldValue, object newValue) =>
+            ((ProductGroupStackLayoutControl)bindable).GroupActualYearLabel.Text = (string)newValue;
+
+        private static void HandleGroupActualMonthPropertyChanged(BindableObject bindable, object oldValue, object newValue) =>
+            ((ProductGroupStackLayoutControl)bindable).GroupActualMonthLabel.Text = (string)newValue;
+
+        private static void HandleTitlePropertyChanged(BindableObject bindable, object oldValue, object newValue) =>
+            ((ProductGroupStackLayoutControl)bindable).ComponentTitle.Text = (string)newValue;
+
+        /// <summary>A product group of the list: its figures, opened from its header.</summary>
+        private sealed class PurchaseLoyaltyItemTemplate
         {
-            new RowDefinition { Height = GridLength.Auto }
-        };
-        Children.Add(tabButtonGrid);
+            internal object[] parentValues;
+            internal ProductGroupStackLayoutControl root;
 
-        groupValueStack.Orientation = StackOrientation.Horizontal;
-        groupValueStack.Margin = new Thickness(0, 0, 0, 10);
-        groupValueStack.Padding = new Thickness(10, 0);
-        groupValueStack.HorizontalOptions = LayoutOptions.FillAndExpand;
-        groupValueStack.VerticalOptions = LayoutOptions.CenterAndExpand;
+            internal object LoadDataTemplate() => root.CreateProductGroupView();
+        }
 
-        loyaltyStack.Orientation = StackOrientation.Vertical;
-        loyaltyStack.HorizontalOptions = LayoutOptions.CenterAndExpand;
-        loyaltyStack.VerticalOptions = LayoutOptions.FillAndExpand;
-        groupLoyaltyTitle.VerticalOptions = LayoutOptions.CenterAndExpand;
-        groupLoyaltyTitle.HorizontalOptions = LayoutOptions.StartAndExpand;
-        groupLoyaltyTitle.TextColor = (Color)Application.Current.Resources["labelTextColor"];
-        groupLoyaltyTitle.FontSize = Device.GetNamedSize(NamedSize.Default, groupLoyaltyTitle);
-        loyaltyStack.Children.Add(groupLoyaltyTitle);
-        groupLoyaltyLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
-        groupLoyaltyLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
-        groupLoyaltyLabel.SetBinding(Label.TextProperty, new Binding("GroupPurchaseLoyalty", BindingMode.OneWay, stringFormat: "{0:F2}%"));
-        groupLoyaltyLabel.TextColor = (Color)Application.Current.Resources["labelTextColor"];
-        groupLoyaltyLabel.FontSize = Device.GetNamedSize(NamedSize.Default, groupLoyaltyLabel);
-        loyaltyStack.Children.Add(groupLoyaltyLabel);
-        groupValueStack.Children.Add(loyaltyStack);
+        private object CreateProductGroupContentView() => CreateAverageValuesView();
 
-        actualMonthStack.Orientation = StackOrientation.Vertical;
-        actualMonthStack.HorizontalOptions = LayoutOptions.CenterAndExpand;
-        actualMonthStack.VerticalOptions = LayoutOptions.FillAndExpand;
-        groupActualMonthTitle.VerticalOptions = LayoutOptions.CenterAndExpand;
-        groupActualMonthTitle.HorizontalOptions = LayoutOptions.StartAndExpand;
-        groupActualMonthTitle.TextColor = (Color)Application.Current.Resources["labelTextColor"];
-        groupActualMonthTitle.FontSize = Device.GetNamedSize(NamedSize.Default, groupActualMonthTitle);
-        actualMonthStack.Children.Add(groupActualMonthTitle);
-        groupActualMonthLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
-        groupActualMonthLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
-        groupActualMonthLabel.SetBinding(Label.TextProperty, new Binding("GroupActualMonth", BindingMode.OneWay, stringFormat: "{0:C2}"));
-        groupActualMonthLabel.TextColor = (Color)Application.Current.Resources["labelTextColor"];
-        groupActualMonthLabel.FontSize = Device.GetNamedSize(NamedSize.Default, groupActualMonthLabel);
-        actualMonthStack.Children.Add(groupActualMonthLabel);
-        groupValueStack.Children.Add(actualMonthStack);
-
-        actualYearStack.Orientation = StackOrientation.Vertical;
-        actualYearStack.HorizontalOptions = LayoutOptions.CenterAndExpand;
-        actualYearStack.VerticalOptions = LayoutOptions.FillAndExpand;
-        groupActualYearTitle.VerticalOptions = LayoutOptions.CenterAndExpand;
-        groupActualYearTitle.HorizontalOptions = LayoutOptions.StartAndExpand;
-        groupActualYearTitle.TextColor = (Color)Application.Current.Resources["labelTextColor"];
-        groupActualYearTitle.FontSize = Device.GetNamedSize(NamedSize.Default, groupActualYearTitle);
-        actualYearStack.Children.Add(groupActualYearTitle);
-        groupActualYearLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
-        groupActualYearLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
-        groupActualYearLabel.SetBinding(Label.TextProperty, new Binding("GroupActualYear", BindingMode.OneWay, stringFormat: "{0:C2}"));
-        groupActualYearLabel.TextColor = (Color)Application.Current.Resources["labelTextColor"];
-        groupActualYearLabel.FontSize = Device.GetNamedSize(NamedSize.Default, groupActualYearLabel);
-        actualYearStack.Children.Add(groupActualYearLabel);
-        groupValueStack.Children.Add(actualYearStack);
-        Children.Add(groupValueStack);
-
-        purchaseLoyaltyListView.Margin = new Thickness(5);
-        purchaseLoyaltyListView.HorizontalOptions = LayoutOptions.FillAndExpand;
-        purchaseLoyaltyListView.VerticalOptions = LayoutOptions.FillAndExpand;
-        purchaseLoyaltyListView.BackgroundColor = Color.Transparent;
-        purchaseLoyaltyListView.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("PresentationModel"));
-        ((IDataTemplate)itemTemplate).LoadTemplate = new PurchaseLoyaltyItemTemplate
+        /// <summary>Opening a product group closes the others.</summary>
+        private void OnTapped(object sender, EventArgs e)
         {
-            parentValues = new object[] { itemTemplate, purchaseLoyaltyListView, this },
-            root = this
-        }.LoadDataTemplate;
-        BindableLayout.SetItemTemplate(purchaseLoyaltyListView, itemTemplate);
-        Children.Add(purchaseLoyaltyListView);
+            var opened = (sender as BindableObject)?.BindingContext;
+            foreach (var view in PurchaseLoyaltyListView.Children)
+                if (view.BindingContext != opened && view is Frame frame && frame.Content is Grid grid && grid.Children.FirstOrDefault() is Expander other)
+                    other.IsExpanded = false;
+        }
     }
 }

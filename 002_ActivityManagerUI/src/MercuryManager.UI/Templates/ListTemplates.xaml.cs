@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace ActivityManager.UI.Templates
-{
-    public partial class ListTemplates : ResourceDictionary
-    {
-    }
-}
