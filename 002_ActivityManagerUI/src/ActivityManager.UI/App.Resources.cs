@@ -45,15 +45,15 @@ namespace ActivityManager.UI
             });
             Resources.Add("actionBarHeight", new OnPlatform<GridLength>
             {
-                iOS = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("85"),
-                Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("60"),
-                WinPhone = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("60"),
+                iOS = new GridLength(85),
+                Android = new GridLength(60),
+                WinPhone = new GridLength(60),
             });
             Resources.Add("footerBarHeight", new OnPlatform<GridLength>
             {
-                iOS = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("75"),
-                Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("75"),
-                WinPhone = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("75")
+                iOS = new GridLength(75),
+                Android = new GridLength(75),
+                WinPhone = new GridLength(75)
             });
             Resources.Add("entryTextColor", Color.Black);
             Resources.Add("entryBackgroundColor", Color.White);

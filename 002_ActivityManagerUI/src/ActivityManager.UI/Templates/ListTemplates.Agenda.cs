@@ -125,7 +125,7 @@ namespace ActivityManager.UI.Templates
 
             private static string Translate(string key)
             {
-                return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+                return (string)new TranslateExtension { Text = key }.ProvideValue(null);
             }
         }
     }

@@ -98,7 +98,7 @@ namespace ActivityManager.UI.Templates
 
             var stateLabel = new CustomLabel
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "State" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "State" }.ProvideValue(null),
                 Opacity = 0.5,
                 TextColor = Color.Black,
                 FontSize = 12,

@@ -7,7 +7,7 @@ namespace ActivityManager.UI.Templates
 {
     public partial class ListTemplates : ResourceDictionary
     {
-        private sealed partial class bl
+        private sealed partial class OpportunityCalculatorItemTemplate
         {
             private const string LabelTextColorKey = "labelTextColor";
 
@@ -177,7 +177,7 @@ namespace ActivityManager.UI.Templates
             private static string Translate(string key)
             {
                 var extension = new TranslateExtension { Text = key };
-                return (string)((IMarkupExtension)extension).ProvideValue(null);
+                return (string)extension.ProvideValue(null);
             }
 
             private Color GetLabelTextColor()

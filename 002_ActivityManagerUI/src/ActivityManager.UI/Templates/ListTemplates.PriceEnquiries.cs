@@ -24,7 +24,7 @@ namespace ActivityManager.UI.Templates
             CustomViewCell innerListViewItem = new CustomViewCell();
 
             Grid grid = new Grid();
-            RowDefinition rowDefinition = new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") };
+            RowDefinition rowDefinition = new RowDefinition { Height = GridLength.Star };
 
             grid.RowDefinitions.Add(rowDefinition);
 

@@ -10,7 +10,7 @@ namespace ActivityManager.UI.Templates
 {
     public partial class ListTemplates : ResourceDictionary
     {
-        private sealed partial class bt
+        private sealed partial class QuestionAnswerTemplate
         {
             internal object LoadDataTemplate()
             {
@@ -212,7 +212,7 @@ namespace ActivityManager.UI.Templates
 
             private static string Translate(string key)
             {
-                IMarkupExtension extension = new TranslateExtension { Text = key };
+                var extension = new TranslateExtension { Text = key };
                 return (string)extension.ProvideValue(null);
             }
 

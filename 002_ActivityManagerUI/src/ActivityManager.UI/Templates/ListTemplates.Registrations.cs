@@ -14,7 +14,7 @@ namespace ActivityManager.UI.Templates
             Add("JobDetailsAgendaTemplate", new DataTemplate(CreateJobDetailsAgendaCell));
             Add("SectionsListTemplate", new DataTemplate(LoadSectionDataTemplate));
             Add("ClaimsListTemplate", new DataTemplate(CreateClaimCell));
-            Add("QuestionsListTemplate", new DataTemplate(() => new bp().LoadDataTemplate()));
+            Add("QuestionsListTemplate", new DataTemplate(() => new QuestionItemTemplate().LoadDataTemplate()));
             Add("SummaryQuestionContentTemplate", new DataTemplate(LoadQuestionView));
             Add("AgendaItemsListTemplate", new DataTemplate(new AgendaItemTemplateLoader().LoadDataTemplate));
             Add("PriceEnquiryListTemplate", new DataTemplate(LoadProductListItemTemplate));
@@ -22,13 +22,13 @@ namespace ActivityManager.UI.Templates
             Add("AttachmentsListTemplate", new DataTemplate(new FileItemTemplate { root = this }.LoadDataTemplate));
         }
 
-        private sealed partial class bl
+        private sealed partial class OpportunityCalculatorItemTemplate
         {
             internal object[] parentValues;
             internal ListTemplates root;
         }
 
-        private sealed partial class bt
+        private sealed partial class QuestionAnswerTemplate
         {
             internal object[] parentValues;
             internal ListTemplates root;

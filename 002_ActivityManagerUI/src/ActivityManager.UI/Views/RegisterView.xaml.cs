@@ -53,22 +53,22 @@ namespace ActivityManager.UI.Views
             this.BackgroundColor = (Color)Application.Current.Resources["primaryColor"];
 
             //Top bar
-            TopBar TopBar = new TopBar() { BindingContext = this.ViewModel.ClientConfig };
-            TopBar.SetBinding(CustomControls.TopBar.CustomerLogoProperty, "CustomerLogo");
+            var topBar = new TopBar() { BindingContext = this.ViewModel.ClientConfig };
+            topBar.SetBinding(TopBar.CustomerLogoProperty, "CustomerLogo");
 
             //Gesture recognizer(Tap listener)
-            TapGestureRecognizer TapGestureRecognizer = new TapGestureRecognizer()
+            var tapGestureRecognizer = new TapGestureRecognizer()
             {
                 Command = TapCommand,
             };
-            TopBar.GestureRecognizers.Add(TapGestureRecognizer);
+            topBar.GestureRecognizers.Add(tapGestureRecognizer);
 
             //Add the Top bar with the gesture recognizer to the main content
-            this.MainContent.Children.Add(TopBar, 0, 0);
-            Grid.SetColumnSpan(TopBar, 2);
+            this.MainContent.Children.Add(topBar, 0, 0);
+            Grid.SetColumnSpan(topBar, 2);
 
             //Create the language picker
-            Picker LanguagePicker = new Picker
+            var languagePicker = new Picker
             {
                 BindingContext = this.ViewModel,
                 VerticalOptions = LayoutOptions.End,
@@ -76,17 +76,17 @@ namespace ActivityManager.UI.Views
             };
 
             //Only show the language picker if there are more then 1 language
-            LanguagePicker.SetBinding(IsVisibleProperty, new Binding("Languages", converter: new ListVisibilityConverter()));
+            languagePicker.SetBinding(IsVisibleProperty, new Binding("Languages", converter: new ListVisibilityConverter()));
 
 
-            LanguagePicker.SetBinding(Picker.SelectedItemProperty, "SelectedLanguage", BindingMode.TwoWay);
-            LanguagePicker.SetBinding(Picker.ItemsSourceProperty, "Languages");
-            LanguagePicker.TextColor = Color.Black;
-            LanguagePicker.BackgroundColor = Color.White;
-            LanguagePicker.WidthRequest = 100;
+            languagePicker.SetBinding(Picker.SelectedItemProperty, "SelectedLanguage", BindingMode.TwoWay);
+            languagePicker.SetBinding(Picker.ItemsSourceProperty, "Languages");
+            languagePicker.TextColor = Color.Black;
+            languagePicker.BackgroundColor = Color.White;
+            languagePicker.WidthRequest = 100;
 
             //Add language picker to mainContetn
-            this.MainContent.Children.Add(LanguagePicker, 1, 0);
+            this.MainContent.Children.Add(languagePicker, 1, 0);
 
 
             //Check if the platform is iOS since the logintextcolor does not work on iOS

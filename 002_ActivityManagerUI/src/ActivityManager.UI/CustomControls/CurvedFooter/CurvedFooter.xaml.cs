@@ -116,15 +116,15 @@ namespace ActivityManager.UI.CustomControls
 
         private static void FooterButtonsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var mainPage = (CurvedFooter) bindable;
+            var footer = (CurvedFooter) bindable;
             var commands = (ObservableCollection<CommandButton>) newValue;
             if (commands == null || commands.Count < 1) return;
-            while (mainPage.MainContent.Children.Count > 0) mainPage.MainContent.Children.RemoveAt(0);
-            mainPage.MainContent.Children.Add(mainPage.canvasLine, 0, 0);
-            SetColumnSpan(mainPage.canvasLine, 5);
+            while (footer.MainContent.Children.Count > 0) footer.MainContent.Children.RemoveAt(0);
+            footer.MainContent.Children.Add(footer.canvasLine, 0, 0);
+            SetColumnSpan(footer.canvasLine, 5);
             foreach (var command in commands)
-                mainPage.GenerateButtons(command);
-            mainPage.MainContent.Children.Add(mainPage.canvasCurve, 2, 0);
+                footer.GenerateButtons(command);
+            footer.MainContent.Children.Add(footer.canvasCurve, 2, 0);
         }
         
         private void OnHslCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)

@@ -13,7 +13,7 @@ namespace ActivityManager.UI.Views {
         private StackLayout PurchaseLoyaltyListView;
 
         /// <summary>A product group of the report: its header and, opened, its products' units.</summary>
-        private sealed class n {
+        private sealed class PurchaseItemTemplateLoader {
             internal object[] parentValues;
             internal PurchaseReportView root;
 
@@ -201,7 +201,7 @@ namespace ActivityManager.UI.Views {
                 BackgroundColor = Color.Transparent
             };
             purchaseList.SetBinding(BindableLayout.ItemsSourceProperty, "DisplayedPurchaseReportList");
-            var itemTemplateLoader = new n();
+            var itemTemplateLoader = new PurchaseItemTemplateLoader();
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] { itemTemplate, purchaseList, volumeStack, contentStack, scrollView, layoutGrid, this };
             itemTemplateLoader.root = this;
@@ -290,7 +290,7 @@ namespace ActivityManager.UI.Views {
         }
 
         private static string Translate(string key) {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private object FindResource(string key) {

@@ -25,7 +25,7 @@ namespace ActivityManager.UI.Views
 
         private static string GetTranslation(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private void InitializeComponent()

@@ -142,7 +142,7 @@ namespace ActivityManager.UI.Views
 
             private static string Translate(string key)
             {
-                IMarkupExtension translation = new TranslateExtension { Text = key };
+                var translation = new TranslateExtension { Text = key };
                 return (string)translation.ProvideValue(null);
             }
 

@@ -295,7 +295,7 @@ namespace ActivityManager.UI.Views
 
         private static string Translate(string text)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = text }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = text }.ProvideValue(null);
         }
     }
 }

@@ -114,7 +114,7 @@ namespace ActivityManager.UI.CustomControls.DynamicFields
         private CustomLabel CreateCaptionLabel(int row, int column, string textKey)
         {
             var label = CreatePositionedLabel(row, column);
-            label.Text = (string)((IMarkupExtension)new TranslateExtension { Text = textKey }).ProvideValue(null);
+            label.Text = (string)new TranslateExtension { Text = textKey }.ProvideValue(null);
             label.TextColor = GetLabelTextColor();
             return label;
         }
