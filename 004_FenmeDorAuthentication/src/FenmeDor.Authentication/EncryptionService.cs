@@ -21,8 +21,7 @@ namespace FenmeDor.Authentication
 
         public static string DataEncrypt(string input)
         {
-            string plainText = input;
-            var plainTextBytes = System.Text.Encoding.UTF8.GetBytes(plainText);
+            var plainTextBytes = System.Text.Encoding.UTF8.GetBytes(input);
             var passphraseBytes = PCLCrypto.NetFxCrypto.DeriveBytes.GetBytes(Settings.PassPhrase, initVectorBytes,
                 100, 32);
             var algorithm = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithmName.Aes, SymmetricAlgorithmMode.Cbc, SymmetricAlgorithmPadding.PKCS7);
@@ -110,8 +109,7 @@ namespace FenmeDor.Authentication
                     {
                         var plainTextBytes = new byte[cipherTextBytes.Length];
                         int plainTextByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
-                        var plainText = System.Text.Encoding.UTF8.GetString(plainTextBytes, 0, plainTextByteCount);
-                        return plainText;
+                        return System.Text.Encoding.UTF8.GetString(plainTextBytes, 0, plainTextByteCount);
                     }
                 }
             }
